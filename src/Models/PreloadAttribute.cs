@@ -5,7 +5,7 @@ namespace VELTEVEX.Models
     /// <summary>
     /// Marker with no members; it only takes effect where code reads it through reflection.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
     public class PreloadAttribute : Attribute
     {
     }

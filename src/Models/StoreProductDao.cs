@@ -22,7 +22,7 @@ namespace VELTEVEX.Models
                 Name = storeProduct.Name,
                 ProductType = storeProduct.ProductType,
                 Duration = storeProduct.Duration,
-                Amount = storeProduct.Amount,
+                Amount = (long)storeProduct.Amount,
                 Factor = storeProduct.Factor,
                 FlagType = storeProduct.FlagType,
                 Description = storeProduct.Description,

@@ -6,7 +6,6 @@ using Melsatra.Data;
 using System.Collections.Generic;
 using VELTEVEX.Services;
 using VELTEVEX.Business;
-using VELTEVEX.Entities;
 
 namespace VELTEVEX.Managers
 {

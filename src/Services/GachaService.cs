@@ -1,6 +1,5 @@
 using Melsatra;
 using VELTEVEX.Business;
-using VELTEVEX.Glossary;
 
 namespace VELTEVEX.Services
 {
@@ -15,6 +14,8 @@ namespace VELTEVEX.Services
         public string RewardCurrencyType { get; set; }
 	    public long RewardCurrencyAmount { get; set; }
         public bool IsGachaLevelUp { get; set; }
+        /// <summary>The draw made the tower owned: it reached gacha level 1.</summary>
+        public bool IsNewTower { get; set; }
 	}
 
 	/// <summary>

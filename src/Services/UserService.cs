@@ -1622,7 +1622,8 @@ namespace VELTEVEX.Services {
 					  PieceCount = userTower.PieceCount,
 					  RewardCurrencyType = string.Empty,
 					  RewardCurrencyAmount = 0,
-					  IsGachaLevelUp = isGachaLevelUp
+					  IsGachaLevelUp = isGachaLevelUp,
+					  IsNewTower = isGachaLevelUp && userTower.GachaLevel == 1
 				  });
 				if (isGachaLevelUp) {
 					if (userTower.GachaLevel == 1) {

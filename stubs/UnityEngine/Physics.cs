@@ -1,0 +1,125 @@
+// Stand-in for UnityEngine's 3D physics queries over active, enabled BoxColliders (world-axis boxes).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+  public class Collider : Component
+  {
+    public bool enabled { get; set; } = true;
+  }
+
+  /// <summary>A box of size around center, in its transform's space (scaled, rotation ignored).</summary>
+  public class BoxCollider : Collider
+  {
+    public Vector3 center { get; set; }
+    public Vector3 size { get; set; } = Vector3.one;
+
+    internal void Bounds(out Vector3 min, out Vector3 max)
+    {
+      Vector3 c = transform.TransformPoint(center), s = Vector3.Scale(transform.lossyScale, size) * 0.5f;
+      var h = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
+      min = c - h;
+      max = c + h;
+    }
+  }
+
+  public struct Ray
+  {
+    public Ray(Vector3 origin, Vector3 direction)
+    {
+      this.origin = origin;
+      this.direction = direction.normalized;
+    }
+
+    public Vector3 origin { get; }
+    public Vector3 direction { get; }
+  }
+
+  public struct RaycastHit
+  {
+    public Collider collider { get; internal set; }
+    public Transform transform { get { return collider == null ? null : collider.transform; } }
+    public Vector3 point { get; internal set; }
+    public float distance { get; internal set; }
+  }
+
+  public static class Physics
+  {
+    static IEnumerable<BoxCollider> Active()
+    {
+      foreach (var c in PlayerLoop.Colliders.ToArray())
+        if (c.enabled && !c.Destroyed && c is BoxCollider box && c.gameObject.activeInHierarchy) yield return box;
+    }
+
+    public static Collider[] OverlapSphere(Vector3 position, float radius)
+    {
+      var hits = new List<Collider>();
+      foreach (var box in Active())
+      {
+        box.Bounds(out var min, out var max);
+        var closest = new Vector3(Math.Clamp(position.x, min.x, max.x), Math.Clamp(position.y, min.y, max.y), Math.Clamp(position.z, min.z, max.z));
+        if (Vector3.Distance(closest, position) <= radius) hits.Add(box);
+      }
+      return hits.ToArray();
+    }
+
+    public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents)
+    {
+      var hits = new List<Collider>();
+      foreach (var box in Active())
+      {
+        box.Bounds(out var min, out var max);
+        if (min.x <= center.x + halfExtents.x && max.x >= center.x - halfExtents.x
+            && min.y <= center.y + halfExtents.y && max.y >= center.y - halfExtents.y
+            && min.z <= center.z + halfExtents.z && max.z >= center.z - halfExtents.z)
+          hits.Add(box);
+      }
+      return hits.ToArray();
+    }
+
+    /// <summary>Every box the ray enters within maxDistance (boxes around the origin are not hit).</summary>
+    public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
+    {
+      var hits = new List<RaycastHit>();
+      Vector3 d = direction.normalized;
+      foreach (var box in Active())
+      {
+        box.Bounds(out var min, out var max);
+        if (Enter(origin, d, min, max, out float t) && t <= maxDistance)
+          hits.Add(new RaycastHit { collider = box, point = origin + d * t, distance = t });
+      }
+      return hits.ToArray();
+    }
+
+    /// <summary>The nearest box the ray enters within maxDistance.</summary>
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+    {
+      hitInfo = default(RaycastHit);
+      bool found = false;
+      foreach (var hit in RaycastAll(ray.origin, ray.direction, maxDistance))
+        if (!found || hit.distance < hitInfo.distance) { hitInfo = hit; found = true; }
+      return found;
+    }
+
+    /// <summary>Slab test: distance where the ray enters the box, if it does so ahead of the origin.</summary>
+    static bool Enter(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float t)
+    {
+      float near = float.NegativeInfinity, far = float.PositiveInfinity;
+      float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, mins = { min.x, min.y, min.z }, maxs = { max.x, max.y, max.z };
+      for (int i = 0; i < 3; i++)
+      {
+        if (ds[i] == 0f)
+        {
+          if (os[i] < mins[i] || os[i] > maxs[i]) { t = 0f; return false; }
+          continue;
+        }
+        float a = (mins[i] - os[i]) / ds[i], b = (maxs[i] - os[i]) / ds[i];
+        near = Math.Max(near, Math.Min(a, b));
+        far = Math.Min(far, Math.Max(a, b));
+      }
+      t = near;
+      return near <= far && near >= 0f;
+    }
+  }
+}

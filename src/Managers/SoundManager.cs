@@ -31,6 +31,7 @@ namespace VELTEVEX.Managers
         }
 
         // Music
+        public string MusicBackgroundMusic { get { return "background_music"; } }
 
         public void PlayMusicPlaylist()
         {

@@ -1,5 +1,4 @@
 using VELTEVEX.Business;
-using VELTEVEX.Data;
 using Melsatra;
 using System;
 using System.Linq.Expressions;

@@ -1,6 +1,5 @@
 using Melsatra;
 using Melsatra.AdsService;
-using Melsatra.FrameworkUnity;
 using VELTEVEX.Business;
 using DG.Tweening;
 using UnityEngine;

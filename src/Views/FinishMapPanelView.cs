@@ -1,5 +1,4 @@
 using VELTEVEX.Business;
-using VELTEVEX.Routines;
 using UnityEngine;
 using UnityEngine.UI;
 

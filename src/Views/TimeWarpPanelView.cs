@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Melsatra.Unity;
 
 namespace VELTEVEX.Views
 {

@@ -1,7 +1,6 @@
 using VELTEVEX.Business;
 using Melsatra;
 using Melsatra.AdsService;
-using Melsatra.Log;
 using UnityEngine;
 using UnityEngine.UI;
 

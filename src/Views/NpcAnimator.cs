@@ -1,0 +1,9 @@
+namespace VELTEVEX.Views
+{
+    /// <summary>
+    /// Visiting NPC skeleton (Walk, Idle, WalkSad).
+    /// </summary>
+    public class NpcAnimator : SkeletonAnimator
+    {
+    }
+}

@@ -133,7 +133,7 @@ namespace UnityEngine
     {
       double d = radians * 180.0 / Math.PI % 360.0;
       if (d < 0) d += 360.0;
-      return d >= 360.0 ? 0f : (float)d;
+      return d >= 359.9999 || d < 0.0001 ? 0f : (float)d;
     }
 
     internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }

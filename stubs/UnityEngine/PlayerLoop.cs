@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -163,7 +164,6 @@ namespace UnityEngine
 
     static void Propagate(GameObject go, bool active)
     {
-      if (!go.activeSelf) return;
       foreach (var c in go.Components.ToArray())
       {
         if (!(c is MonoBehaviour b) || b.Destroyed) continue;
@@ -174,7 +174,8 @@ namespace UnityEngine
           StopCoroutines(b);
         }
       }
-      foreach (var child in go.transform.Children.ToArray()) Propagate(child.gameObject, active);
+      foreach (var child in go.transform.Children.ToArray())
+        if (child.gameObject.activeSelf) Propagate(child.gameObject, active);
     }
 
     internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -228,10 +229,9 @@ namespace UnityEngine
 
     static void RunInvokes()
     {
-      var due = _invokes.FindAll(i => i.due <= _scaledTime);
+      var due = _invokes.Where(i => i.due <= _scaledTime).OrderBy(i => i.due).ToList();
       if (due.Count == 0) return;
       _invokes.RemoveAll(i => i.due <= _scaledTime);
-      due.Sort((a, b) => a.due.CompareTo(b.due));
       foreach (var (owner, method, _) in due)
       {
         if (owner.Destroyed) continue;

@@ -76,6 +76,7 @@ namespace UnityEngine
 
     internal void SetParentQuiet(Transform parent)
     {
+      if (parent == (object)_parent) return;
       if (_parent != null) _parent.Children.Remove(this);
       _parent = parent;
       if (parent != null) parent.Children.Add(this);

@@ -17,6 +17,11 @@ namespace VELTEVEX.Business
 			if (EqualityComparer<T>.Default.Equals(field, value))
 				return;
 			field = value;
+			OnPropertyChanged(propertyName);
+		}
+
+		protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}
 	}

@@ -22,7 +22,8 @@ namespace VELTEVEX.Business
 		public int CurrentWave { get; set; }
 
 		private string _actionType;
-		public string ActionType { get { return _actionType; } set { SetProperty(ref _actionType, value); } }
+		// Raised on every set: CompleteWave and the tutorials set "WaveActive" again to start the next wave.
+		public string ActionType { get { return _actionType; } set { _actionType = value; OnPropertyChanged(); } }
 
 		public int NextBonusmanWave { get; set; }
 		public int RetryCount { get; set; }

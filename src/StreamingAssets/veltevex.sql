@@ -158,7 +158,7 @@ INSERT INTO "tower_skill" ("tower_id", "tower_skill_type", "aoe_type", "range", 
 -- Level 3 costs more than a player holds at the Wave2UpgradeButton tutorial step, which reads the
 -- next level after upgrading and needs it to exist and be unaffordable.
 INSERT INTO "tower_upgrade" ("growth_type", "level", "attack", "speed", "range", "impact_radius", "critical_chance", "upgrade_currency_type", "upgrade_currency_amount") VALUES
-('Normal', 1, 10, 1, 3, 0, 0.05, 'Coin', 0), ('Normal', 2, 15, 1.2, 3.2, 0, 0.08, 'Coin', 20), ('Normal', 3, 22, 1.4, 3.4, 0, 0.1, 'Coin', 50),
+('Normal', 1, 10, 1, 4, 0, 0.05, 'Coin', 0), ('Normal', 2, 15, 1.2, 4.2, 0, 0.08, 'Coin', 20), ('Normal', 3, 22, 1.4, 4.4, 0, 0.1, 'Coin', 50),
 ('Buff', 1, 1, 0, 0, 0, 0, 'Coin', 0), ('Buff', 2, 2, 0, 0, 0, 0, 'Coin', 30), ('Buff', 3, 3, 0, 0, 0, 0, 'Coin', 80);
 
 -- Level 1 needs one piece (owning the tower); level 2 is the top, after which pieces pay gems.

@@ -376,6 +376,11 @@ namespace Player
         prefab.tag = type == typeof(TowerView) ? "Tower" : "Enemy";
         Box(prefab, type == typeof(TowerView) ? new Vector3(1.6f, 1.6f, 1f) : new Vector3(0.8f, 0.8f, 1f));
       }
+      if (type == typeof(EnemySkillEffect))
+      {
+        // Its hit reads the sorting order of a renderer in its children.
+        prefab.AddComponent<Renderer>();
+      }
       if (type != null)
       {
         Add(prefab, type, new List<Component>());

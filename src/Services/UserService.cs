@@ -1613,6 +1613,10 @@ namespace VELTEVEX.Services {
 					UpdateTowerGachaLevelInfo(userTower, userTower.GachaLevel + 1);
 					userTower.GachaLevel++;
 					userTower.PieceCount = 0;
+					// A tower just owned shows NEW in the collection until ReadTower.
+					if (userTower.GachaLevel == 1) {
+						userTower.IsNew = true;
+					}
 					isGachaLevelUp = true;
 				}
 				UserTowerDao.Save(userTower);

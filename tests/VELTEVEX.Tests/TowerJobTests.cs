@@ -1,0 +1,373 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Melsatra;
+using UnityEngine;
+using VELTEVEX.Business;
+using VELTEVEX.Managers;
+using VELTEVEX.Views;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace VELTEVEX.Tests
+{
+  /// <summary>
+  /// Jobs J11-J17 (tower setup, upgrade, collection, gacha, player skills, enemy collection)
+  /// played through the player's scene, and the rules they rest on.
+  /// </summary>
+  public class TowerJobTests : IDisposable
+  {
+    readonly TestGame _test = new TestGame();
+
+    Player.Game Game { get { return _test.Game; } }
+    Services.UserService US { get { return (Services.UserService)_test.UserService; } }
+    static ViewManager VM { get { return SC.Resolve<ViewManager>(); } }
+
+    public void Dispose()
+    {
+      _test.Dispose();
+    }
+
+    /// <summary>A save after the tutorial, at the given wave, with the given towers owned; the What's new panel closed.</summary>
+    void Start(int wave = 1, params int[] towerIds)
+    {
+      _test.BootAfterTutorial();
+      if (wave > 1 || towerIds.Length > 0)
+      {
+        US.UserData.CurrentWave = wave;
+        foreach (int towerId in towerIds)
+        {
+          US.GachaTowerPiece("Coin", 0, "Common", towerId);
+        }
+        Restart();
+      }
+      CloseWhatsNew();
+    }
+
+    /// <summary>Saves, quits and starts again on the save.</summary>
+    void Restart()
+    {
+      Save();
+      _test.Restart();
+      CloseWhatsNew();
+    }
+
+    void CloseWhatsNew()
+    {
+      if (VM.WhatsNewPanelView.IsShowing())
+      {
+        Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+      }
+    }
+
+    void Save()
+    {
+      Models.UserDataDao.Save(US.UserData);
+      US.CommitUnitOfWork();
+      US.CommitDatabase();
+    }
+
+    /// <summary>Clicks the handler of the shown view of type T that matches.</summary>
+    void Click<T>(Func<T, bool> match, string handler) where T : Component
+    {
+      var views = Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
+      Game.Click(typeof(T).Name + "#" + (views.IndexOf(views.First(match)) + 1) + "." + handler);
+    }
+
+    static T Shown<T>(Func<T, bool> match) where T : Component
+    {
+      return Object.FindObjectsOfType(typeof(T)).Cast<T>().First(match);
+    }
+
+    static TowerPopover Popover(TowerView towerView)
+    {
+      return (TowerPopover)typeof(TowerView).GetField("_towerPopover", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(towerView);
+    }
+
+    UserTowerSlot Slot(int slot)
+    {
+      return US.UserTowerSlotList.Single(x => x.Slot == slot);
+    }
+
+    [Fact]
+    public void J11_SlotTapsPlaceSwapAndRemoveTowers()
+    {
+      Start(1, 1, 2);
+
+      Game.Tap("TowerSlot_1");
+      Assert.Equal(MenuType.Edit, VM.MainMenuView.CurrentMenuType);
+      Assert.True(VM.SelectTowerPanelView.IsShowing());
+      Click<SelectTowerElementView>(x => x.UserTower.TowerId == 1, "OnSelectButtonClick");
+      Assert.Equal(1, Slot(1).TowerId);
+      Assert.False(VM.SelectTowerPanelView.IsShowing());
+      Assert.Equal("1/6", VM.MainMenuView.EditModeText.text);
+
+      Game.Tap("TowerSlot_4");
+      Assert.False(VM.SelectTowerPanelView.IsShowing());
+
+      // Tower setup (after a retry, time warp or map change): placed towers are offered too.
+      US.UpdateGameAction("TowerSetup");
+      Restart();
+      Assert.Equal(MenuType.TowerSetup, VM.MainMenuView.CurrentMenuType);
+      Game.Tap("TowerSlot_2");
+      Click<SelectTowerElementView>(x => x.UserTower.TowerId == 1, "OnSelectButtonClick");
+      Assert.Equal(new[] { 0, 1 }, new[] { Slot(1).TowerId, Slot(2).TowerId });
+
+      Click<TowerView>(x => x.UserTowerSlot.Slot == 2, "OnRemoveButtonClick");
+      Assert.Equal(0, Slot(2).TowerId);
+      Assert.Null(US.GetUserTowerSlot(US.GetUserTower(1)));
+    }
+
+    [Fact]
+    public void J12_UpgradeButtonSpendsItsCostUpToMax()
+    {
+      Start(1, 1);
+      US.AssignTower(US.GetUserTower(1), Slot(5));
+      US.UserData.UserCoin = 60;
+      Game.Click("MainMenuView.OnOpenEditButtonClick");
+      var popover = Popover(VM.TowerListView.TowerViewList[4]);
+
+      Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+      Assert.Equal("50", popover.UpgradeCostText.text);
+      Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+      Assert.Equal(new long[] { 2, 40 }, new long[] { US.GetUserTower(1).Level, US.UserData.UserCoin });
+
+      US.EarnCoin(10);
+      Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+      Assert.Equal(new long[] { 3, 0 }, new long[] { US.GetUserTower(1).Level, US.UserData.UserCoin });
+      Assert.Equal("Lv. 3", popover.TowerLevelText.text);
+      Assert.True(popover.MaxContainer.activeSelf);
+      Assert.False(popover.UpgradeButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J13_CollectionListsEveryTowerAndDetailBrowsesOwnedOnes()
+    {
+      Start(1, 1, 3);
+
+      Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      Game.Click("MainMenuView.OnTowerCollectionButtonClick");
+      var panel = VM.TowerCollectionPanelView;
+      Assert.Equal(4, panel.List.Count);
+      Assert.Equal("Unlocked 2/4", panel.UnlockText.text);
+      var locked = Shown<TowerCollectionElementView>(x => x.UserTower.TowerId == 2);
+      Assert.Equal(Color.black, locked.TowerIcon.color);
+      var owned = Shown<TowerCollectionElementView>(x => x.UserTower.TowerId == 1);
+      Assert.True(owned.NewIcon.activeSelf);
+      Assert.Equal("0/2", owned.SkillLevelText.text);
+      Assert.True(panel.GlowDot.activeSelf);
+
+      Click<TowerCollectionElementView>(x => x.UserTower.TowerId == 2, "OnTowerButtonClick");
+      Assert.False(VM.TowerDetailPanelView.IsShowing());
+      Click<TowerCollectionElementView>(x => x.UserTower.TowerId == 1, "OnTowerButtonClick");
+      var detail = VM.TowerDetailPanelView;
+      Assert.Equal("Archer", detail.TowerNameText.text);
+      Assert.False(owned.NewIcon.activeSelf);
+      Assert.False(panel.GlowDot.activeSelf);
+
+      Game.Click("TowerDetailPanelView.OnNextButtonClick");
+      Assert.Equal(3, detail.UserTower.TowerId);
+      Assert.False(US.GetUserTower(3).IsNew);
+      Game.Click("TowerDetailPanelView.OnNextButtonClick");
+      Assert.Equal(1, detail.UserTower.TowerId);
+      Game.Click("TowerDetailPanelView.OnPrevButtonClick");
+      Assert.Equal(3, detail.UserTower.TowerId);
+    }
+
+    [Fact]
+    public void J14_GachaDrawsSpendTheirCostOrOpenTheCurrencyStore()
+    {
+      Start();
+      US.UserData.UserOrb = 40;
+      US.UserData.UserGem = 30;
+
+      Game.Click("HUDView.OnGachaButtonClick");
+      foreach (var draw in new[] { "OnOrbGachaButtonClick", "OnOrbGachaRareButtonClick", "OnGemGachaEpicButtonClick" })
+      {
+        Game.Click("TowerGachaPanelView." + draw);
+        Assert.True(VM.EarnTowerOverlayView.IsShowing());
+        Game.Wait(8f);
+        Game.Click("EarnTowerOverlayView.OnConfirmButtonClick");
+        Assert.False(VM.EarnTowerOverlayView.IsShowing());
+      }
+      Assert.Equal(new long[] { 0, 0 }, new long[] { US.UserData.UserOrb, US.UserData.UserGem });
+      Assert.Equal(new[] { 1, 1, 1 }, new[] { US.UserStats.OrbGachaCount, US.UserStats.OrbGachaRareCount, US.UserStats.GemGachaEpicCount });
+      // The first orb draw is sequence 1; the epic pool is tower 3 alone while the bundle of tower 4 is live.
+      Assert.True(US.GetUserTower(1).GachaLevel > 0 && US.GetUserTower(3).GachaLevel > 0);
+
+      Game.Click("TowerGachaPanelView.OnGemGachaEpicButtonClick");
+      Assert.False(VM.EarnTowerOverlayView.IsShowing());
+      Assert.True(VM.CurrencyStorePanelView.IsShowing());
+      Assert.Equal(1, US.UserStats.GemGachaEpicCount);
+    }
+
+    [Fact]
+    public void J15_SkillsUnlockByWaveAndAreBoughtWithCoinsOrGems()
+    {
+      Start();
+      Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      var fireball = Shown<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2);
+      Assert.True(fireball.UnlockWaveContainer.activeSelf);
+      Assert.False(fireball.UpgradeButton.gameObject.activeSelf);
+
+      Game.Click("MainMenuView.OnCloseMenuButtonClick");
+      US.UserData.CurrentWave = 5;
+      Restart();
+      US.UserData.UserCoin = 250;
+      US.UserData.UserGem = 5;
+      Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 3, "OnUpgradeButtonClick");
+      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
+      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 4, "OnUpgradeButtonClick");
+      Assert.Equal(new long[] { 1, 2, 0, 0 }, new long[] { US.GetUserPlayerSkill(3).Level, US.GetUserPlayerSkill(2).Level, US.GetUserPlayerSkill(4).Level, US.UserData.UserCoin });
+      Assert.False(VM.CurrencyStorePanelView.IsShowing());
+
+      // Level 3 of the fireball costs 10 gems.
+      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
+      Assert.Equal(2, US.GetUserPlayerSkill(2).Level);
+      Assert.Equal(5, US.UserData.UserGem);
+      Assert.True(VM.CurrencyStorePanelView.IsShowing());
+    }
+
+    /// <summary>Runs wave 5 until its enemies walk the first floor, then taps the skill button and the first Small enemy.</summary>
+    EnemyView CastFireball()
+    {
+      Start(5);
+      Game.Wait(6f);
+      var target = VM.MapView.EnemyViewList.First(x => !x.IsDead() && x.Enemy.EnemyType == "Small");
+      target.name = "Target";
+      Click<SkillButtonView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnSkillButtonClick");
+      Assert.Same(US.GetUserPlayerSkill(2), US.UserData.SelectedPlayerSkill);
+      Game.Tap("Target");
+      Game.Wait(1.5f);
+      return target;
+    }
+
+    [Fact]
+    public void J16_ASelectedSkillIsCastOnTheMapTapThenCoolsDown()
+    {
+      var target = CastFireball();
+
+      Assert.True(target.IsDead());
+      var skill = US.GetUserPlayerSkill(2);
+      Assert.Equal("Cooldown", skill.ActionType);
+      Assert.Null(US.UserData.SelectedPlayerSkill);
+      Assert.Equal("19", Shown<SkillButtonView>(x => x.UserPlayerSkill == skill).CooldownText.text);
+    }
+
+    [Fact]
+    public void J17_EnemyCollectionAndDetailBrowseUnlockedEnemies()
+    {
+      Start();
+      foreach (int enemyId in new[] { 1, 3, 4 })
+      {
+        US.UnlockUserEnemy(US.GetUserEnemy(enemyId));
+      }
+      Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      Game.Click("MainMenuView.OnEnemyCollectionButtonClick");
+      Assert.Equal("Unlocked 3/4", VM.EnemyCollectionPanelView.UnlockText.text);
+      var goblin = Shown<EnemyCollectionElementView>(x => x.UserEnemy.EnemyId == 1);
+      Assert.True(goblin.NewIcon.activeSelf);
+
+      Click<EnemyCollectionElementView>(x => x.UserEnemy.EnemyId == 1, "OnEnemyButtonClick");
+      var detail = VM.EnemyDetailPanelView;
+      Assert.Equal(new[] { "Goblin", "Small", "A quick thief that hits stones." }, new[] { detail.EnemyNameText.text, detail.EnemyTypeText.text, detail.EnemyDescriptionText.text });
+      Assert.False(goblin.NewIcon.activeSelf);
+      Assert.False(US.GetUserEnemy(1).IsNew);
+
+      Game.Click("EnemyDetailPanelView.OnNextButtonClick");
+      Assert.Equal(3, detail.UserEnemy.EnemyId);
+      Game.Click("EnemyDetailPanelView.OnPrevButtonClick");
+      Game.Click("EnemyDetailPanelView.OnPrevButtonClick");
+      Assert.Equal(4, detail.UserEnemy.EnemyId);
+    }
+
+    [Fact]
+    public void CommonDrawsAfterTheSequenceTakeUnownedTowersFirstAndRareDrawsNoCommon()
+    {
+      Start();
+      US.UserData.UserOrb = 1000;
+
+      // Sequence draws (towers 1 and 2), then the unowned pool; the live bundle's tower 4 stays out.
+      var drawn = Enumerable.Range(0, 3).Select(i => US.GachaTowerPiece("Orb", 10, "Common").Single().UserTower.TowerId).ToList();
+      Assert.Equal(new[] { 1, 2, 3 }, drawn);
+      US.UserStoreProductBundleList.Single().Purchased = true;
+      Assert.Equal(4, US.GachaTowerPiece("Orb", 10, "Common").Single().UserTower.TowerId);
+
+      UnityEngine.Random.InitState(7);
+      for (int i = 0; i < 10; i++)
+      {
+        Assert.NotEqual("Common", US.GachaTowerPiece("Orb", 30, "Rare").Single().UserTower.Tower.Rarity);
+      }
+    }
+
+    [Fact]
+    public void EpicDrawsFillPiecesToTheTopLevelThenPayTheDuplicateAmount()
+    {
+      Start();
+      US.UserData.UserGem = 90;
+      var tower = US.GetUserTower(3);
+
+      // Tower 3 is the only Epic/Legendary outside the live bundle.
+      var first = US.GachaTowerPiece("Gem", 30, "Epic").Single();
+      Assert.True(first.IsNewTower && tower.IsNew);
+      var second = US.GachaTowerPiece("Gem", 30, "Epic").Single();
+      Assert.Equal(new[] { 1, 1 }, new[] { second.PieceCount, tower.GachaLevel });
+      var third = US.GachaTowerPiece("Gem", 30, "Epic").Single();
+      Assert.True(third.IsGachaLevelUp);
+      Assert.Equal(new[] { 2, 0 }, new[] { tower.GachaLevel, tower.PieceCount });
+
+      US.UserData.UserGem = 30;
+      var duplicate = US.GachaTowerPiece("Gem", 30, "Epic").Single();
+      Assert.Equal(3, duplicate.UserTower.TowerId);
+      Assert.Equal(("Gem", (long)US.GetGeneralConfig("DuplicateOrbEpic")), (duplicate.RewardCurrencyType, duplicate.RewardCurrencyAmount));
+      Assert.Equal(US.GetGeneralConfig("DuplicateOrbEpic"), US.UserData.UserGem);
+      Assert.Equal(new[] { 2, 0 }, new[] { tower.GachaLevel, tower.PieceCount });
+    }
+
+    [Fact]
+    public void UpgradeCostsFollowTheTowersGrowthType()
+    {
+      Start(1, 2, 3);
+      US.UserData.UserCoin = 180;
+      var buff = US.GetUserTower(2);
+      var normal = US.GetUserTower(3);
+
+      var costs = new[] { buff, normal, buff, normal }.Select(t =>
+      {
+        long cost = t.NextTowerUpgrade.UpgradeCurrencyAmount;
+        US.UpgradeTower(t);
+        return cost;
+      }).ToList();
+
+      Assert.Equal(new long[] { 30, 20, 80, 50 }, costs);
+      Assert.Equal(0, US.UserData.UserCoin);
+      Assert.Equal(new[] { 3, 3 }, new[] { buff.Level, normal.Level });
+      Assert.Null(buff.NextTowerUpgrade);
+      Assert.Null(normal.NextTowerUpgrade);
+    }
+
+    [Fact]
+    public void SkillCooldownRunsOnGameTimeAndBlocksTheSkillUntilIdle()
+    {
+      CastFireball();
+      var skill = US.GetUserPlayerSkill(2);
+
+      Click<SkillButtonView>(x => x.UserPlayerSkill == skill, "OnSkillButtonClick");
+      Assert.Null(US.UserData.SelectedPlayerSkill);
+
+      // The open menu stops time, so the cooldown waits.
+      Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      Game.Wait(30f);
+      Game.Click("MainMenuView.OnCloseMenuButtonClick");
+      Assert.Equal("Cooldown", skill.ActionType);
+
+      Game.Wait(17.5f);
+      Assert.Equal("Cooldown", skill.ActionType);
+      Game.Wait(2f);
+      Assert.Equal("Idle", skill.ActionType);
+      Click<SkillButtonView>(x => x.UserPlayerSkill == skill, "OnSkillButtonClick");
+      Assert.Same(skill, US.UserData.SelectedPlayerSkill);
+    }
+  }
+}

@@ -311,12 +311,13 @@ namespace VELTEVEX.Managers
     }
 
     /// <summary>
-    /// Play resumes at GameSpeed only in the "HUD" menu; any other menu keeps time stopped. The
-    /// volume goes back up only from the exact 0.5 that PauseGame set.
+    /// Play resumes at GameSpeed only in the "HUD" menu with no pause panel left on the stack;
+    /// otherwise time stays stopped. The volume goes back up only from the exact 0.5 that
+    /// PauseGame set.
     /// </summary>
     public void CheckResumeGame()
     {
-      Time.timeScale = MainMenuView.CurrentMenuType == "HUD" ? GameSpeed : 0;
+      Time.timeScale = MainMenuView.CurrentMenuType == "HUD" && !StackDisplayPanel.Exists(x => x is BasePausePanelView) ? GameSpeed : 0;
       if (Time.timeScale > 0 && HUDView.SoundManager.MusicVolume == 0.5f)
       {
         HUDView.SoundManager.MusicVolume = 1f;

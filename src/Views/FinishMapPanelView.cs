@@ -29,9 +29,8 @@ namespace VELTEVEX.Views
         public void OnContinueButtonClick()
         {
             SoundManager.PlayButtonGeneral();
-            // Init runs before Show here, the reverse of the order the detail panel uses.
-            ViewManager.SelectMapPanelView.Init();
             ViewManager.SelectMapPanelView.Show();
+            ViewManager.SelectMapPanelView.Init();
         }
 
         #endregion

@@ -46,8 +46,8 @@ namespace VELTEVEX.Views
 
         public void OnSelectMapButtonClick()
         {
-            ViewManager.SelectMapPanelView.Init();
             ViewManager.SelectMapPanelView.Show();
+            ViewManager.SelectMapPanelView.Init();
         }
 
         public void OnFirstWaveButtonClick()

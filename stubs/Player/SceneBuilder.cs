@@ -287,12 +287,15 @@ namespace Player
       return type == typeof(Transform) || type == typeof(RectTransform) ? (Object)go.transform : Add(go, type, chain);
     }
 
-    /// <summary>A button's label ("FooText" beside "FooButton") sits on the button, so it hides with it.</summary>
+    /// <summary>A label ("FooText" beside "FooButton" or "FooContainer") sits on that object, so it hides with it.</summary>
     static GameObject LabelParent(Component owner, string name)
     {
-      var button = name.EndsWith("Text") ? owner.GetType().GetField(name.Substring(0, name.Length - 4) + "Button") : null;
+      string stem = name.EndsWith("Text") ? name.Substring(0, name.Length - 4) : null;
+      var button = stem == null ? null : owner.GetType().GetField(stem + "Button");
       var value = button == null ? null : button.GetValue(owner) as Button;
-      return value != null ? value.gameObject : owner.gameObject;
+      var container = stem == null ? null : owner.GetType().GetField(stem + "Container");
+      object holder = container == null ? null : container.GetValue(owner);
+      return value != null ? value.gameObject : holder is Component ? ((Component)holder).gameObject : holder as GameObject ?? owner.gameObject;
     }
 
     /// <summary>Adds the component (a concrete one for a base type), what the code expects beside it, and fills it.</summary>

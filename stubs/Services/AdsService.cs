@@ -1,4 +1,4 @@
-// Stand-in for the rewarded-video ads service (Melsatra.AdsService): no ad is ever available.
+// Stand-in for the rewarded-video ads service (Melsatra.AdsService): no ad is available, unless a test adds one.
 using System;
 
 namespace Melsatra.AdsService
@@ -15,14 +15,27 @@ namespace Melsatra.AdsService
   /// </summary>
   public class NoAdsService : IAdsService
   {
+    private int _testAdCount;
+
     public bool HasAds(string zoneKey)
     {
-      return false;
+      return _testAdCount > 0;
     }
 
     public void PlayAd(string zoneKey, Action<bool> played)
     {
-      played(false);
+      bool hasAd = _testAdCount > 0;
+      if (hasAd)
+      {
+        _testAdCount--;
+      }
+      played(hasAd);
+    }
+
+    /// <summary>For tests only: one ad becomes available and plays to the end.</summary>
+    public void AddAdForTest()
+    {
+      _testAdCount++;
     }
   }
 }

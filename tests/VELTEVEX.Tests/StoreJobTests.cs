@@ -51,7 +51,8 @@ namespace VELTEVEX.Tests
     /// <summary>Plays the wave until it ends (lost with no tower, won with PlaceTowers) and what follows.</summary>
     private static void PlayWave(TestGame game)
     {
-      for (int i = 0; i < 12 && game.UserService.UserData.ActionType == "WaveActive"; i++)
+      int wave = game.UserService.UserData.CurrentWave;
+      for (int i = 0; i < 12 && game.UserService.UserData.ActionType == "WaveActive" && game.UserService.UserData.CurrentWave == wave; i++)
       {
         game.Game.Wait(10f);
       }

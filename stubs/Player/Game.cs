@@ -183,7 +183,7 @@ namespace Player
       Exit();
     }
 
-    /// <summary>The player closes: OnApplicationQuit, and the process's open save file is let go.</summary>
+    /// <summary>The player closes: OnApplicationQuit, PlayerPrefs written (as the engine does at quit), the open save file let go.</summary>
     public void Exit()
     {
       foreach (MonoBehaviour behaviour in Object.FindObjectsOfType(typeof(MonoBehaviour)))
@@ -194,6 +194,7 @@ namespace Player
           method.Invoke(behaviour, null);
         }
       }
+      PlayerPrefs.Save();
       MTDSQLiteDatabaseService database;
       if (SC.TryResolve(out database) && database.Connection != null)
       {

@@ -104,6 +104,8 @@ namespace Player
       {
         Fill(component, new List<Component>());
       }
+      // The mail panel's row pool is a hidden holder.
+      viewManager.ServerMailPanelView.CacheElementObject.gameObject.SetActive(false);
       RegisterResources();
 
       foreach (Transform child in _holder.transform.Cast<Transform>().ToList())

@@ -1,0 +1,342 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Melsatra;
+using Melsatra.AdsService;
+using Melsatra.MailService;
+using UnityEngine;
+using VELTEVEX.Business;
+using VELTEVEX.Managers;
+using VELTEVEX.Models;
+using VELTEVEX.Services;
+using Xunit;
+
+namespace VELTEVEX.Tests
+{
+  /// <summary>
+  /// Achievements, settings (sound, music, language, leaderboard, links, cloud, restore) and
+  /// server mail, played through the player's scene.
+  /// </summary>
+  public class SettingsJobTests : IDisposable
+  {
+    private readonly TestGame _game = new TestGame();
+    private readonly List<string> _mailIds = new List<string>();
+
+    public void Dispose()
+    {
+      foreach (string mailId in _mailIds)
+      {
+        MailService.Instance.RemoveMail(mailId, mailInfo => { });
+      }
+      _game.Dispose();
+    }
+
+    /// <summary>Ads with a video always ready: a test's own call makes an ad play.</summary>
+    private class VideoAds : IAdsService
+    {
+      public bool HasAds(string zoneKey) { return true; }
+      public void PlayAd(string zoneKey, Action<bool> played) { played(true); }
+    }
+
+    private Player.Game Game { get { return _game.Game; } }
+    private IUserService UserService { get { return _game.UserService; } }
+    private static ViewManager ViewManager { get { return SC.Resolve<ViewManager>(); } }
+
+    private UserAchievement Achievement(string type)
+    {
+      return UserService.UserAchievementList.First(x => x.Achievement.AchievementType == type);
+    }
+
+    private void Commit()
+    {
+      UserService.CommitUnitOfWork();
+      UserService.CommitDatabase();
+    }
+
+    /// <summary>Runs the click and answers what it wrote to the console (the URL stand-in logs there).</summary>
+    private string Logged(string click)
+    {
+      TextWriter console = Console.Out;
+      var log = new StringWriter();
+      Console.SetOut(log);
+      try
+      {
+        Game.Click(click);
+      }
+      finally
+      {
+        Console.SetOut(console);
+      }
+      return log.ToString();
+    }
+
+    private void AddMail(string title, params MailRewardInfo[] rewards)
+    {
+      var mail = new MailInfo { MailId = Guid.NewGuid().ToString("N"), Title = title, Message = title + " message", RewardList = rewards.ToList() };
+      _mailIds.Add(mail.MailId);
+      MailService.Instance.AddMail(mail);
+    }
+
+    private static MailRewardInfo Reward(string type, long value)
+    {
+      return new MailRewardInfo { RewardType = type, RewardValue = value };
+    }
+
+    /// <summary>After the tutorial, with the settings panel open.</summary>
+    private void OpenSettings()
+    {
+      _game.BootAfterTutorial();
+      Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+      Game.Click("HUDView.OnSettingButtonClick");
+    }
+
+    [Fact]
+    public void J26_AchievementsCountTheirSourcesAndCollectingPaysAndStartsAgain()
+    {
+      // A longer play left two summons counted and a free retry used (its cooldown running).
+      _game.BootAfterTutorial();
+      Achievement("SummonCount").Amount = 2;
+      UserAchievementDao.Save(Achievement("SummonCount"));
+      UserService.UserData.FreeRetryRemainTime = 600;
+      UserDataDao.Save(UserService.UserData);
+      Commit();
+      _game.Restart();
+      SC.Register<IAdsService>(new VideoAds());
+      Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+
+      // No tower yet: the wave is lost and retried through a video.
+      Game.Click("MainMenuView.OnStartWaveButtonClick");
+      Game.Wait(90f);
+      Game.Click("LoseWavePanelView.OnTryAgainButtonClick");
+      Game.Click("TryAgainPanelView.OnTryAgainVideoButtonClick");
+      Assert.Equal(1, Achievement("WatchVideo").Amount);
+
+      Assert.False(ViewManager.HUDView.AchievementNotice.activeSelf);
+      Game.Click("HUDView.OnGachaButtonClick");
+      Game.Click("TowerGachaPanelView.OnOrbGachaButtonClick");
+      Game.Wait(6f);
+      Game.Click("EarnTowerOverlayView.OnConfirmButtonClick");
+      Game.Click("TowerGachaPanelView.OnCloseButtonClick");
+      Assert.Equal(3, Achievement("SummonCount").Amount);
+      Assert.True(ViewManager.HUDView.AchievementNotice.activeSelf);
+
+      Game.Tap("TowerSlot_5");
+      Game.Click("SelectTowerElementView.OnSelectButtonClick");
+      Game.Click("MainMenuView.OnCloseEditButtonClick");
+      Game.Click("MainMenuView.OnStartWaveButtonClick");
+      Game.Wait(90f);
+      Assert.Equal(1, Achievement("CompleteWave").Amount);
+      Assert.True(Achievement("KillEnemy").Amount > 0);
+
+      Game.Click("HUDView.OnAchievementButtonClick");
+      Assert.Contains("AmountText=\"3/3\"", Game.Screen());
+      long orbs = UserService.UserData.UserOrb;
+      int row = UserService.UserAchievementList.IndexOf(Achievement("SummonCount")) + 1;
+      Game.Click("AchievementElementView#" + row + ".OnRewardButtonClick");
+      Assert.Equal(orbs + 10, UserService.UserData.UserOrb);
+      Assert.Equal(0, Achievement("SummonCount").Amount);
+      Assert.Contains("AmountText=\"0/3\"", Game.Screen());
+      Assert.False(ViewManager.HUDView.AchievementNotice.activeSelf);
+      // A second tap on the stale button pays nothing.
+      Game.Click("AchievementElementView#" + row + ".OnRewardButtonClick");
+      Assert.Equal(orbs + 10, UserService.UserData.UserOrb);
+    }
+
+    [Fact]
+    public void J27_MusicAndSoundButtonsSwitchPrefsVolumeAndTexts()
+    {
+      OpenSettings();
+      Assert.Contains("MusicText=\"Music:On\" SoundText=\"Sound:On\"", Game.Screen());
+
+      Game.Click("SettingPanelView.OnMusicButtonClick");
+      Assert.Equal(0f, PlayerPrefs.GetFloat("music_volume", -1));
+      Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+      Assert.Equal(1f, AudioController.GetCategoryVolume("Sound"));
+      Assert.Contains("MusicText=\"Music:Off\" SoundText=\"Sound:On\"", Game.Screen());
+
+      Game.Click("SettingPanelView.OnSoundButtonClick");
+      Assert.Equal(0f, PlayerPrefs.GetFloat("sound_volume", -1));
+      Assert.Equal(0f, AudioController.GetCategoryVolume("Sound"));
+      Assert.Contains("MusicText=\"Music:Off\" SoundText=\"Sound:Off\"", Game.Screen());
+
+      // The choice outlives a restart.
+      _game.Restart();
+      Game.Click("HUDView.OnSettingButtonClick");
+      Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+      Assert.Contains("MusicText=\"Music:Off\" SoundText=\"Sound:Off\"", Game.Screen());
+      Game.Click("SettingPanelView.OnMusicButtonClick");
+      Assert.Equal(1f, AudioController.GetCategoryVolume("Music"));
+      Assert.Contains("MusicText=\"Music:On\"", Game.Screen());
+    }
+
+    [Fact]
+    public void J28_LanguageButtonsRefreshTheTextsAndLaterPanelsOpenInThatLanguage()
+    {
+      // A longer play left a damage buff running, which the HUD shows.
+      _game.BootAfterTutorial();
+      UserBonus damageBuff = UserService.GetUserBonus("DamageBuff");
+      damageBuff.Amount = 0.5f;
+      damageBuff.RemainWave = 1;
+      UserBonusDao.Save(damageBuff);
+      Commit();
+      _game.Restart();
+      Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+      Game.Click("HUDView.OnSettingButtonClick");
+      Assert.Contains("DamageBuffText=\"Damage +50%\"", Game.Screen());
+
+      Game.Click("SettingPanelView.OnLanguageButtonClick");
+      Assert.True(ViewManager.SettingPanelView.LanguageContainer.activeSelf);
+      Game.Click("SettingPanelView.OnZHCNButtonClick");
+      string screen = Game.Screen();
+      Assert.Equal("zhCN", PlayerPrefs.GetString("language"));
+      Assert.Contains("DamageBuffText=\"伤害 +50%\"", screen);
+      Assert.Contains("MusicText=\"音乐:开\" SoundText=\"音效:开\"", screen);
+      Assert.Equal("button_blue", ViewManager.SettingPanelView.ZHCNBackground.sprite.name);
+      Assert.Equal("button_green", ViewManager.SettingPanelView.ENBackground.sprite.name);
+
+      Game.Click("SettingPanelView.OnZHTWButtonClick");
+      Assert.Contains("MusicText=\"音樂:開\"", Game.Screen());
+      Game.Click("SettingPanelView.OnLanguageCloseButtonClick");
+      Game.Click("SettingPanelView.OnCloseButtonClick");
+      Game.Click("HUDView.OnAchievementButtonClick");
+      Assert.Contains("AchievementNameText=\"召喚師\"", Game.Screen());
+
+      Game.Click("AchievementPanelView.OnCloseButtonClick");
+      Game.Click("HUDView.OnSettingButtonClick");
+      Game.Click("SettingPanelView.OnENButtonClick");
+      Game.Click("SettingPanelView.OnCloseButtonClick");
+      Game.Click("HUDView.OnAchievementButtonClick");
+      Assert.DoesNotContain("召喚師", Game.Screen());
+      Assert.Contains("DamageBuffText=\"Damage +50%\"", Game.Screen());
+    }
+
+    [Fact]
+    public void J29_LeaderboardSignInRefusedShowsTheLoginFailAlert()
+    {
+      OpenSettings();
+      string log = Logged("SettingPanelView.OnLeaderboardButtonClick");
+      Assert.Contains("Social sign-in refused", log);
+      Assert.DoesNotContain("Social score", log);
+      Assert.Contains("AlertPanelView AlertText=\"Sign-in failed.\"", Game.Screen());
+    }
+
+    [Fact]
+    public void J32_LinksOpenTheirUrlsAndMoreGamesOpensItsPanel()
+    {
+      OpenSettings();
+      Assert.Contains("OpenURL: market://details?id=APP_PACKAGE_ID", Logged("SettingPanelView.OnRateUsButtonClick"));
+      Assert.Contains("OpenURL: https://www.facebook.com/", Logged("SettingPanelView.OnFollowUsButtonClick"));
+      Assert.Contains("OpenURL: http://www.gamestudio.example", Logged("SettingPanelView.OnMelsatraButtonClick"));
+      string mail = Logged("SettingPanelView.OnMailButtonClick");
+      Assert.Contains("OpenURL: mailto:support@gamestudio.example?subject=", mail);
+      Assert.Contains("Version%3A" + ApplicationDetails.CurrentDetails.ApplicationVersion, mail);
+      Assert.DoesNotContain("OpenURL", Logged("SettingPanelView.OnCreditsButtonClick"));
+
+      Game.Click("SettingPanelView.OnMoreGameButtonClick");
+      Assert.Contains("MoreGamePanelView", Game.Screen());
+      Assert.Contains("OpenURL: http://m.onelink.me/example-link-1", Logged("MoreGamePanelView.OnTTBButtonClick"));
+      Assert.Contains("OpenURL: http://m.onelink.me/example-link-2", Logged("MoreGamePanelView.OnEVLButtonClick"));
+      Assert.Contains("OpenURL: http://m.onelink.me/example-link-3", Logged("MoreGamePanelView.OnREDButtonClick"));
+    }
+
+    [Fact]
+    public void J25_ServerMailListsCollectsTheFirstRewardAndKeepsAMailWhoseRemovalFails()
+    {
+      AddMail("Gift", Reward("gem", 5), Reward("coin", 100));
+      AddMail("Sorry", Reward("coin", 50));
+      OpenSettings();
+      Game.Click("SettingPanelView.OnServerMailButtonClick");
+      string screen = Game.Screen();
+      Assert.Contains("MailCountText=\"2 / 30\"", screen);
+      Assert.Contains("MailTitleText=\"Gift\"", screen);
+      Assert.Contains("MailTitleText=\"Sorry\"", screen);
+
+      long gems = UserService.UserData.UserGem, coins = UserService.UserData.UserCoin;
+      Game.Click("ServerMailElementView#1.OnRewardButtonClick");
+      Assert.Equal(gems + 5, UserService.UserData.UserGem);
+      Assert.Equal(coins, UserService.UserData.UserCoin);
+      screen = Game.Screen();
+      Assert.Contains("MailCountText=\"1 / 30\"", screen);
+      Assert.DoesNotContain("\"Gift\"", screen);
+
+      // The server lost the other mail meanwhile: the removal answers null and the row stays.
+      MailService.Instance.RemoveMail(_mailIds[1], mailInfo => { });
+      Game.Click("ServerMailElementView#1.OnRewardButtonClick");
+      Assert.Equal(coins, UserService.UserData.UserCoin);
+      Assert.Contains("MailCountText=\"1 / 30\"", Game.Screen());
+      Assert.Contains("MailTitleText=\"Sorry\"", Game.Screen());
+    }
+
+    [Fact]
+    public void J30_J31_CloudAndRestoreButtonsStayHiddenAndTheirPanelAndServiceStillWork()
+    {
+      OpenSettings();
+      Assert.False(ViewManager.SettingPanelView.CloudSaveButton.gameObject.activeSelf);
+      Assert.False(ViewManager.SettingPanelView.RestoreButton.gameObject.activeSelf);
+
+      // Backup, as OnCloudSaveButtonClick would open it.
+      ViewManager.CloudActionPanelView.Init(false);
+      ViewManager.CloudActionPanelView.Show();
+      Game.Click("CloudActionPanelView.OnUploadButtonClick");
+      Assert.True(File.Exists(Path.Combine(_game.Folder, "cloud", "veltevex.db")));
+      Assert.Contains("ResultText=\"Cloud save success!\"", Game.Screen());
+      Assert.Equal("icon_cloudsuccess", ViewManager.CloudActionPanelView.ResultIcon.sprite.name);
+      Assert.Contains(PlayerPrefs.GetString("last_cloud_save_date"), ViewManager.CloudActionPanelView.ResultDescriptionText.text);
+
+      // The restore prompt answers its caller.
+      var answers = new List<bool>();
+      ViewManager.CloudActionPanelView.Init(true, answers.Add);
+      Game.Click("CloudActionPanelView.OnRestoreButtonClick");
+      Game.Click("CloudActionPanelView.OnRejectButtonClick");
+      Assert.Equal(new[] { true, false }, answers);
+
+      // Restore purchases: the billing stand-in restores nothing.
+      SC.Resolve<IAPService>().Restore(success => Assert.False(success));
+      Game.Click("SettingPanelView.OnRestoreButtonClick");
+      Assert.Contains("AlertPanelView AlertText=\"Restore failed.\"", Game.Screen());
+    }
+
+    [Fact]
+    public void AchievementProgressIsClampedAtTheTargetAndStopsThere()
+    {
+      _game.BootAfterTutorial();
+      UserAchievement kills = Achievement("KillEnemy");
+      kills.Amount = kills.Achievement.Amount - 2;
+      UserService.UpdateAchievementAmount("KillEnemy", 5);
+      Assert.Equal(kills.Achievement.Amount, kills.Amount);
+      Assert.True(UserService.UserData.HasAchievementReward);
+      UserService.UpdateAchievementAmount("KillEnemy", 5);
+      Assert.Equal(kills.Achievement.Amount, kills.Amount);
+      Assert.Equal(0, Achievement("CompleteWave").Amount);
+
+      // Collecting one leaves the flag on while another is still collectable.
+      UserAchievement summons = Achievement("SummonCount");
+      UserService.UpdateAchievementAmount("SummonCount", 3);
+      UserService.CollectUserAchievementReward(kills);
+      Assert.True(UserService.UserData.HasAchievementReward);
+      UserService.CollectUserAchievementReward(summons);
+      Assert.False(UserService.UserData.HasAchievementReward);
+    }
+
+    [Fact]
+    public void MailRewardTypesPayTheirCurrencyAndUnknownTypesPayNothing()
+    {
+      AddMail("a", Reward("coin", 7));
+      AddMail("b", Reward("learning", 3));
+      AddMail("c", Reward("gem_no_ads", 4));
+      AddMail("d", Reward("ticket", 9));
+      AddMail("e");
+      OpenSettings();
+      Game.Click("SettingPanelView.OnServerMailButtonClick");
+      UserData user = UserService.UserData;
+      long coins = user.UserCoin, orbs = user.UserOrb, gems = user.UserGem;
+      for (int i = 0; i < 5; i++)
+      {
+        Game.Click("ServerMailElementView#1.OnRewardButtonClick");
+      }
+      Assert.Equal(new[] { coins + 7, orbs + 3, gems + 4 }, new[] { user.UserCoin, user.UserOrb, user.UserGem });
+      Assert.Contains("MailCountText=\"0 / 30\"", Game.Screen());
+    }
+  }
+}

@@ -72,6 +72,25 @@ namespace VELTEVEX
         yield return null;
       }
 
+      bool firstLaunch = InitUser(userService);
+
+      SoundManager.Init();
+
+      ViewManager.ShowSpawnPoolParentViews();
+      ViewManager.Init(PreviousVersion());
+
+      UpdateManager.Init(firstLaunch);
+      userService.CommitUnitOfWork();
+      userService.CommitDatabase();
+      _started = true;
+    }
+
+    /// <summary>
+    /// The steps after preload: the language, the user's rows (InitUserTutorial last, as it may reset
+    /// the others), then CheckFirstLaunch, whose answer is returned.
+    /// </summary>
+    public static bool InitUser(UserService userService)
+    {
       userService.InitLanguage();
       userService.InitUserTower();
       userService.InitUserTowerSlot();
@@ -85,17 +104,7 @@ namespace VELTEVEX
       userService.InitUserAchievement();
       userService.InitUserData();
       userService.InitUserTutorial();
-      bool firstLaunch = userService.CheckFirstLaunch();
-
-      SoundManager.Init();
-
-      ViewManager.ShowSpawnPoolParentViews();
-      ViewManager.Init(PreviousVersion());
-
-      UpdateManager.Init(firstLaunch);
-      userService.CommitUnitOfWork();
-      userService.CommitDatabase();
-      _started = true;
+      return userService.CheckFirstLaunch();
     }
 
     /// <summary>

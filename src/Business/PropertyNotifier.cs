@@ -17,6 +17,11 @@ namespace VELTEVEX.Business
 			if (EqualityComparer<T>.Default.Equals(field, value))
 				return;
 			field = value;
+			RaisePropertyChanged(propertyName);
+		}
+
+		protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}
 	}

@@ -21,8 +21,9 @@ namespace VELTEVEX.Business
 
 		public int CurrentWave { get; set; }
 
+		// Raised on every set: "WaveActive" set again after a cleared wave starts the next one.
 		private string _actionType;
-		public string ActionType { get { return _actionType; } set { SetProperty(ref _actionType, value); } }
+		public string ActionType { get { return _actionType; } set { _actionType = value; RaisePropertyChanged(); } }
 
 		public int NextBonusmanWave { get; set; }
 		public int RetryCount { get; set; }

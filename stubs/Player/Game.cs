@@ -119,6 +119,13 @@ namespace Player
       Frame();
     }
 
+    /// <summary>Presses a key of the phone (e.g. "Escape", the Back key) for one frame.</summary>
+    public void Key(string keyName)
+    {
+      Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), keyName));
+      Frame();
+    }
+
     /// <summary>
     /// One line per active UI view and popover with its non-empty texts (Name="text"), then the
     /// world's active views by type.

@@ -7,7 +7,7 @@ namespace Player
 {
   /// <summary>
   /// dotnet run --project stubs/Player [-- --data DIR]; commands, one a line:
-  /// click View[#n].Handler, tap GameObject, wait seconds, screen, quit.
+  /// click View[#n].Handler, tap GameObject, key KeyCode, wait seconds, screen, quit.
   /// </summary>
   public static class Program
   {
@@ -25,7 +25,7 @@ namespace Player
       var game = new Game();
       game.Boot(dataDir);
       string line;
-      while ((line = Console.ReadLine()) != null && !Application.IsQuitting)
+      while (!Application.IsQuitting && (line = Console.ReadLine()) != null)
       {
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#"))
@@ -45,6 +45,9 @@ namespace Player
             case "tap":
               game.Tap(argument);
               break;
+            case "key":
+              game.Key(argument);
+              break;
             case "wait":
               game.Wait(float.Parse(argument, CultureInfo.InvariantCulture));
               break;
@@ -55,7 +58,7 @@ namespace Player
               game.Quit();
               return 0;
             default:
-              Console.WriteLine("error: unknown command (click, tap, wait, screen, quit)");
+              Console.WriteLine("error: unknown command (click, tap, key, wait, screen, quit)");
               break;
           }
         }

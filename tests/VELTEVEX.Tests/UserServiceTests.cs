@@ -54,20 +54,7 @@ namespace VELTEVEX.Tests
       while (preload.MoveNext()) { }
       if (init)
       {
-        userService.InitLanguage();
-        userService.InitUserTower();
-        userService.InitUserTowerSlot();
-        userService.InitUserObstacle();
-        userService.InitUserEnemy();
-        userService.InitUserMap();
-        userService.InitUserWave();
-        userService.InitUserPlayerSkill();
-        userService.InitUserStoreProductBundle();
-        userService.InitUserBonus();
-        userService.InitUserAchievement();
-        userService.InitUserData();
-        userService.InitUserTutorial();
-        _firstLaunch = userService.CheckFirstLaunch();
+        _firstLaunch = ProjectRoot.InitUser(userService);
       }
       return userService;
     }

@@ -1,0 +1,170 @@
+using System;
+using System.Linq;
+using Melsatra;
+using UnityEngine;
+using VELTEVEX.Business;
+using VELTEVEX.Managers;
+using VELTEVEX.Models;
+using VELTEVEX.Views;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace VELTEVEX.Tests
+{
+  /// <summary>
+  /// The start, the tutorial, what's new, the game clock and the Back key, played through the
+  /// player's scene (issue 9), with the rules they rest on.
+  /// </summary>
+  public class LaunchJobTests
+  {
+    private static ViewManager Views { get { return SC.Resolve<ViewManager>(); } }
+
+    private static string StartedStep(TestGame game)
+    {
+      var step = game.UserService.UserTutorialDict.Values.FirstOrDefault(x => x.ActionType == "Started");
+      return step == null ? null : step.TutorialName;
+    }
+
+    /// <summary>Plays on until the step is the one started (the bubbles end by themselves, waves play out).</summary>
+    private static void PlayUntil(TestGame game, string step)
+    {
+      for (int i = 0; i < 4000 && StartedStep(game) != step; i++)
+      {
+        game.Game.Wait(0.5f);
+      }
+      Assert.True(step == StartedStep(game), "at " + StartedStep(game) + ", " + game.UserService.UserData.ActionType + " wave " + game.UserService.UserData.CurrentWave);
+    }
+
+    /// <summary>Draws with orbs at the gacha button and confirms the tower shown.</summary>
+    private static void Summon(TestGame game)
+    {
+      game.Game.Click("HUDView.OnGachaButtonClick");
+      game.Game.Click("TowerGachaPanelView.OnOrbGachaButtonClick");
+      game.Game.Wait(5f);
+      game.Game.Click("EarnTowerOverlayView.OnConfirmButtonClick");
+    }
+
+    /// <summary>The active TowerView of a slot, as "TowerView#n" for Click.</summary>
+    private static string TowerView(int slot)
+    {
+      var views = Object.FindObjectsOfType(typeof(TowerView)).Cast<TowerView>().ToList();
+      return "TowerView#" + (views.FindIndex(x => x.UserTowerSlot.Slot == slot) + 1);
+    }
+
+    private static void Commit(TestGame game)
+    {
+      game.UserService.CommitUnitOfWork();
+      game.UserService.CommitDatabase();
+    }
+
+    [Fact]
+    public void FirstLaunchLoadsPlaysTheIntroAndThePlayerThrowsTheChest()
+    {
+      using (var game = new TestGame())
+      {
+        game.Game.Boot(game.Folder);
+        game.Game.Wait(0.5f);
+        Assert.True(Views.LoadingScreenView.IsShowing());
+        var initial = InitialConfigDao.GetAll().First();
+        Assert.Equal(new[] { initial.InitialCoin, initial.InitialGem, initial.InitialOrb, 1L },
+          new[] { game.UserService.UserData.UserCoin, game.UserService.UserData.UserGem, game.UserService.UserData.UserOrb, game.UserService.UserData.CurrentWave });
+
+        game.Game.Wait(3f);
+        Assert.True(Views.IntroPanelView.IsShowing());
+        Assert.Empty(Object.FindObjectsOfType(typeof(PlayerView)));
+
+        // The intro's "finish" spawns the player, whose "chest_throw" starts the first step.
+        PlayUntil(game, "Wave1Bubble");
+        Assert.NotEmpty(Object.FindObjectsOfType(typeof(PlayerView)));
+        DateTime launchTime = game.UserService.UserData.LaunchTime;
+
+        game.Restart();
+        Assert.Equal(launchTime, game.UserService.UserData.LaunchTime);
+        Assert.True(Views.IntroPanelView.IsShowing());
+      }
+    }
+
+    [Fact]
+    public void LaterLaunchResumesALostWaveAndTowerSetup()
+    {
+      using (var game = new TestGame().BootAfterTutorial())
+      {
+        game.UserService.UpdateGameAction("WaveLose");
+        game.Restart();
+        Assert.True(Views.LoseWavePanelView.IsShowing());
+
+        game.UserService.UpdateGameAction("TowerSetup");
+        Commit(game);
+        game.Restart();
+        Assert.True(Views.IsTowerSetupMode);
+        Assert.False(Views.LoseWavePanelView.IsShowing());
+      }
+    }
+
+    [Fact]
+    public void NewPlayerReachesTheEndOfTheTutorialWithTapsAlone()
+    {
+      using (var game = new TestGame())
+      {
+        // The enemies' routes are random; a fixed seed makes the play repeatable.
+        game.Game.Boot(game.Folder);
+        UnityEngine.Random.InitState(2);
+        game.Game.Wait(3f);
+        PlayUntil(game, "Wave1OrbButton");
+        Summon(game);
+        PlayUntil(game, "Wave1OpenEdit");
+        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+        PlayUntil(game, "Wave1SelectTowerSlot");
+        game.Game.Tap("TowerSlot_5");
+        game.Game.Click("SelectTowerElementView.OnSelectButtonClick");
+        PlayUntil(game, "Wave1CloseEdit");
+        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+
+        PlayUntil(game, "Wave2OpenEdit");
+        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+        PlayUntil(game, "Wave2UpgradeButton");
+        while (StartedStep(game) == "Wave2UpgradeButton")
+        {
+          game.Game.Click(TowerView(5) + ".OnUpgradeButtonClick");
+        }
+        PlayUntil(game, "Wave2CloseEdit");
+        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+
+        PlayUntil(game, "Wave2SkillButton");
+        Assert.Equal(0f, Time.timeScale);
+        game.Game.Click("SkillButtonView.OnSkillButtonClick");
+        PlayUntil(game, "Wave2SkillCast");
+        game.Game.Tap("Path_Floor3");
+        Assert.True(game.UserService.IsTutorialFinished("Wave2SkillCast"));
+
+        PlayUntil(game, "Wave3OrbButton");
+        Summon(game);
+        PlayUntil(game, "Wave3OpenEdit");
+        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+        PlayUntil(game, "Wave3SelectTowerSlot");
+        game.Game.Tap("TowerSlot_2");
+        game.Game.Click("SelectTowerElementView.OnSelectButtonClick");
+        PlayUntil(game, "Wave3CloseEdit");
+        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+        PlayUntil(game, null);
+        Assert.True(game.UserService.IsTutorialFinished());
+        Assert.Equal(2, game.UserService.UserTowerSlotList.Count(x => x.TowerId > 0));
+
+        // Wave 10 cleared (in this content the towers lose it, so the clear is called): the skill-upgrade steps start.
+        game.UserService.UserData.CurrentWave = 10;
+        game.UserService.CompleteWave();
+        PlayUntil(game, "UpgradeSkillOpenMenu");
+        game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
+        PlayUntil(game, "UpgradeSkillButton");
+        var skill2 = Object.FindObjectsOfType(typeof(PlayerSkillElementView)).Cast<PlayerSkillElementView>().ToList().FindIndex(x => x.UserPlayerSkill.PlayerSkillId == 2);
+        game.Game.Click("PlayerSkillElementView#" + (skill2 + 1) + ".OnUpgradeButtonClick");
+        PlayUntil(game, "UpgradeSkillCloseMenu");
+        game.Game.Click("MainMenuView.OnCloseMenuButtonClick");
+        PlayUntil(game, null);
+        Assert.Equal(2, game.UserService.GetUserPlayerSkill(2).Level);
+        Assert.True(game.UserService.UserTutorialDict.Values.All(x => x.ActionType == "Finished"));
+        Assert.Equal("WaveActive", game.UserService.UserData.ActionType);
+      }
+    }
+  }
+}

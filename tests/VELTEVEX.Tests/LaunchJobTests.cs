@@ -166,5 +166,131 @@ namespace VELTEVEX.Tests
         Assert.Equal("WaveActive", game.UserService.UserData.ActionType);
       }
     }
+    [Fact]
+    public void WhatsNewShowsAfterTheTutorialAndClosingItStartsTheWave()
+    {
+      using (var game = new TestGame().BootAfterTutorial())
+      {
+        Assert.True(Views.WhatsNewPanelView.IsShowing());
+        Assert.Equal("WaitForStart", game.UserService.UserData.ActionType);
+
+        game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+        game.Game.Wait(5f);
+
+        Assert.Equal("WaveActive", game.UserService.UserData.ActionType);
+        Assert.NotEmpty(Object.FindObjectsOfType(typeof(EnemyView)));
+      }
+    }
+
+    [Fact]
+    public void GameTimeTicksInRealTimeAndPauseAndResumeCatchUp()
+    {
+      using (var game = new TestGame().BootAfterTutorial())
+      {
+        var data = game.UserService.UserData;
+        var bundle = game.UserService.GetAvailableUserStoreProductBundle();
+        data.FreeRetryRemainTime = 100;
+        int bundleTime = bundle.RemainTime;
+        Time.timeScale = 0f;
+
+        // Five 0.2 s ticks a second of real time count both down by one a second.
+        game.Game.Wait(10f);
+        Assert.InRange(data.FreeRetryRemainTime, 89, 91);
+        Assert.InRange(bundleTime - bundle.RemainTime, 9, 11);
+
+        DateTime before = DateTime.Now;
+        PlayerLoop.SendApplicationPause(true);
+        Assert.InRange(data.SignOutTime, before, DateTime.Now);
+        int retry = data.FreeRetryRemainTime;
+        bundleTime = bundle.RemainTime;
+        game.Game.Wait(5f);
+        Assert.Equal(retry, data.FreeRetryRemainTime);
+
+        // Back after 30 s away: the time away comes off both.
+        data.SignOutTime = data.SignOutTime.AddSeconds(-30);
+        PlayerLoop.SendApplicationPause(false);
+        Assert.InRange(retry - data.FreeRetryRemainTime, 30, 31);
+        Assert.InRange(bundleTime - bundle.RemainTime, 30, 31);
+      }
+    }
+
+    [Fact]
+    public void OfflineCatchUpCountsABackwardClockAsNoTimeAndSkipsUnstartedBundles()
+    {
+      using (var game = new TestGame().BootAfterTutorial())
+      {
+        var us = game.UserService;
+        us.UserData.FreeRetryRemainTime = 100;
+        var started = us.GetAvailableUserStoreProductBundle();
+        started.RemainTime = 500;
+        DateTime now = DateTime.Now;
+
+        us.ResumeUpdateGameTime(now.AddHours(1), now, true);
+        Assert.Equal(100, us.UserData.FreeRetryRemainTime);
+        Assert.Equal(500, started.RemainTime);
+
+        started.RemainTime = started.StoreProduct.BundleDuration;
+        us.ResumeUpdateGameTime(now.AddSeconds(-200), now, true);
+        Assert.Equal(0, us.UserData.FreeRetryRemainTime);
+        Assert.Equal(started.StoreProduct.BundleDuration, started.RemainTime);
+      }
+    }
+
+    [Fact]
+    public void BackKeyClosesWhatsNewAndPanelsLeavesEditAndQuitsAfterSaving()
+    {
+      using (var game = new TestGame().BootAfterTutorial())
+      {
+        game.Game.Wait(2f);
+        game.Game.Key("Escape");
+        Assert.False(Views.WhatsNewPanelView.IsShowing());
+        Assert.Equal("WaveActive", game.UserService.UserData.ActionType);
+
+        game.Game.Click("HUDView.OnSettingButtonClick");
+        Assert.True(Views.SettingPanelView.IsShowing());
+        game.Game.Key("Escape");
+        Assert.False(Views.SettingPanelView.IsShowing());
+
+        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+        Assert.True(Views.IsEditMode);
+        game.Game.Key("Escape");
+        Assert.False(Views.IsEditMode);
+
+        game.Game.Key("Escape");
+        Assert.True(Views.QuitGamePanelView.IsShowing());
+        DateTime before = DateTime.Now;
+        game.Game.Click("QuitGamePanelView.OnYesButtonClick");
+        Assert.True(Application.IsQuitting);
+
+        // The player closes as the app does: OnApplicationQuit saves the sign-out time.
+        game.Game.Exit();
+        game.Boot();
+        Assert.True(game.UserService.UserData.SignOutTime >= before);
+      }
+    }
+
+    [Fact]
+    public void TutorialStepsFollowTheirOrderAndAnUnfinishedTutorialResetsTheSave()
+    {
+      using (var game = new TestGame().Boot())
+      {
+        var us = game.UserService;
+        var names = typeof(Tutorial).GetFields().Select(f => (string)f.GetValue(null)).ToList();
+        Assert.Equal(new[] { "" }.Concat(names.Take(names.Count - 1)), names.Select(n => us.GetUserTutorial(n).RequireTutorialName));
+        Assert.False(us.CheckStartTutorial("Wave1OrbBubble"));
+
+        us.EarnCoin(500);
+        us.UserData.CurrentWave = 3;
+        UserDataDao.Save(us.UserData);
+        us.CheckFinishTutorial("Wave1Bubble");
+        Commit(game);
+        game.Restart();
+
+        var initial = InitialConfigDao.GetAll().First();
+        Assert.Equal(initial.InitialCoin, game.UserService.UserData.UserCoin);
+        Assert.Equal(1, game.UserService.UserData.CurrentWave);
+        Assert.True(game.UserService.UserTutorialDict.Values.All(x => x.ActionType == "None"));
+      }
+    }
   }
 }

@@ -17,10 +17,10 @@ namespace VELTEVEX.Business
 			if (EqualityComparer<T>.Default.Equals(field, value))
 				return;
 			field = value;
-			RaisePropertyChanged(propertyName);
+			OnPropertyChanged(propertyName);
 		}
 
-		protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+		protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}

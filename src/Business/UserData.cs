@@ -21,9 +21,9 @@ namespace VELTEVEX.Business
 
 		public int CurrentWave { get; set; }
 
-		// Raised on every set: "WaveActive" set again after a cleared wave starts the next one.
 		private string _actionType;
-		public string ActionType { get { return _actionType; } set { _actionType = value; RaisePropertyChanged(); } }
+		// Raised on every set: CompleteWave and the tutorials set "WaveActive" again to start the next wave.
+		public string ActionType { get { return _actionType; } set { _actionType = value; OnPropertyChanged(); } }
 
 		public int NextBonusmanWave { get; set; }
 		public int RetryCount { get; set; }

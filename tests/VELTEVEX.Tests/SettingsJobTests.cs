@@ -125,7 +125,10 @@ namespace VELTEVEX.Tests
       Game.Click("SelectTowerElementView.OnSelectButtonClick");
       Game.Click("MainMenuView.OnCloseEditButtonClick");
       Game.Click("MainMenuView.OnStartWaveButtonClick");
-      Game.Wait(90f);
+      for (int i = 0; i < 90 && UserService.UserData.CurrentWave == 1; i++)
+      {
+        Game.Wait(1f);
+      }
       Assert.Equal(1, Achievement("CompleteWave").Amount);
       Assert.True(Achievement("KillEnemy").Amount > 0);
 

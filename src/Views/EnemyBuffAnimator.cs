@@ -1,32 +1,9 @@
-using System;
-
 namespace VELTEVEX.Views
 {
     /// <summary>
-    /// Buff icons over an enemy: each buff type loops the clip of its name on a track of its own,
-    /// so adding or removing a buff that is already in that state changes nothing.
+    /// Buff icons over an enemy ("Speed", "Defence", "Attack").
     /// </summary>
-    public class EnemyBuffAnimator : SkeletonAnimator
+    public class EnemyBuffAnimator : BuffTypeAnimator
     {
-        private static readonly string[] BuffTypes = { "Speed", "Defence", "Attack" };
-
-        public void Init()
-        {
-            Init(string.Empty);
-        }
-
-        public void CheckAddBuff(string buffType)
-        {
-            int track = Array.IndexOf(BuffTypes, buffType);
-            if (State.GetCurrent(track) == null)
-            {
-                State.SetAnimation(track, buffType, true);
-            }
-        }
-
-        public void CheckRemoveBuff(string buffType)
-        {
-            State.ClearTrack(Array.IndexOf(BuffTypes, buffType));
-        }
     }
 }

@@ -1,32 +1,9 @@
-using System;
-
 namespace VELTEVEX.Views
 {
     /// <summary>
-    /// Buff icons over a tower: each buff type loops the clip of its name on a track of its own,
-    /// so adding or removing a buff that is already in that state changes nothing.
+    /// Buff icons over a tower ("Attack", "Speed").
     /// </summary>
-    public class TowerBuffAnimator : SkeletonAnimator
+    public class TowerBuffAnimator : BuffTypeAnimator
     {
-        private static readonly string[] BuffTypes = { "Attack", "Speed" };
-
-        public void Init()
-        {
-            Init(string.Empty);
-        }
-
-        public void CheckAddBuff(string buffType)
-        {
-            int track = Array.IndexOf(BuffTypes, buffType);
-            if (State.GetCurrent(track) == null)
-            {
-                State.SetAnimation(track, buffType, true);
-            }
-        }
-
-        public void CheckRemoveBuff(string buffType)
-        {
-            State.ClearTrack(Array.IndexOf(BuffTypes, buffType));
-        }
     }
 }

@@ -48,6 +48,26 @@ namespace VELTEVEX.Tests
       }
     }
 
+    /// <summary>Wave 7 made the bonusman's wave, with the towers to clear it.</summary>
+    private static void BonusmanWave(UserService userService)
+    {
+      userService.UserData.CurrentWave = 7;
+      userService.UserData.NextBonusmanWave = 7;
+      PlaceTowers(userService);
+    }
+
+    private static void AddAd()
+    {
+      ((NoAdsService)SC.Resolve<IAdsService>()).AddAdForTest();
+    }
+
+    private static void OpenStore(TestGame game)
+    {
+      game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      game.Game.Wait(1f);
+      game.Game.Click("MainMenuView.OnStoreButtonClick");
+    }
+
     /// <summary>Plays the wave until it ends (lost with no tower, won with PlaceTowers) and what follows.</summary>
     private static void PlayWave(TestGame game)
     {
@@ -98,12 +118,19 @@ namespace VELTEVEX.Tests
         Assert.Equal("WaveActive", userService.UserData.ActionType);
 
         PlayWave(game);
+        AddAd();
         game.Game.Click("LoseWavePanelView.OnTryAgainButtonClick");
         game.Game.Click("TryAgainPanelView.OnTryAgainGemButtonClick");
         Assert.True(Views.CurrencyStorePanelView.IsShowing());
         Assert.Equal("WaveLose", userService.UserData.ActionType);
         game.Game.Click("CurrencyStorePanelView.OnCloseButtonClick");
 
+        Assert.True(panel.TryAgainVideoButton.gameObject.activeSelf);
+        game.Game.Click("TryAgainPanelView.OnTryAgainVideoButtonClick");
+        Assert.Equal(new object[] { "WaveActive", 3, 0.5f }, new object[] { userService.UserData.ActionType, userService.UserData.RetryCount, userService.GetUserBonusAmount("DamageBuff") });
+
+        PlayWave(game);
+        game.Game.Click("LoseWavePanelView.OnTryAgainButtonClick");
         userService.UserData.FreeRetryRemainTime = 2;
         game.Game.Wait(4f);
         Assert.True(panel.TryAgainFreeButton.gameObject.activeSelf);
@@ -185,9 +212,7 @@ namespace VELTEVEX.Tests
       using (var game = new TestGame().BootAfterTutorial())
       {
         var userService = (UserService)game.UserService;
-        game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
-        game.Game.Wait(1f);
-        game.Game.Click("MainMenuView.OnStoreButtonClick");
+        OpenStore(game);
         Assert.Equal(new[] { 101, 102, 103, 104, 105, 106, 107, 108 }, Views.StorePanelView.List.Select(x => x.StoreProduct.StoreProductId));
 
         game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.StoreProductId == 105, "OnBuyButtonClick"));
@@ -212,9 +237,7 @@ namespace VELTEVEX.Tests
       using (var game = new TestGame().BootAfterTutorial())
       {
         var userService = Prepare(game, us => us.UserData.UserGem = 5);
-        game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
-        game.Game.Wait(1f);
-        game.Game.Click("MainMenuView.OnStoreButtonClick");
+        OpenStore(game);
         game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.StoreProductId == 105, "OnBuyButtonClick"));
 
         var panel = Views.CurrencyStorePanelView;
@@ -264,9 +287,7 @@ namespace VELTEVEX.Tests
       {
         var hud = Views.HUDView;
         Assert.False(hud.GameSpeedButton.gameObject.activeSelf);
-        game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
-        game.Game.Wait(1f);
-        game.Game.Click("MainMenuView.OnStoreButtonClick");
+        OpenStore(game);
         game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.ProductType == "GameSpeed", "OnBuyButtonClick"));
         Assert.False(game.UserService.UserStats.EnabledGameSpeed);
         game.Game.Click("AlertPanelView.OnConfirmButtonClick");
@@ -287,29 +308,49 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void SalesmanTradesCoinsForGemsAfterHisWave()
+    public void SalesmanTradesCoinsAfterHisWaveOrLeavesOnRejectOrTimeout()
     {
       using (var game = new TestGame().BootAfterTutorial())
       {
-        var userService = Prepare(game, us =>
+        foreach (string leave in new[] { "Buy", "Reject", "Timeout" })
         {
-          us.UserData.CurrentWave = 5;
-          us.UserData.UserCoin = 500;
-          PlaceTowers(us);
-        });
-        UnityEngine.Random.InitState(1);
-        game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
-        PlayWave(game);
-        Assert.True(Views.SalesmanPanelView.IsShowing());
-        var salesman = userService.UserSalesman;
-        long coin = userService.UserData.UserCoin, gem = userService.UserData.UserGem, orb = userService.UserData.UserOrb;
+          var userService = Prepare(game, us =>
+          {
+            us.UserData.CurrentWave = 5;
+            us.UserData.UserCoin = 500;
+            PlaceTowers(us);
+          });
+          UnityEngine.Random.InitState(1);
+          game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+          PlayWave(game);
+          var panel = Views.SalesmanPanelView;
+          var salesman = userService.UserSalesman;
+          Assert.True(panel.IsShowing());
+          long[] balances = { userService.UserData.UserCoin, userService.UserData.UserGem, userService.UserData.UserOrb };
 
-        game.Game.Click("SalesmanPanelView.OnBuyButtonClick");
-        Assert.Equal(coin - salesman.CostAmount, userService.UserData.UserCoin);
-        Assert.Equal(salesman.SalesmanOffer.OfferType == "Gem" ? gem + salesman.ReceiveAmount : gem, userService.UserData.UserGem);
-        Assert.Equal(salesman.SalesmanOffer.OfferType == "Orb" ? orb + salesman.ReceiveAmount : orb, userService.UserData.UserOrb);
-        Assert.Equal("WaveActive", userService.UserData.ActionType);
-        Assert.Equal(6, userService.UserData.CurrentWave);
+          if (leave == "Timeout")
+          {
+            // The bar shows what is left of the 30 s.
+            game.Game.Wait(panel.CountdownBar.fillAmount * 30f - 0.5f);
+            Assert.True(panel.IsShowing());
+            game.Game.Wait(1f);
+          }
+          else
+          {
+            game.Game.Click("SalesmanPanelView.On" + leave + "ButtonClick");
+          }
+          if (leave == "Buy")
+          {
+            balances[0] -= salesman.CostAmount;
+            balances[salesman.SalesmanOffer.OfferType == "Gem" ? 1 : 2] += salesman.ReceiveAmount;
+            game.Game.Click("EarnPanelView.OnConfirmButtonClick");
+          }
+          Assert.Equal(balances, new[] { userService.UserData.UserCoin, userService.UserData.UserGem, userService.UserData.UserOrb });
+          Assert.Equal(new object[] { 6, "WaveActive" }, new object[] { userService.UserData.CurrentWave, userService.UserData.ActionType });
+          game.Game.Wait(8f);
+          Assert.Equal("Cooldown", salesman.ActionType);
+          Assert.False(panel.IsShowing());
+        }
         Assert.Empty(PlayerLoop.Exceptions);
       }
     }
@@ -319,16 +360,38 @@ namespace VELTEVEX.Tests
     {
       using (var game = new TestGame().BootAfterTutorial())
       {
-        var userService = Prepare(game, us =>
-        {
-          us.UserData.CurrentWave = 7;
-          us.UserData.NextBonusmanWave = 7;
-          PlaceTowers(us);
-        });
+        var userService = Prepare(game, BonusmanWave);
         game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
         PlayWave(game);
         game.Game.Wait(1f);
         Assert.Equal(new object[] { 8, "WaveActive", "Cooldown" }, new object[] { userService.UserData.CurrentWave, userService.UserData.ActionType, userService.UserBonusman.ActionType });
+        Assert.False(Views.BonusmanPanelView.IsShowing());
+        Assert.Empty(PlayerLoop.Exceptions);
+      }
+    }
+
+    [Fact]
+    public void BonusmanWithAnAdPaysHisBonusAndTheWaveGoesOn()
+    {
+      using (var game = new TestGame().BootAfterTutorial())
+      {
+        var userService = Prepare(game, BonusmanWave);
+        AddAd();
+        foreach (var bonus in userService.BonusList)
+        {
+          bonus.Weight = bonus.BonusType == "Gem" ? 1 : 0;
+        }
+        game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+        PlayWave(game);
+        Assert.Equal("x5", Views.BonusmanPanelView.CurrencyAmountText.text);
+        long gem = userService.UserData.UserGem;
+
+        game.Game.Click("BonusmanPanelView.OnWatchAdsButtonCLick");
+        Assert.Equal(gem + 5, userService.UserData.UserGem);
+        game.Game.Click("EarnPanelView.OnConfirmButtonClick");
+        game.Game.Wait(8f);
+        Assert.Equal(new object[] { 8, "WaveActive", "Cooldown" }, new object[] { userService.UserData.CurrentWave, userService.UserData.ActionType, userService.UserBonusman.ActionType });
+        Assert.Equal(gem + 5, userService.UserData.UserGem);
         Assert.False(Views.BonusmanPanelView.IsShowing());
         Assert.Empty(PlayerLoop.Exceptions);
       }
@@ -349,7 +412,7 @@ namespace VELTEVEX.Tests
         userService.RetryConfigList[0].GemCost = 0;
         userService.UserData.RetryCount = 0;
         Assert.Equal(0, userService.GetCurrentRetryConfig().GemCost);
-        ((NoAdsService)SC.Resolve<IAdsService>()).AddAdForTest();
+        AddAd();
         Assert.Equal(10, userService.GetCurrentRetryConfig().GemCost);
         Assert.Equal(1, userService.UserData.RetryCount);
       }

@@ -2,7 +2,8 @@
 -- Scene facts this data assumes:
 -- * 8 tower slots. MapView.TowerSlotList[i] holds slot i+1 (TowerListView pairs user_tower_slot rows
 --   in table order; TutorialView reads TowerViewList[slot-1]). Slots 4 and 8 start locked. The
---   tutorials open slot 5 (Wave1) and slot 2 (Wave3), and point at slot 7 (Wave2SkillCast).
+--   tutorials open slot 5 (Wave1) and slot 2 (Wave3), and point at slot 7 (Wave2SkillCast). Slot 5
+--   sits on the lowest row, so the first tower guards the floor of Waypoint_9..12 and the way out.
 -- * Obstacles "Obstacle_2", "Obstacle_3", "Obstacle_7": the suffix is the Waypoint_<n> the obstacle
 --   blocks (MapView.IsBlocked). Blocking 2 and 3 keeps Middle/Hero enemies off Waypoint_1 and _4.
 -- * Enemies 1 Small, 2 Middle (summons 5), 3 Hero (map boss, FreezeTower), 4 Special, 5 Static.
@@ -93,6 +94,8 @@ INSERT INTO "map" ("map_id", "unlock_map_id", "is_hard_mode", "boss_enemy_id", "
 -- Sequence: comma-separated "<count>-<enemyId>" groups and "<seconds>-t" pauses (MapView.ParseEnemySequence).
 -- Waves 1-2 pay GachaOrb on first clear so the Wave3 tutorial summon is affordable; the salesman
 -- comes after wave 5 (outside the bonusman waves 6-9); wave 11 is the UpgradeSkill tutorial wave.
+-- Wave2ExclamationBubble needs an enemy going down at Waypoint_9: the enemies of waves 2-4 live long
+-- enough to reach that floor, and the lone tower of the tutorial still stops them before the exit.
 INSERT INTO "wave_config" ("map_id", "wave", "salesman_appear", "enemy_sequence", "first_clear_earn_orb") VALUES
 (1, 1, 0, '3-1', 10), (1, 2, 0, '2-t,4-1', 10), (1, 3, 0, '4-1,2-t,1-4', 5), (1, 4, 0, '3-1,2-t,1-2', 0),
 (1, 5, 1, '4-1,2-t,2-2', 5), (1, 6, 0, '5-1,2-t,1-4', 0), (1, 7, 0, '4-1,2-t,2-2', 5), (1, 8, 0, '6-1,2-t,1-4', 0),
@@ -112,24 +115,24 @@ INSERT INTO "enemy_skill" ("enemy_id", "icon", "enemy_skill_type", "standby_spee
 -- wave 10 (StandbyTransitionIn), attacks from HeroSpot in wave 11 (StandbyAttack), walks in map 2 (SpawnAttack).
 INSERT INTO "enemy_wave" ("map_id", "wave", "enemy_type", "enemy_id", "summoner_id", "summon_weight", "health", "defence", "movement_speed", "attack", "speed", "range", "hero_action_type", "coin_drop_amount", "orb_drop_chance", "orb_drop_amount", "gem_drop_chance") VALUES
 (1, 1, 'Small', 1, 0, 0, 20, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
-(1, 2, 'Small', 1, 0, 0, 25, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
-(1, 3, 'Small', 1, 0, 0, 30, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
+(1, 2, 'Small', 1, 0, 0, 45, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
+(1, 3, 'Small', 1, 0, 0, 50, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
 (1, 3, 'Special', 4, 0, 0, 40, 0, 120, 0, 0, 0, '', 20, 1, 5, 0.5),
-(1, 4, 'Small', 1, 0, 0, 35, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
+(1, 4, 'Small', 1, 0, 0, 55, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
 (1, 4, 'Middle', 2, 0, 0, 80, 0.2, 70, 10, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
 (1, 4, 'Static', 5, 2, 1, 30, 0, 0, 0, 0, 0, '', 2, 0, 0, 0),
 (1, 5, 'Small', 1, 0, 0, 40, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
 (1, 5, 'Middle', 2, 0, 0, 100, 0.2, 70, 10, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
 (1, 5, 'Static', 5, 2, 1, 30, 0, 0, 0, 0, 0, '', 2, 0, 0, 0),
-(1, 6, 'Small', 1, 0, 0, 45, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
+(1, 6, 'Small', 1, 0, 0, 30, 0, 100, 5, 0.5, 1.5, '', 5, 0.05, 1, 0.01),
 (1, 6, 'Special', 4, 0, 0, 60, 0, 120, 0, 0, 0, '', 20, 1, 5, 0.5),
-(1, 7, 'Small', 1, 0, 0, 50, 0, 100, 6, 0.5, 1.5, '', 6, 0.05, 1, 0.01),
-(1, 7, 'Middle', 2, 0, 0, 110, 0.2, 70, 12, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
+(1, 7, 'Small', 1, 0, 0, 35, 0, 100, 6, 0.5, 1.5, '', 6, 0.05, 1, 0.01),
+(1, 7, 'Middle', 2, 0, 0, 90, 0.2, 70, 12, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
 (1, 7, 'Static', 5, 2, 1, 35, 0, 0, 0, 0, 0, '', 2, 0, 0, 0),
-(1, 8, 'Small', 1, 0, 0, 55, 0, 100, 6, 0.5, 1.5, '', 6, 0.05, 1, 0.01),
+(1, 8, 'Small', 1, 0, 0, 35, 0, 100, 6, 0.5, 1.5, '', 6, 0.05, 1, 0.01),
 (1, 8, 'Special', 4, 0, 0, 80, 0, 120, 0, 0, 0, '', 20, 1, 5, 0.5),
-(1, 9, 'Small', 1, 0, 0, 60, 0, 100, 6, 0.5, 1.5, '', 6, 0.05, 1, 0.01),
-(1, 9, 'Middle', 2, 0, 0, 130, 0.2, 70, 12, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
+(1, 9, 'Small', 1, 0, 0, 50, 0, 100, 6, 0.5, 1.5, '', 6, 0.05, 1, 0.01),
+(1, 9, 'Middle', 2, 0, 0, 100, 0.2, 70, 12, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
 (1, 9, 'Static', 5, 2, 1, 35, 0, 0, 0, 0, 0, '', 2, 0, 0, 0),
 (1, 10, 'Small', 1, 0, 0, 65, 0, 100, 7, 0.5, 1.5, '', 7, 0.05, 1, 0.01),
 (1, 10, 'Middle', 2, 0, 0, 150, 0.2, 70, 14, 0.5, 1.5, '', 15, 0.1, 2, 0.05),
@@ -144,21 +147,25 @@ INSERT INTO "enemy_wave" ("map_id", "wave", "enemy_type", "enemy_id", "summoner_
 (2, 2, 'Special', 4, 0, 0, 150, 0, 130, 0, 0, 0, '', 30, 1, 5, 0.5),
 (2, 2, 'Hero', 3, 0, 0, 800, 0.4, 60, 25, 0.5, 2, 'SpawnAttack', 150, 1, 15, 1);
 
--- Every tower needs a tower_skill row (read without a null check).
+-- Every tower needs a tower_skill row (read without a null check). Towers 5 (Stun) and 6 (DefenceBreak)
+-- have weight 0, outside the summon pool, so the summon order stays as the tutorial needs it.
 INSERT INTO "tower" ("tower_id", "tower_type", "gacha_level_bonus_type", "growth_type", "rarity", "gacha_weight") VALUES
 (1, 'Normal', 'Attack', 'Normal', 'Common', 10), (2, 'Buff', 'SkillDuration', 'Buff', 'Rare', 5),
-(3, 'Normal', 'Skill', 'Normal', 'Epic', 2), (4, 'Special', 'Speed', 'Normal', 'Legendary', 1);
+(3, 'Normal', 'Skill', 'Normal', 'Epic', 2), (4, 'Special', 'Speed', 'Normal', 'Legendary', 1),
+(5, 'Special', 'SkillDuration', 'Normal', 'Rare', 0), (6, 'Special', 'SkillDuration', 'Normal', 'Rare', 0);
 
 INSERT INTO "tower_skill" ("tower_id", "tower_skill_type", "aoe_type", "range", "speed", "impact_radius", "attack_multiplier", "amount", "duration", "icon") VALUES
 (1, 'Slow', 'None', 3, 0.2, 0, 1, 0.3, 2, 'tower_skill_1'),
 (2, 'AdjacentAttackBuff', 'None', 2.5, 0.1, 0, 0.1, 0, 5, 'tower_skill_2'),
 (3, 'AOEFreeze', 'Circle', 3.5, 0.15, 1, 0.5, 0, 2, 'tower_skill_3'),
-(4, 'HealthPercentage', 'None', 4, 0.25, 0, 0.01, 0, 0, 'tower_skill_4');
+(4, 'HealthPercentage', 'None', 4, 0.25, 0, 0.01, 0, 0, 'tower_skill_4'),
+(5, 'Stun', 'None', 8, 0.3, 0, 0.5, 0, 1.5, 'tower_skill_5'),
+(6, 'DefenceBreak', 'None', 8, 0.3, 0, 0.5, 0.3, 3, 'tower_skill_6');
 
 -- Level 3 costs more than a player holds at the Wave2UpgradeButton tutorial step, which reads the
 -- next level after upgrading and needs it to exist and be unaffordable.
 INSERT INTO "tower_upgrade" ("growth_type", "level", "attack", "speed", "range", "impact_radius", "critical_chance", "upgrade_currency_type", "upgrade_currency_amount") VALUES
-('Normal', 1, 10, 1, 4, 0, 0.05, 'Coin', 0), ('Normal', 2, 15, 1.2, 4.2, 0, 0.08, 'Coin', 20), ('Normal', 3, 22, 1.4, 4.4, 0, 0.1, 'Coin', 50),
+('Normal', 1, 10, 1, 4, 0, 0.05, 'Coin', 0), ('Normal', 2, 18, 1.2, 4.2, 0, 0.08, 'Coin', 20), ('Normal', 3, 22, 1.4, 4.4, 0, 0.1, 'Coin', 50),
 ('Buff', 1, 1, 0, 0, 0, 0, 'Coin', 0), ('Buff', 2, 2, 0, 0, 0, 0, 'Coin', 30), ('Buff', 3, 3, 0, 0, 0, 0, 'Coin', 80);
 
 -- Level 1 needs one piece (owning the tower); level 2 is the top, after which pieces pay gems.
@@ -308,7 +315,15 @@ INSERT INTO "tower_text" ("tower_id", "tower_text_type", "text_en", "text_zhtw",
 (4, 'Name', 'Reaper', '死神', '死神'),
 (4, 'TowerAttackDescription', 'Attacks with its skill only.', '只用技能攻擊。', '只用技能攻击。'),
 (4, 'TowerSkillName', 'Reap', '收割', '收割'),
-(4, 'TowerSkillDescription', 'Takes [SKILL_PERCENTAGE]% of current health, every [TIME]s.', '每 [TIME]秒 奪走目前生命的 [SKILL_PERCENTAGE]%。', '每 [TIME]秒 夺走目前生命的 [SKILL_PERCENTAGE]%。');
+(4, 'TowerSkillDescription', 'Takes [SKILL_PERCENTAGE]% of current health, every [TIME]s.', '每 [TIME]秒 奪走目前生命的 [SKILL_PERCENTAGE]%。', '每 [TIME]秒 夺走目前生命的 [SKILL_PERCENTAGE]%。'),
+(5, 'Name', 'Hammer', '重錘', '重锤'),
+(5, 'TowerAttackDescription', 'Attacks with its skill only.', '只用技能攻擊。', '只用技能攻击。'),
+(5, 'TowerSkillName', 'Quake', '震地', '震地'),
+(5, 'TowerSkillDescription', 'Stuns for [DURATION]s, every [TIME]s.', '每 [TIME]秒 暈眩 [DURATION]秒。', '每 [TIME]秒 晕眩 [DURATION]秒。'),
+(6, 'Name', 'Acid', '酸液', '酸液'),
+(6, 'TowerAttackDescription', 'Attacks with its skill only.', '只用技能攻擊。', '只用技能攻击。'),
+(6, 'TowerSkillName', 'Corrode', '腐蝕', '腐蚀'),
+(6, 'TowerSkillDescription', 'Lowers defence by [AMOUNT]% for [DURATION]s, every [TIME]s.', '每 [TIME]秒 降低防禦 [AMOUNT]%，持續 [DURATION]秒。', '每 [TIME]秒 降低防御 [AMOUNT]%，持续 [DURATION]秒。');
 
 -- Player skill descriptions use [AMOUNT], [AMOUNT_PERCENTAGE], [DURATION], [COOLDOWN].
 INSERT INTO "other_text" ("other_text_type", "reference_id", "text_en", "text_zhtw", "text_zhcn") VALUES

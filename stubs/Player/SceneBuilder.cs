@@ -30,11 +30,11 @@ namespace Player
     /// <summary>Map-local positions: floors of Waypoint_1..16 (four columns), entrances, exit, NPC spots.</summary>
     static readonly Dictionary<string, Vector2> Waypoints = MakeWaypoints();
 
-    /// <summary>Tower slots 1..8 between the floors, within tower range of the path.</summary>
+    /// <summary>Tower slots 1..8 between the floors, within tower range of the path; slot 5 (the tutorial's first) on the lowest row.</summary>
     static readonly Vector2[] Slots =
     {
       new Vector2(-2.4f, 3.5f), new Vector2(0f, 3.5f), new Vector2(2.4f, 3.5f), new Vector2(-2.4f, 0.5f),
-      new Vector2(0f, 0.5f), new Vector2(2.4f, 0.5f), new Vector2(-1.2f, -2.5f), new Vector2(1.2f, -2.5f)
+      new Vector2(0f, -2.5f), new Vector2(2.4f, 0.5f), new Vector2(-2.4f, -2.5f), new Vector2(2.4f, -2.5f)
     };
 
     /// <summary>Obstacles stand on the waypoint their number names (veltevex.sql's top comment).</summary>

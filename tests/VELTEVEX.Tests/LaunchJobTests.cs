@@ -51,6 +51,34 @@ namespace VELTEVEX.Tests
       return "TowerView#" + (views.FindIndex(x => x.UserTowerSlot.Slot == slot) + 1);
     }
 
+    /// <summary>
+    /// What a player does with what the waves pay: summons with orbs and places a new tower, then
+    /// upgrades the towers while the coins last, slot 5 first.
+    /// </summary>
+    private static void Spend(TestGame game)
+    {
+      var us = game.UserService;
+      if (us.UserData.UserOrb >= us.GetGeneralConfig("GachaOrb") && us.UserTowerDict[3].GachaLevel == 0)
+      {
+        Summon(game);
+        game.Game.Click("TowerGachaPanelView.OnCloseButtonClick");
+        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+        game.Game.Tap("TowerSlot_1");
+        var rows = Object.FindObjectsOfType(typeof(SelectTowerElementView)).Cast<SelectTowerElementView>().ToList();
+        game.Game.Click("SelectTowerElementView#" + (rows.FindIndex(x => x.UserTower.TowerId == 3) + 1) + ".OnSelectButtonClick");
+        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+      }
+      game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+      foreach (var slot in us.UserTowerSlotList.Where(x => x.TowerId > 0).OrderBy(x => x.Slot != 5).ToList())
+      {
+        while (slot.UserTower.NextTowerUpgrade != null && us.CanSpendCurrency("Coin", slot.UserTower.NextTowerUpgrade.UpgradeCurrencyAmount))
+        {
+          game.Game.Click(TowerView(slot.Slot) + ".OnUpgradeButtonClick");
+        }
+      }
+      game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+    }
+
     private static void Commit(TestGame game)
     {
       game.UserService.CommitUnitOfWork();
@@ -106,9 +134,10 @@ namespace VELTEVEX.Tests
     {
       using (var game = new TestGame())
       {
-        // The enemies' routes are random; a fixed seed makes the play repeatable.
+        // Wave2ExclamationBubble waits for an enemy that goes down at Waypoint_9, a random pick of
+        // MapView.GetNextWaypoint (one in four on that floor); the seed fixes that pick.
         game.Game.Boot(game.Folder);
-        UnityEngine.Random.InitState(2);
+        UnityEngine.Random.InitState(1);
         game.Game.Wait(3f);
         PlayUntil(game, "Wave1OrbButton");
         Summon(game);
@@ -150,9 +179,21 @@ namespace VELTEVEX.Tests
         Assert.True(game.UserService.IsTutorialFinished());
         Assert.Equal(2, game.UserService.UserTowerSlotList.Count(x => x.TowerId > 0));
 
-        // Wave 10 cleared (in this content the towers lose it, so the clear is called): the skill-upgrade steps start.
-        game.UserService.UserData.CurrentWave = 10;
-        game.UserService.CompleteWave();
+        // The waves play on to 10, the player spending what they pay between waves; wave 10
+        // cleared, the skill-upgrade steps start.
+        int wave = 0;
+        for (int i = 0; i < 4000 && StartedStep(game) != "UpgradeSkillOpenMenu"; i++)
+        {
+          Assert.NotEqual("WaveLose", game.UserService.UserData.ActionType);
+          if (wave != game.UserService.UserData.CurrentWave && game.UserService.UserData.ActionType == "WaveActive")
+          {
+            wave = game.UserService.UserData.CurrentWave;
+            Spend(game);
+          }
+          game.Game.Wait(0.5f);
+        }
+        Assert.Equal(11, game.UserService.UserData.CurrentWave);
+        Assert.Equal(3, game.UserService.UserTowerDict[1].Level);
         PlayUntil(game, "UpgradeSkillOpenMenu");
         game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
         PlayUntil(game, "UpgradeSkillButton");

@@ -150,14 +150,23 @@ namespace VELTEVEX.Tests
     {
       using (var game = new TestGame().BootAfterTutorial())
       {
-        // As CompleteWave leaves a save after the last wave of map 1.
+        // The last wave of map 1 with the towers a player has by then (tower 1 at slot 5, tower 3
+        // at slot 1, both upgraded, the buff tower at slot 2).
         var userService = Prepare(game, us =>
         {
           us.UserData.CurrentWave = 11;
-          us.GetUserMap(1).CompleteCount = 1;
-          UserMapDao.Save(us.GetUserMap(1));
-          us.UpdateGameAction("FinishMap");
+          foreach (var (towerId, slot, level) in new[] { (1, 5, 3), (2, 2, 2), (3, 1, 3) })
+          {
+            var userTower = us.GetUserTower(towerId);
+            userTower.Level = level;
+            userTower.GachaLevel = 1;
+            UserTowerDao.Save(userTower);
+            us.AssignTower(userTower, us.UserTowerSlotList.Single(x => x.Slot == slot));
+          }
         });
+        game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
+        PlayWave(game);
+        Assert.Equal(new object[] { "FinishMap", 1 }, new object[] { userService.UserData.ActionType, userService.GetUserMap(1).CompleteCount });
         Assert.Contains("Frost King", Views.FinishMapPanelView.DescriptionText.text);
         game.Game.Click("FinishMapPanelView.OnContinueButtonClick");
         var row = Views.SelectMapPanelView.List.Single();

@@ -148,8 +148,8 @@ namespace VELTEVEX.Tests
       Game.Click("MainMenuView.OnOpenMenuButtonClick");
       Game.Click("MainMenuView.OnTowerCollectionButtonClick");
       var panel = VM.TowerCollectionPanelView;
-      Assert.Equal(4, panel.List.Count);
-      Assert.Equal("Unlocked 2/4", panel.UnlockText.text);
+      Assert.Equal(6, panel.List.Count);
+      Assert.Equal("Unlocked 2/6", panel.UnlockText.text);
       var locked = Shown<TowerCollectionElementView>(x => x.UserTower.TowerId == 2);
       Assert.Equal(Color.black, locked.TowerIcon.color);
       var owned = Shown<TowerCollectionElementView>(x => x.UserTower.TowerId == 1);

@@ -90,18 +90,20 @@ namespace VELTEVEX.Tests
     public void TowersShootEnemiesInRangeAndCastTheirSkills()
     {
       // Wave 5 (enemies 1 and 2, health 40 and 100). Tower 1 slows (Slow), tower 3 freezes
-      // (AOEFreeze), tower 2 buffs its neighbours.
-      Play(5, false, 5, 1, 1, 3, 2, 2);
-      bool slowed = false, frozen = false, buffed = false;
-      for (int i = 0; i < 240 && !(slowed && frozen && buffed && UserService.UserStats.EnemyKillCount > 1); i++)
+      // (AOEFreeze), tower 2 buffs its neighbours, tower 5 stuns, tower 6 breaks defence.
+      Play(5, false, 3, 1, 1, 3, 2, 2, 5, 5, 7, 6);
+      bool slowed = false, frozen = false, buffed = false, stunned = false, broken = false;
+      for (int i = 0; i < 240 && !(slowed && frozen && buffed && stunned && broken && UserService.UserStats.EnemyKillCount > 1); i++)
       {
         _game.Game.Wait(0.25f);
         slowed |= Map.EnemyViewList.Any(x => x.SpeedDebuff > 0);
         frozen |= Map.EnemyViewList.Any(x => x.Frozen);
         buffed |= UserService.UserTowerSlotList.First(x => x.Slot == 1).BuffTowerList.Any(x => x.TowerId == 2);
+        stunned |= Map.EnemyViewList.Any(x => x.Stunned);
+        broken |= Map.EnemyViewList.Any(x => x.DefenceDebuff > 0);
       }
 
-      Assert.True(slowed && frozen && buffed, "slowed " + slowed + ", frozen " + frozen + ", buffed " + buffed);
+      Assert.True(slowed && frozen && buffed && stunned && broken, "slowed " + slowed + ", frozen " + frozen + ", buffed " + buffed + ", stunned " + stunned + ", broken " + broken);
       Assert.True(UserService.UserStats.EnemyKillCount > 1);
       Assert.Equal("WaveActive", UserService.UserData.ActionType);
       Assert.Empty(PlayerLoop.Exceptions);

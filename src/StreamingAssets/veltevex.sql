@@ -148,11 +148,11 @@ INSERT INTO "enemy_wave" ("map_id", "wave", "enemy_type", "enemy_id", "summoner_
 (2, 2, 'Hero', 3, 0, 0, 800, 0.4, 60, 25, 0.5, 2, 'SpawnAttack', 150, 1, 15, 1);
 
 -- Every tower needs a tower_skill row (read without a null check). Towers 5 (Stun) and 6 (DefenceBreak)
--- have weight 0, outside the summon pool, so the summon order stays as the tutorial needs it.
+-- are Rare skill-only towers, summoned like the others once the scripted sequence is done.
 INSERT INTO "tower" ("tower_id", "tower_type", "gacha_level_bonus_type", "growth_type", "rarity", "gacha_weight") VALUES
 (1, 'Normal', 'Attack', 'Normal', 'Common', 10), (2, 'Buff', 'SkillDuration', 'Buff', 'Rare', 5),
 (3, 'Normal', 'Skill', 'Normal', 'Epic', 2), (4, 'Special', 'Speed', 'Normal', 'Legendary', 1),
-(5, 'Special', 'SkillDuration', 'Normal', 'Rare', 0), (6, 'Special', 'SkillDuration', 'Normal', 'Rare', 0);
+(5, 'Special', 'SkillDuration', 'Normal', 'Rare', 1), (6, 'Special', 'SkillDuration', 'Normal', 'Rare', 1);
 
 INSERT INTO "tower_skill" ("tower_id", "tower_skill_type", "aoe_type", "range", "speed", "impact_radius", "attack_multiplier", "amount", "duration", "icon") VALUES
 (1, 'Slow', 'None', 3, 0.2, 0, 1, 0.3, 2, 'tower_skill_1'),

@@ -62,11 +62,14 @@ namespace VELTEVEX.Tests
       {
         Summon(game);
         game.Game.Click("TowerGachaPanelView.OnCloseButtonClick");
-        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
-        game.Game.Tap("TowerSlot_1");
-        var rows = Object.FindObjectsOfType(typeof(SelectTowerElementView)).Cast<SelectTowerElementView>().ToList();
-        game.Game.Click("SelectTowerElementView#" + (rows.FindIndex(x => x.UserTower.TowerId == 3) + 1) + ".OnSelectButtonClick");
-        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+        if (us.UserTowerDict[3].GachaLevel > 0)
+        {
+          game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+          game.Game.Tap("TowerSlot_1");
+          var rows = Object.FindObjectsOfType(typeof(SelectTowerElementView)).Cast<SelectTowerElementView>().ToList();
+          game.Game.Click("SelectTowerElementView#" + (rows.FindIndex(x => x.UserTower.TowerId == 3) + 1) + ".OnSelectButtonClick");
+          game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+        }
       }
       game.Game.Click("MainMenuView.OnOpenEditButtonClick");
       foreach (var slot in us.UserTowerSlotList.Where(x => x.TowerId > 0).OrderBy(x => x.Slot != 5).ToList())

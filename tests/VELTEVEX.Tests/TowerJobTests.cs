@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Melsatra;
@@ -288,11 +289,12 @@ namespace VELTEVEX.Tests
       Start();
       US.UserData.UserOrb = 1000;
 
-      // Sequence draws (towers 1 and 2), then the unowned pool; the live bundle's tower 4 stays out.
-      var drawn = Enumerable.Range(0, 3).Select(i => US.GachaTowerPiece("Orb", 10, "Common").Single().UserTower.TowerId).ToList();
-      Assert.Equal(new[] { 1, 2, 3 }, drawn);
-      US.UserStoreProductBundleList.Single().Purchased = true;
-      Assert.Equal(4, US.GachaTowerPiece("Orb", 10, "Common").Single().UserTower.TowerId);
+      // Sequence draws (towers 1 and 2), then OrbGachaUniqueCount (2) draws of towers not owned yet;
+      // the live bundle's tower 4 stays out.
+      var drawn = Enumerable.Range(0, 4).Select(i => US.GachaTowerPiece("Orb", 10, "Common").Single().UserTower.TowerId).ToList();
+      Assert.Equal(new[] { 1, 2 }, drawn.Take(2));
+      Assert.Equal(2, drawn.Skip(2).Distinct().Count());
+      Assert.Subset(new HashSet<int> { 3, 5, 6 }, drawn.Skip(2).ToHashSet());
 
       UnityEngine.Random.InitState(7);
       for (int i = 0; i < 10; i++)

@@ -289,15 +289,26 @@ namespace Player
       return type == typeof(Transform) || type == typeof(RectTransform) ? (Object)go.transform : Add(go, type, chain);
     }
 
-    /// <summary>A label ("FooText" beside "FooButton" or "FooContainer") sits on that object, so it hides with it.</summary>
+    /// <summary>
+    /// A label ("FooText" or "FooBarText" beside "FooButton" or "FooContainer") sits on that object,
+    /// so it hides with it.
+    /// </summary>
     static GameObject LabelParent(Component owner, string name)
     {
-      string stem = name.EndsWith("Text") ? name.Substring(0, name.Length - 4) : null;
-      var button = stem == null ? null : owner.GetType().GetField(stem + "Button");
-      var value = button == null ? null : button.GetValue(owner) as Button;
-      var container = stem == null ? null : owner.GetType().GetField(stem + "Container");
-      object holder = container == null ? null : container.GetValue(owner);
-      return value != null ? value.gameObject : holder is Component ? ((Component)holder).gameObject : holder as GameObject ?? owner.gameObject;
+      string stem = name.EndsWith("Text") ? name.Substring(0, name.Length - 4) : "";
+      while (stem.Length > 0)
+      {
+        var button = owner.GetType().GetField(stem + "Button");
+        var container = owner.GetType().GetField(stem + "Container");
+        object holder = (button == null ? null : button.GetValue(owner)) ?? (container == null ? null : container.GetValue(owner));
+        if (holder != null)
+        {
+          return holder is Component ? ((Component)holder).gameObject : (GameObject)holder;
+        }
+        // "BundleRemainTime" is tried as "BundleRemain", then "Bundle".
+        stem = stem.Substring(0, Math.Max(0, Array.FindLastIndex(stem.ToCharArray(), char.IsUpper)));
+      }
+      return owner.gameObject;
     }
 
     /// <summary>Adds the component (a concrete one for a base type), what the code expects beside it, and fills it.</summary>

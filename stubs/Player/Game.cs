@@ -23,7 +23,7 @@ namespace Player
   /// </summary>
   public class Game
   {
-    public const float FrameTime = 1f / 30f;
+    const float FrameTime = 1f / 30f;
 
     static readonly Assembly GameAssembly = typeof(ProjectRoot).Assembly;
 

@@ -23,7 +23,7 @@ namespace Player
   public class SceneBuilder
   {
     /// <summary>World units per map unit (MapView's scale).</summary>
-    public const float MapUnit = 66.5f;
+    const float MapUnit = 66.5f;
 
     static readonly Assembly GameAssembly = typeof(ProjectRoot).Assembly;
 
@@ -314,10 +314,6 @@ namespace Player
     /// <summary>Adds the component (a concrete one for a base type), what the code expects beside it, and fills it.</summary>
     Component Add(GameObject go, Type type, List<Component> chain)
     {
-      if (type == typeof(Collider))
-      {
-        type = typeof(BoxCollider);
-      }
       if (type == typeof(LayoutGroup))
       {
         // List grids: scroll-to-top code looks for a VerticalLayoutGroup, rows for a ScrollRect above them.

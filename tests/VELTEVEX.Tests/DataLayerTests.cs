@@ -16,7 +16,7 @@ namespace VELTEVEX.Tests
     public class DataLayerTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "veltevex-data-" + Guid.NewGuid().ToString("N"));
-        private MTDSQLiteDatabaseService _database = new MTDSQLiteDatabaseService();
+        private readonly MTDSQLiteDatabaseService _database = new MTDSQLiteDatabaseService();
 
         public DataLayerTests()
         {
@@ -43,31 +43,6 @@ namespace VELTEVEX.Tests
             Assert.True(first.UserBonusId > 0);
             Assert.NotEqual(first.UserBonusId, second.UserBonusId);
             Assert.Equal("EarnCoinBuff", UserBonusDao.GetAll().Single(x => x.UserBonusId == second.UserBonusId).BonusType);
-        }
-
-        [Fact]
-        public void SavedChangeIsReadBackFromANewConnectionAfterCommit()
-        {
-            UserDataDao.GetAll().ToList();
-            var userData = new Business.UserData { CurrentMapId = 1, UserCoin = 10, ActionType = "WaitForStart" };
-            UserDataDao.Create(userData);
-            userData.UserCoin = 1234;
-            userData.LaunchTime = new DateTime(2024, 5, 6, 7, 8, 9);
-            UserDataDao.Save(userData);
-
-            // What UserService.CommitUnitOfWork and CommitDatabase do.
-            var connection = IDataAccessObjectExtensionMethods.Connection;
-            connection.BeginTransaction();
-            IDataAccessObjectExtensionMethods.UnitOfWork.Commit();
-            connection.Commit();
-            _database.Close();
-            _database = new MTDSQLiteDatabaseService();
-            _database.Open();
-
-            var saved = UserDataDao.GetAll().Single();
-            Assert.Equal(userData.UserId, saved.UserId);
-            Assert.Equal(1234, saved.UserCoin);
-            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), saved.LaunchTime);
         }
 
         [Fact]

@@ -35,20 +35,18 @@ namespace VELTEVEX.Tests
       Assert.True(step == StartedStep(game), "at " + StartedStep(game) + ", " + game.UserService.UserData.ActionType + " wave " + game.UserService.UserData.CurrentWave);
     }
 
-    /// <summary>Draws with orbs at the gacha button and confirms the tower shown.</summary>
-    private static void Summon(TestGame game)
+    /// <summary>The tutorial steps of a wave that summon a tower and place it in the slot.</summary>
+    private static void SummonAndPlace(TestGame game, string wave, string slot)
     {
-      game.Game.Click("HUDView.OnGachaButtonClick");
-      game.Game.Click("TowerGachaPanelView.OnOrbGachaButtonClick");
-      game.Game.Wait(5f);
-      game.Game.Click("EarnTowerOverlayView.OnConfirmButtonClick");
-    }
-
-    /// <summary>The active TowerView of a slot, as "TowerView#n" for Click.</summary>
-    private static string TowerView(int slot)
-    {
-      var views = Object.FindObjectsOfType(typeof(TowerView)).Cast<TowerView>().ToList();
-      return "TowerView#" + (views.FindIndex(x => x.UserTowerSlot.Slot == slot) + 1);
+      PlayUntil(game, wave + "OrbButton");
+      game.Summon();
+      PlayUntil(game, wave + "OpenEdit");
+      game.Game.Click("MainMenuView.OnOpenEditButtonClick");
+      PlayUntil(game, wave + "SelectTowerSlot");
+      game.Game.Tap(slot);
+      game.Game.Click("SelectTowerElementView.OnSelectButtonClick");
+      PlayUntil(game, wave + "CloseEdit");
+      game.Game.Click("MainMenuView.OnCloseEditButtonClick");
     }
 
     /// <summary>
@@ -60,14 +58,13 @@ namespace VELTEVEX.Tests
       var us = game.UserService;
       if (us.UserData.UserOrb >= us.GetGeneralConfig("GachaOrb") && us.UserTowerDict[3].GachaLevel == 0)
       {
-        Summon(game);
+        game.Summon();
         game.Game.Click("TowerGachaPanelView.OnCloseButtonClick");
         if (us.UserTowerDict[3].GachaLevel > 0)
         {
           game.Game.Click("MainMenuView.OnOpenEditButtonClick");
           game.Game.Tap("TowerSlot_1");
-          var rows = Object.FindObjectsOfType(typeof(SelectTowerElementView)).Cast<SelectTowerElementView>().ToList();
-          game.Game.Click("SelectTowerElementView#" + (rows.FindIndex(x => x.UserTower.TowerId == 3) + 1) + ".OnSelectButtonClick");
+          game.Click<SelectTowerElementView>(x => x.UserTower.TowerId == 3, "OnSelectButtonClick");
           game.Game.Click("MainMenuView.OnCloseEditButtonClick");
         }
       }
@@ -76,16 +73,10 @@ namespace VELTEVEX.Tests
       {
         while (slot.UserTower.NextTowerUpgrade != null && us.CanSpendCurrency("Coin", slot.UserTower.NextTowerUpgrade.UpgradeCurrencyAmount))
         {
-          game.Game.Click(TowerView(slot.Slot) + ".OnUpgradeButtonClick");
+          game.Click<TowerView>(x => x.UserTowerSlot.Slot == slot.Slot, "OnUpgradeButtonClick");
         }
       }
       game.Game.Click("MainMenuView.OnCloseEditButtonClick");
-    }
-
-    private static void Commit(TestGame game)
-    {
-      game.UserService.CommitUnitOfWork();
-      game.UserService.CommitDatabase();
     }
 
     [Fact]
@@ -112,6 +103,9 @@ namespace VELTEVEX.Tests
         game.Restart();
         Assert.Equal(launchTime, game.UserService.UserData.LaunchTime);
         Assert.True(Views.IntroPanelView.IsShowing());
+        // The save holds a user row for every tower, wave, map, achievement and tutorial step.
+        Assert.Equal(new[] { TowerDao.GetAll().Count(), WaveConfigDao.GetAll().Count(), MapDao.GetAll().Count(), AchievementDao.GetAll().Count(), typeof(Tutorial).GetFields().Length },
+          new[] { UserTowerDao.GetAll().Count(), UserWaveDao.GetAll().Count(), UserMapDao.GetAll().Count(), UserAchievementDao.GetAll().Count(), UserTutorialDao.GetAll().Count() });
       }
     }
 
@@ -125,7 +119,6 @@ namespace VELTEVEX.Tests
         Assert.True(Views.LoseWavePanelView.IsShowing());
 
         game.UserService.UpdateGameAction("TowerSetup");
-        Commit(game);
         game.Restart();
         Assert.True(Views.IsTowerSetupMode);
         Assert.False(Views.LoseWavePanelView.IsShowing());
@@ -142,22 +135,14 @@ namespace VELTEVEX.Tests
         game.Game.Boot(game.Folder);
         UnityEngine.Random.InitState(1);
         game.Game.Wait(3f);
-        PlayUntil(game, "Wave1OrbButton");
-        Summon(game);
-        PlayUntil(game, "Wave1OpenEdit");
-        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
-        PlayUntil(game, "Wave1SelectTowerSlot");
-        game.Game.Tap("TowerSlot_5");
-        game.Game.Click("SelectTowerElementView.OnSelectButtonClick");
-        PlayUntil(game, "Wave1CloseEdit");
-        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+        SummonAndPlace(game, "Wave1", "TowerSlot_5");
 
         PlayUntil(game, "Wave2OpenEdit");
         game.Game.Click("MainMenuView.OnOpenEditButtonClick");
         PlayUntil(game, "Wave2UpgradeButton");
         while (StartedStep(game) == "Wave2UpgradeButton")
         {
-          game.Game.Click(TowerView(5) + ".OnUpgradeButtonClick");
+          game.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
         }
         PlayUntil(game, "Wave2CloseEdit");
         game.Game.Click("MainMenuView.OnCloseEditButtonClick");
@@ -169,15 +154,7 @@ namespace VELTEVEX.Tests
         game.Game.Tap("Path_Floor3");
         Assert.True(game.UserService.IsTutorialFinished("Wave2SkillCast"));
 
-        PlayUntil(game, "Wave3OrbButton");
-        Summon(game);
-        PlayUntil(game, "Wave3OpenEdit");
-        game.Game.Click("MainMenuView.OnOpenEditButtonClick");
-        PlayUntil(game, "Wave3SelectTowerSlot");
-        game.Game.Tap("TowerSlot_2");
-        game.Game.Click("SelectTowerElementView.OnSelectButtonClick");
-        PlayUntil(game, "Wave3CloseEdit");
-        game.Game.Click("MainMenuView.OnCloseEditButtonClick");
+        SummonAndPlace(game, "Wave3", "TowerSlot_2");
         PlayUntil(game, null);
         Assert.True(game.UserService.IsTutorialFinished());
         Assert.Equal(2, game.UserService.UserTowerSlotList.Count(x => x.TowerId > 0));
@@ -200,8 +177,7 @@ namespace VELTEVEX.Tests
         PlayUntil(game, "UpgradeSkillOpenMenu");
         game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
         PlayUntil(game, "UpgradeSkillButton");
-        var skill2 = Object.FindObjectsOfType(typeof(PlayerSkillElementView)).Cast<PlayerSkillElementView>().ToList().FindIndex(x => x.UserPlayerSkill.PlayerSkillId == 2);
-        game.Game.Click("PlayerSkillElementView#" + (skill2 + 1) + ".OnUpgradeButtonClick");
+        game.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
         PlayUntil(game, "UpgradeSkillCloseMenu");
         game.Game.Click("MainMenuView.OnCloseMenuButtonClick");
         PlayUntil(game, null);
@@ -327,7 +303,6 @@ namespace VELTEVEX.Tests
         us.UserData.CurrentWave = 3;
         UserDataDao.Save(us.UserData);
         us.CheckFinishTutorial("Wave1Bubble");
-        Commit(game);
         game.Restart();
 
         var initial = InitialConfigDao.GetAll().First();

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Melsatra;
-using Melsatra.AdsService;
 using Melsatra.MailService;
 using UnityEngine;
 using VELTEVEX.Business;
 using VELTEVEX.Managers;
 using VELTEVEX.Models;
 using VELTEVEX.Services;
+using VELTEVEX.Views;
 using Xunit;
 
 namespace VELTEVEX.Tests
@@ -32,13 +32,6 @@ namespace VELTEVEX.Tests
       _game.Dispose();
     }
 
-    /// <summary>Ads with a video always ready: a test's own call makes an ad play.</summary>
-    private class VideoAds : IAdsService
-    {
-      public bool HasAds(string zoneKey) { return true; }
-      public void PlayAd(string zoneKey, Action<bool> played) { played(true); }
-    }
-
     private Player.Game Game { get { return _game.Game; } }
     private IUserService UserService { get { return _game.UserService; } }
     private static ViewManager ViewManager { get { return SC.Resolve<ViewManager>(); } }
@@ -46,12 +39,6 @@ namespace VELTEVEX.Tests
     private UserAchievement Achievement(string type)
     {
       return UserService.UserAchievementList.First(x => x.Achievement.AchievementType == type);
-    }
-
-    private void Commit()
-    {
-      UserService.CommitUnitOfWork();
-      UserService.CommitDatabase();
     }
 
     /// <summary>Runs the click and answers what it wrote to the console (the URL stand-in logs there).</summary>
@@ -99,10 +86,8 @@ namespace VELTEVEX.Tests
       Achievement("SummonCount").Amount = 2;
       UserAchievementDao.Save(Achievement("SummonCount"));
       UserService.UserData.FreeRetryRemainTime = 600;
-      UserDataDao.Save(UserService.UserData);
-      Commit();
       _game.Restart();
-      SC.Register<IAdsService>(new VideoAds());
+      _game.AddAd();
       Game.Click("WhatsNewPanelView.OnCloseButtonClick");
 
       // No tower yet: the wave is lost and retried through a video.
@@ -113,10 +98,7 @@ namespace VELTEVEX.Tests
       Assert.Equal(1, Achievement("WatchVideo").Amount);
 
       Assert.False(ViewManager.HUDView.AchievementNotice.activeSelf);
-      Game.Click("HUDView.OnGachaButtonClick");
-      Game.Click("TowerGachaPanelView.OnOrbGachaButtonClick");
-      Game.Wait(6f);
-      Game.Click("EarnTowerOverlayView.OnConfirmButtonClick");
+      _game.Summon();
       Game.Click("TowerGachaPanelView.OnCloseButtonClick");
       Assert.Equal(3, Achievement("SummonCount").Amount);
       Assert.True(ViewManager.HUDView.AchievementNotice.activeSelf);
@@ -135,14 +117,14 @@ namespace VELTEVEX.Tests
       Game.Click("HUDView.OnAchievementButtonClick");
       Assert.Contains("AmountText=\"3/3\"", Game.Screen());
       long orbs = UserService.UserData.UserOrb;
-      int row = UserService.UserAchievementList.IndexOf(Achievement("SummonCount")) + 1;
-      Game.Click("AchievementElementView#" + row + ".OnRewardButtonClick");
+      UserAchievement summons = Achievement("SummonCount");
+      _game.Click<AchievementElementView>(x => x.UserAchievement == summons, "OnRewardButtonClick");
       Assert.Equal(orbs + 10, UserService.UserData.UserOrb);
       Assert.Equal(0, Achievement("SummonCount").Amount);
       Assert.Contains("AmountText=\"0/3\"", Game.Screen());
       Assert.False(ViewManager.HUDView.AchievementNotice.activeSelf);
       // A second tap on the stale button pays nothing.
-      Game.Click("AchievementElementView#" + row + ".OnRewardButtonClick");
+      _game.Click<AchievementElementView>(x => x.UserAchievement == summons, "OnRewardButtonClick");
       Assert.Equal(orbs + 10, UserService.UserData.UserOrb);
     }
 
@@ -182,7 +164,6 @@ namespace VELTEVEX.Tests
       damageBuff.Amount = 0.5f;
       damageBuff.RemainWave = 1;
       UserBonusDao.Save(damageBuff);
-      Commit();
       _game.Restart();
       Game.Click("WhatsNewPanelView.OnCloseButtonClick");
       Game.Click("HUDView.OnSettingButtonClick");

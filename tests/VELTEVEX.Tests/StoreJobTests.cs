@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Melsatra;
-using Melsatra.AdsService;
 using UnityEngine;
 using VELTEVEX.Business;
 using VELTEVEX.Managers;
@@ -25,26 +24,21 @@ namespace VELTEVEX.Tests
     /// <summary>Leaves the save as a longer play would have, then boots on it.</summary>
     private static UserService Prepare(TestGame game, Action<UserService> change)
     {
-      var userService = (UserService)game.UserService;
-      change(userService);
-      UserDataDao.Save(userService.UserData);
-      userService.CommitUnitOfWork();
-      userService.CommitDatabase();
+      change((UserService)game.UserService);
       game.Restart();
       return (UserService)game.UserService;
     }
 
-    /// <summary>Every tower at level 3 in a slot, enough to clear wave 5.</summary>
-    private static void PlaceTowers(UserService userService)
+    /// <summary>Towers owned at a level and placed in slots; by default towers 1-4 at level 3, enough to clear wave 5.</summary>
+    private static void PlaceTowers(UserService userService, params (int towerId, int slot, int level)[] towers)
     {
-      int[] slots = { 1, 5, 6, 3 };
-      for (int i = 0; i < slots.Length; i++)
+      foreach (var (towerId, slot, level) in towers.Length > 0 ? towers : new[] { (1, 1, 3), (2, 5, 3), (3, 6, 3), (4, 3, 3) })
       {
-        var userTower = userService.GetUserTower(i + 1);
-        userTower.Level = 3;
+        var userTower = userService.GetUserTower(towerId);
+        userTower.Level = level;
         userTower.GachaLevel = 1;
         UserTowerDao.Save(userTower);
-        userService.AssignTower(userTower, userService.UserTowerSlotList.Single(x => x.Slot == slots[i]));
+        userService.AssignTower(userTower, userService.UserTowerSlotList.Single(x => x.Slot == slot));
       }
     }
 
@@ -54,11 +48,6 @@ namespace VELTEVEX.Tests
       userService.UserData.CurrentWave = 7;
       userService.UserData.NextBonusmanWave = 7;
       PlaceTowers(userService);
-    }
-
-    private static void AddAd()
-    {
-      ((NoAdsService)SC.Resolve<IAdsService>()).AddAdForTest();
     }
 
     private static void OpenStore(TestGame game)
@@ -78,13 +67,6 @@ namespace VELTEVEX.Tests
       }
       // The lose animation, or the NPC walking in.
       game.Game.Wait(8f);
-    }
-
-    /// <summary>"View#n.Handler" for the shown row of that type that matches.</summary>
-    private static string Row<T>(Func<T, bool> match, string handler) where T : Object
-    {
-      var rows = Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
-      return typeof(T).Name + "#" + (rows.FindIndex(x => match(x)) + 1) + "." + handler;
     }
 
     [Fact]
@@ -118,7 +100,7 @@ namespace VELTEVEX.Tests
         Assert.Equal("WaveActive", userService.UserData.ActionType);
 
         PlayWave(game);
-        AddAd();
+        game.AddAd();
         game.Game.Click("LoseWavePanelView.OnTryAgainButtonClick");
         game.Game.Click("TryAgainPanelView.OnTryAgainGemButtonClick");
         Assert.True(Views.CurrencyStorePanelView.IsShowing());
@@ -182,18 +164,11 @@ namespace VELTEVEX.Tests
         var userService = Prepare(game, us =>
         {
           us.UserData.CurrentWave = 11;
-          foreach (var (towerId, slot, level) in new[] { (1, 5, 3), (2, 2, 2), (3, 1, 3) })
-          {
-            var userTower = us.GetUserTower(towerId);
-            userTower.Level = level;
-            userTower.GachaLevel = 1;
-            UserTowerDao.Save(userTower);
-            us.AssignTower(userTower, us.UserTowerSlotList.Single(x => x.Slot == slot));
-          }
+          PlaceTowers(us, (1, 5, 3), (2, 2, 2), (3, 1, 3));
         });
         game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
         PlayWave(game);
-        Assert.Equal(new object[] { "FinishMap", 1 }, new object[] { userService.UserData.ActionType, userService.GetUserMap(1).CompleteCount });
+        Assert.Equal(new object[] { "FinishMap", 1, 11 }, new object[] { userService.UserData.ActionType, userService.GetUserMap(1).CompleteCount, userService.UserData.CurrentWave });
         Assert.Contains("Frost King", Views.FinishMapPanelView.DescriptionText.text);
         game.Game.Click("FinishMapPanelView.OnContinueButtonClick");
         var row = Views.SelectMapPanelView.List.Single();
@@ -224,12 +199,12 @@ namespace VELTEVEX.Tests
         OpenStore(game);
         Assert.Equal(new[] { 101, 102, 103, 104, 105, 106, 107, 108 }, Views.StorePanelView.List.Select(x => x.StoreProduct.StoreProductId));
 
-        game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.StoreProductId == 105, "OnBuyButtonClick"));
+        game.Click<StoreElementView>(x => x.StoreProduct.StoreProductId == 105, "OnBuyButtonClick");
         Assert.Equal(new long[] { 0, 520 }, new[] { userService.UserData.UserGem, userService.UserData.UserCoin });
         Assert.Equal("x500", Views.EarnPanelView.CurrencyAmountText.text);
         game.Game.Click("EarnPanelView.OnConfirmButtonClick");
 
-        game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.StoreProductId == 101, "OnBuyButtonClick"));
+        game.Click<StoreElementView>(x => x.StoreProduct.StoreProductId == 101, "OnBuyButtonClick");
         Assert.Equal(userService.GetUIText("PurchaseFailText"), Views.AlertPanelView.AlertText.text);
         Assert.Equal(0, userService.UserData.UserGem);
         Assert.False(Views.StorePanelView.IsPurchasing);
@@ -247,7 +222,7 @@ namespace VELTEVEX.Tests
       {
         var userService = Prepare(game, us => us.UserData.UserGem = 5);
         OpenStore(game);
-        game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.StoreProductId == 105, "OnBuyButtonClick"));
+        game.Click<StoreElementView>(x => x.StoreProduct.StoreProductId == 105, "OnBuyButtonClick");
 
         var panel = Views.CurrencyStorePanelView;
         Assert.True(panel.IsShowing());
@@ -297,7 +272,7 @@ namespace VELTEVEX.Tests
         var hud = Views.HUDView;
         Assert.False(hud.GameSpeedButton.gameObject.activeSelf);
         OpenStore(game);
-        game.Game.Click(Row<StoreElementView>(x => x.StoreProduct.ProductType == "GameSpeed", "OnBuyButtonClick"));
+        game.Click<StoreElementView>(x => x.StoreProduct.ProductType == "GameSpeed", "OnBuyButtonClick");
         Assert.False(game.UserService.UserStats.EnabledGameSpeed);
         game.Game.Click("AlertPanelView.OnConfirmButtonClick");
 
@@ -385,7 +360,7 @@ namespace VELTEVEX.Tests
       using (var game = new TestGame().BootAfterTutorial())
       {
         var userService = Prepare(game, BonusmanWave);
-        AddAd();
+        game.AddAd();
         foreach (var bonus in userService.BonusList)
         {
           bonus.Weight = bonus.BonusType == "Gem" ? 1 : 0;
@@ -421,7 +396,7 @@ namespace VELTEVEX.Tests
         userService.RetryConfigList[0].GemCost = 0;
         userService.UserData.RetryCount = 0;
         Assert.Equal(0, userService.GetCurrentRetryConfig().GemCost);
-        AddAd();
+        game.AddAd();
         Assert.Equal(10, userService.GetCurrentRetryConfig().GemCost);
         Assert.Equal(1, userService.UserData.RetryCount);
       }

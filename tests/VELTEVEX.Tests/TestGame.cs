@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using Melsatra;
+using Melsatra.AdsService;
 using UnityEngine;
 using VELTEVEX.Business;
 using VELTEVEX.Models;
@@ -27,7 +29,10 @@ namespace VELTEVEX.Tests
       return this;
     }
 
-    /// <summary>Sends the app to the background (which saves) and boots it again on the same save.</summary>
+    /// <summary>
+    /// Sends the app to the background, which saves the user data and commits what was changed
+    /// (so a test prepares a save by changing it, then restarting), and boots again on the save.
+    /// </summary>
     public TestGame Restart()
     {
       Game.Quit();
@@ -43,9 +48,29 @@ namespace VELTEVEX.Tests
         userTutorial.ActionType = "Finished";
         UserTutorialDao.Save(userTutorial);
       }
-      UserService.CommitUnitOfWork();
-      UserService.CommitDatabase();
       return Restart();
+    }
+
+    /// <summary>Clicks the handler of the first shown view of type T that matches.</summary>
+    public void Click<T>(Func<T, bool> match, string handler) where T : Component
+    {
+      var views = UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
+      Game.Click(typeof(T).Name + "#" + (views.IndexOf(views.First(match)) + 1) + "." + handler);
+    }
+
+    /// <summary>Draws with orbs at the gacha button and confirms the tower shown.</summary>
+    public void Summon()
+    {
+      Game.Click("HUDView.OnGachaButtonClick");
+      Game.Click("TowerGachaPanelView.OnOrbGachaButtonClick");
+      Game.Wait(5f);
+      Game.Click("EarnTowerOverlayView.OnConfirmButtonClick");
+    }
+
+    /// <summary>The ads stand-in gets one ad, which plays to the end.</summary>
+    public void AddAd()
+    {
+      ((NoAdsService)SC.Resolve<IAdsService>()).AddAdForTest();
     }
 
     public void Dispose()

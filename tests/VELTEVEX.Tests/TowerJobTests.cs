@@ -45,10 +45,9 @@ namespace VELTEVEX.Tests
       CloseWhatsNew();
     }
 
-    /// <summary>Saves, quits and starts again on the save.</summary>
+    /// <summary>Quits (which saves) and starts again on the save.</summary>
     void Restart()
     {
-      Save();
       _test.Restart();
       CloseWhatsNew();
     }
@@ -59,20 +58,6 @@ namespace VELTEVEX.Tests
       {
         Game.Click("WhatsNewPanelView.OnCloseButtonClick");
       }
-    }
-
-    void Save()
-    {
-      Models.UserDataDao.Save(US.UserData);
-      US.CommitUnitOfWork();
-      US.CommitDatabase();
-    }
-
-    /// <summary>Clicks the handler of the shown view of type T that matches.</summary>
-    void Click<T>(Func<T, bool> match, string handler) where T : Component
-    {
-      var views = Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
-      Game.Click(typeof(T).Name + "#" + (views.IndexOf(views.First(match)) + 1) + "." + handler);
     }
 
     static T Shown<T>(Func<T, bool> match) where T : Component
@@ -98,7 +83,7 @@ namespace VELTEVEX.Tests
       Game.Tap("TowerSlot_1");
       Assert.Equal(MenuType.Edit, VM.MainMenuView.CurrentMenuType);
       Assert.True(VM.SelectTowerPanelView.IsShowing());
-      Click<SelectTowerElementView>(x => x.UserTower.TowerId == 1, "OnSelectButtonClick");
+      _test.Click<SelectTowerElementView>(x => x.UserTower.TowerId == 1, "OnSelectButtonClick");
       Assert.Equal(1, Slot(1).TowerId);
       Assert.False(VM.SelectTowerPanelView.IsShowing());
       Assert.Equal("1/6", VM.MainMenuView.EditModeText.text);
@@ -111,10 +96,10 @@ namespace VELTEVEX.Tests
       Restart();
       Assert.Equal(MenuType.TowerSetup, VM.MainMenuView.CurrentMenuType);
       Game.Tap("TowerSlot_2");
-      Click<SelectTowerElementView>(x => x.UserTower.TowerId == 1, "OnSelectButtonClick");
+      _test.Click<SelectTowerElementView>(x => x.UserTower.TowerId == 1, "OnSelectButtonClick");
       Assert.Equal(new[] { 0, 1 }, new[] { Slot(1).TowerId, Slot(2).TowerId });
 
-      Click<TowerView>(x => x.UserTowerSlot.Slot == 2, "OnRemoveButtonClick");
+      _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 2, "OnRemoveButtonClick");
       Assert.Equal(0, Slot(2).TowerId);
       Assert.Null(US.GetUserTowerSlot(US.GetUserTower(1)));
     }
@@ -128,13 +113,13 @@ namespace VELTEVEX.Tests
       Game.Click("MainMenuView.OnOpenEditButtonClick");
       var popover = Popover(VM.TowerListView.TowerViewList[4]);
 
-      Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+      _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
       Assert.Equal("50", popover.UpgradeCostText.text);
-      Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+      _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
       Assert.Equal(new long[] { 2, 40 }, new long[] { US.GetUserTower(1).Level, US.UserData.UserCoin });
 
       US.EarnCoin(10);
-      Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+      _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
       Assert.Equal(new long[] { 3, 0 }, new long[] { US.GetUserTower(1).Level, US.UserData.UserCoin });
       Assert.Equal("Lv. 3", popover.TowerLevelText.text);
       Assert.True(popover.MaxContainer.activeSelf);
@@ -158,9 +143,9 @@ namespace VELTEVEX.Tests
       Assert.Equal("0/2", owned.SkillLevelText.text);
       Assert.True(panel.GlowDot.activeSelf);
 
-      Click<TowerCollectionElementView>(x => x.UserTower.TowerId == 2, "OnTowerButtonClick");
+      _test.Click<TowerCollectionElementView>(x => x.UserTower.TowerId == 2, "OnTowerButtonClick");
       Assert.False(VM.TowerDetailPanelView.IsShowing());
-      Click<TowerCollectionElementView>(x => x.UserTower.TowerId == 1, "OnTowerButtonClick");
+      _test.Click<TowerCollectionElementView>(x => x.UserTower.TowerId == 1, "OnTowerButtonClick");
       var detail = VM.TowerDetailPanelView;
       Assert.Equal("Archer", detail.TowerNameText.text);
       Assert.False(owned.NewIcon.activeSelf);
@@ -217,14 +202,14 @@ namespace VELTEVEX.Tests
       US.UserData.UserCoin = 250;
       US.UserData.UserGem = 5;
       Game.Click("MainMenuView.OnOpenMenuButtonClick");
-      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 3, "OnUpgradeButtonClick");
-      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
-      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 4, "OnUpgradeButtonClick");
+      _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 3, "OnUpgradeButtonClick");
+      _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
+      _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 4, "OnUpgradeButtonClick");
       Assert.Equal(new long[] { 1, 2, 0, 0 }, new long[] { US.GetUserPlayerSkill(3).Level, US.GetUserPlayerSkill(2).Level, US.GetUserPlayerSkill(4).Level, US.UserData.UserCoin });
       Assert.False(VM.CurrencyStorePanelView.IsShowing());
 
       // Level 3 of the fireball costs 10 gems.
-      Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
+      _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
       Assert.Equal(2, US.GetUserPlayerSkill(2).Level);
       Assert.Equal(5, US.UserData.UserGem);
       Assert.True(VM.CurrencyStorePanelView.IsShowing());
@@ -237,7 +222,7 @@ namespace VELTEVEX.Tests
       Game.Wait(6f);
       var target = VM.MapView.EnemyViewList.First(x => !x.IsDead() && x.Enemy.EnemyType == "Small");
       target.name = "Target";
-      Click<SkillButtonView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnSkillButtonClick");
+      _test.Click<SkillButtonView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnSkillButtonClick");
       Assert.Same(US.GetUserPlayerSkill(2), US.UserData.SelectedPlayerSkill);
       Game.Tap("Target");
       Game.Wait(1.5f);
@@ -270,7 +255,7 @@ namespace VELTEVEX.Tests
       var goblin = Shown<EnemyCollectionElementView>(x => x.UserEnemy.EnemyId == 1);
       Assert.True(goblin.NewIcon.activeSelf);
 
-      Click<EnemyCollectionElementView>(x => x.UserEnemy.EnemyId == 1, "OnEnemyButtonClick");
+      _test.Click<EnemyCollectionElementView>(x => x.UserEnemy.EnemyId == 1, "OnEnemyButtonClick");
       var detail = VM.EnemyDetailPanelView;
       Assert.Equal(new[] { "Goblin", "Small", "A quick thief that hits stones." }, new[] { detail.EnemyNameText.text, detail.EnemyTypeText.text, detail.EnemyDescriptionText.text });
       Assert.False(goblin.NewIcon.activeSelf);
@@ -355,7 +340,7 @@ namespace VELTEVEX.Tests
       CastFireball();
       var skill = US.GetUserPlayerSkill(2);
 
-      Click<SkillButtonView>(x => x.UserPlayerSkill == skill, "OnSkillButtonClick");
+      _test.Click<SkillButtonView>(x => x.UserPlayerSkill == skill, "OnSkillButtonClick");
       Assert.Null(US.UserData.SelectedPlayerSkill);
 
       // The open menu stops time, so the cooldown waits.
@@ -368,7 +353,7 @@ namespace VELTEVEX.Tests
       Assert.Equal("Cooldown", skill.ActionType);
       Game.Wait(2f);
       Assert.Equal("Idle", skill.ActionType);
-      Click<SkillButtonView>(x => x.UserPlayerSkill == skill, "OnSkillButtonClick");
+      _test.Click<SkillButtonView>(x => x.UserPlayerSkill == skill, "OnSkillButtonClick");
       Assert.Same(skill, US.UserData.SelectedPlayerSkill);
     }
   }

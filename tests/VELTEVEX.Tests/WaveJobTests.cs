@@ -45,9 +45,6 @@ namespace VELTEVEX.Tests
         UserService.SetUserObstacleHealth(userObstacle, obstacles ? userObstacle.Obstacle.Health : 0);
       }
       UserService.UserData.CurrentWave = wave;
-      UserDataDao.Save(UserService.UserData);
-      UserService.CommitUnitOfWork();
-      UserService.CommitDatabase();
       _game.Restart();
       _game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
     }

@@ -8,7 +8,6 @@ using VELTEVEX.Models;
 using VELTEVEX.Services;
 using VELTEVEX.Views;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace VELTEVEX.Tests
 {

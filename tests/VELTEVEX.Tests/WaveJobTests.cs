@@ -3,7 +3,6 @@ using System.Linq;
 using Melsatra;
 using UnityEngine;
 using VELTEVEX.Managers;
-using VELTEVEX.Models;
 using VELTEVEX.Services;
 using VELTEVEX.Views;
 using Xunit;

@@ -12,7 +12,7 @@ namespace SQLite4Unity3d
   /// <summary>
   /// One open database file. Every command joins the open transaction, if any.
   /// </summary>
-  public class SQLiteConnection : IDisposable
+  public class SQLiteConnection
   {
     private SqliteConnection _connection;
     private SqliteTransaction _transaction;
@@ -157,11 +157,6 @@ namespace SQLite4Unity3d
         _transaction = null;
       }
       _connection.Dispose();
-    }
-
-    public void Dispose()
-    {
-      Close();
     }
 
     private SqliteCommand CreateCommand(string sql, params object[] args)

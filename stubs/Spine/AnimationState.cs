@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime (namespace Spine): skeleton tint and flip, clips, and the AnimationState that plays them on UnityEngine.PlayerLoop.Tick.
+// Stand-in for the Spine runtime (namespace Spine): the skeleton's flip, clips, and the AnimationState that plays them on UnityEngine.PlayerLoop.Tick.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,16 +7,10 @@ namespace Spine
 {
   public class Skeleton
   {
-    public float R = 1, G = 1, B = 1, A = 1;
     public float ScaleX = 1;
 
-    public void SetColor(Color color)
-    {
-      R = color.r;
-      G = color.g;
-      B = color.b;
-      A = color.a;
-    }
+    /// <summary>Nothing is drawn here, so the tint is not kept.</summary>
+    public void SetColor(Color color) { }
   }
 
   /// <summary>A clip: its length in seconds and its events, sorted by time.</summary>

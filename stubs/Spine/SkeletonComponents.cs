@@ -48,11 +48,10 @@ namespace Spine.Unity
     }
   }
 
-  /// <summary>UI skeleton; like SkeletonAnimation, on Time.unscaledDeltaTime when unscaledTime is set.</summary>
+  /// <summary>UI skeleton; its clips run on Time.deltaTime, or Time.unscaledDeltaTime when unscaledTime is set.</summary>
   public class SkeletonGraphic : MaskableGraphic
   {
     public SkeletonDataAsset skeletonDataAsset;
-    public float timeScale = 1;
     public bool unscaledTime;
     private AnimationState _state;
 
@@ -61,7 +60,7 @@ namespace Spine.Unity
       get
       {
         return _state ?? (_state = new AnimationState(this, () => skeletonDataAsset,
-          () => (unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * timeScale));
+          () => unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime));
       }
     }
   }

@@ -55,8 +55,6 @@ namespace UnityEngine
         foreach (var c in go.GetComponentsInChildren(type, false)) found.Add(c);
       return found.ToArray();
     }
-
-    public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
   }
 
   /// <summary>A scene node: name, tag, active state, components and a Transform.</summary>
@@ -65,8 +63,6 @@ namespace UnityEngine
     static readonly List<GameObject> _all = new List<GameObject>();
     internal readonly List<Component> Components = new List<Component>();
     bool _activeSelf = true;
-
-    public GameObject() : this("New Game Object") { }
 
     public GameObject(string name)
     {

@@ -10,11 +10,6 @@ namespace UnityEngine
     public Vector2(float x, float y) { this.x = x; this.y = y; }
 
     public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-
-    public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-    public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-    public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")"; }
   }
 
   public struct Vector3
@@ -51,8 +46,6 @@ namespace UnityEngine
       return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
     }
 
-    internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-
     internal static Vector3 Cross(Vector3 a, Vector3 b)
     {
       return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -62,8 +55,6 @@ namespace UnityEngine
     public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
     public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
     public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-
-    public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
   }
 
   /// <summary>Rotation; Euler angles in Unity's order (z, then x, then y), degrees in [0, 360).</summary>

@@ -9,15 +9,14 @@ namespace UnityEngine
     public bool enabled { get; set; } = true;
   }
 
-  /// <summary>A box of size around center, in its transform's space (scaled, rotation ignored).</summary>
+  /// <summary>A box of size around its transform's position (scaled, rotation ignored).</summary>
   public class BoxCollider : Collider
   {
-    public Vector3 center { get; set; }
     public Vector3 size { get; set; } = Vector3.one;
 
     internal void Bounds(out Vector3 min, out Vector3 max)
     {
-      Vector3 c = transform.TransformPoint(center), s = Vector3.Scale(transform.lossyScale, size) * 0.5f;
+      Vector3 c = transform.position, s = Vector3.Scale(transform.lossyScale, size) * 0.5f;
       var h = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
       min = c - h;
       max = c + h;
@@ -40,7 +39,6 @@ namespace UnityEngine
   {
     public Collider collider { get; internal set; }
     public Transform transform { get { return collider == null ? null : collider.transform; } }
-    public Vector3 point { get; internal set; }
     public float distance { get; internal set; }
   }
 
@@ -87,7 +85,7 @@ namespace UnityEngine
       {
         box.Bounds(out var min, out var max);
         if (Enter(origin, d, min, max, out float t) && t <= maxDistance)
-          hits.Add(new RaycastHit { collider = box, point = origin + d * t, distance = t });
+          hits.Add(new RaycastHit { collider = box, distance = t });
       }
       return hits.ToArray();
     }

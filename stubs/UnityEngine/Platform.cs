@@ -9,7 +9,7 @@ namespace UnityEngine
 {
   public enum SystemLanguage { English = 10, ChineseSimplified = 40, ChineseTraditional = 41 }
 
-  public enum KeyCode { None = 0, Escape = 27 }
+  public enum KeyCode { Escape = 27 }
 
   public static class Application
   {
@@ -54,7 +54,6 @@ namespace UnityEngine
     public static float deltaTime { get; internal set; }
     public static float unscaledDeltaTime { get; internal set; }
     public static float time { get; internal set; }
-    public static float unscaledTime { get; internal set; }
     public static float timeScale { get; set; } = 1f;
   }
 
@@ -74,11 +73,10 @@ namespace UnityEngine
       _tapPosition = screenPosition;
     }
 
-    /// <summary>Next frame only: GetKeyDown(key) and GetKeyUp(key) are true.</summary>
+    /// <summary>Next frame only: GetKeyUp(key) is true.</summary>
     public static void PressKey(KeyCode key) { _pendingKeys.Add(key); }
 
     public static bool GetMouseButtonDown(int button) { return button == 0 && _tap; }
-    public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
     public static bool GetKeyUp(KeyCode key) { return _keys.Contains(key); }
 
     internal static void BeginFrame()
@@ -135,12 +133,10 @@ namespace UnityEngine
 
     public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
-    public static string GetString(string key, string defaultValue)
+    public static string GetString(string key)
     {
-      return Values.TryGetValue(key, out var v) && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
+      return Values.TryGetValue(key, out var v) && v.StartsWith("s:") ? v.Substring(2) : "";
     }
-
-    public static string GetString(string key) { return GetString(key, ""); }
 
     public static void SetString(string key, string value) { Values[key] = "s:" + value; }
 

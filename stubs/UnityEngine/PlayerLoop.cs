@@ -39,7 +39,6 @@ namespace UnityEngine
       Time.deltaTime = deltaTime * Time.timeScale;
       _realTime += deltaTime;
       _scaledTime += Time.deltaTime;
-      Time.unscaledTime = (float)_realTime;
       Time.time = (float)_scaledTime;
       Input.BeginFrame();
 
@@ -85,7 +84,7 @@ namespace UnityEngine
       _scaledTime = _realTime = _fixedAccum = 0;
       _frame = 0;
       Time.timeScale = 1;
-      Time.deltaTime = Time.unscaledDeltaTime = Time.time = Time.unscaledTime = 0;
+      Time.deltaTime = Time.unscaledDeltaTime = Time.time = 0;
       Input.Clear();
       Resources.Clear();
       PlayerPrefs.Forget();
@@ -98,14 +97,6 @@ namespace UnityEngine
     {
       foreach (var b in _behaviours.ToArray())
         if (!b.Destroyed && b.gameObject.activeInHierarchy) Send(b, "OnApplicationPause", paused);
-    }
-
-    /// <summary>The player is closing: OnApplicationQuit on every behaviour of an active GameObject, then PlayerPrefs are written.</summary>
-    public static void SendApplicationQuit()
-    {
-      foreach (var b in _behaviours.ToArray())
-        if (!b.Destroyed && b.gameObject.activeInHierarchy) Send(b, "OnApplicationQuit");
-      PlayerPrefs.Save();
     }
 
     static void Guard(Action action)

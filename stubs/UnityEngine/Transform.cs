@@ -113,7 +113,7 @@ namespace UnityEngine
     public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 
     /// <summary>Unity's default 100 x 100 size; nothing here lays out UI.</summary>
-    public Rect rect { get { return new Rect(-50f, -50f, 100f, 100f); } }
+    public Rect rect { get { return new Rect { height = 100f }; } }
 
     public Vector2 offsetMin { get; set; }
     public Vector2 offsetMax { get; set; }
@@ -122,8 +122,6 @@ namespace UnityEngine
   /// <summary>A 2D rectangle.</summary>
   public struct Rect
   {
-    public Rect(float x, float y, float width, float height) { this.height = height; }
-
-    public float height { get; }
+    public float height { get; internal set; }
   }
 }

@@ -18,19 +18,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-  public delegate void UnityAction();
-
-  /// <summary>A list of listeners called by Invoke.</summary>
+  /// <summary>An event whose listeners the editor would set; the scene here sets none.</summary>
   public class UnityEvent
   {
-    readonly List<UnityAction> _listeners = new List<UnityAction>();
-
-    public void AddListener(UnityAction call) { _listeners.Add(call); }
-
-    public void Invoke()
-    {
-      foreach (var call in _listeners.ToArray()) call();
-    }
+    public void Invoke() { }
   }
 }
 
@@ -64,7 +55,6 @@ namespace UnityEngine.UI
 
   public class Button : Selectable
   {
-    /// <summary>Listeners the scene wires; nothing here clicks it but the caller.</summary>
     public UnityEvent onClick { get; } = new UnityEvent();
   }
 

@@ -62,51 +62,38 @@ namespace DG.Tweening
 
     public static Tweener DOScaleX(this Transform target, float endValue, float duration)
     {
-      return To(target, duration, () => target.localScale.x, v =>
-      {
-        Vector3 s = target.localScale;
-        s.x = v;
-        target.localScale = s;
-      }, endValue);
+      return ToAxis(target, duration, () => target.localScale, v => target.localScale = v, true, endValue);
     }
 
     public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
     {
-      return To(target, duration, () => target.localPosition.x, v =>
-      {
-        Vector3 p = target.localPosition;
-        p.x = v;
-        target.localPosition = p;
-      }, endValue);
+      return ToAxis(target, duration, () => target.localPosition, v => target.localPosition = v, true, endValue);
     }
 
     public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
     {
-      return To(target, duration, () => target.localPosition.y, v =>
-      {
-        Vector3 p = target.localPosition;
-        p.y = v;
-        target.localPosition = p;
-      }, endValue);
+      return ToAxis(target, duration, () => target.localPosition, v => target.localPosition = v, false, endValue);
     }
 
     public static Tweener DOMoveX(this Transform target, float endValue, float duration)
     {
-      return To(target, duration, () => target.position.x, v =>
-      {
-        Vector3 p = target.position;
-        p.x = v;
-        target.position = p;
-      }, endValue);
+      return ToAxis(target, duration, () => target.position, v => target.position = v, true, endValue);
     }
 
     public static Tweener DOMoveY(this Transform target, float endValue, float duration)
     {
-      return To(target, duration, () => target.position.y, v =>
+      return ToAxis(target, duration, () => target.position, v => target.position = v, false, endValue);
+    }
+
+    /// <summary>Tweens the x (or else y) of the vector that get reads and set writes.</summary>
+    private static Tweener ToAxis(Transform target, float duration, Func<Vector3> get, Action<Vector3> set, bool x, float endValue)
+    {
+      return To(target, duration, () => x ? get().x : get().y, v =>
       {
-        Vector3 p = target.position;
-        p.y = v;
-        target.position = p;
+        Vector3 p = get();
+        if (x) p.x = v;
+        else p.y = v;
+        set(p);
       }, endValue);
     }
 

@@ -72,10 +72,5 @@ namespace VELTEVEX.Models
       var dbObject = Map(userStats);
       dbObject.Save();
     }
-    
-    public static void Remove(this Business.UserStats userStats) {
-      var dbObject = Map(userStats);
-      dbObject.Remove();
-    }
   }
 }

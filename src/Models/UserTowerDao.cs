@@ -59,10 +59,5 @@ namespace VELTEVEX.Models
       var dbObject = Map(userTower);
       dbObject.Save();
     }
-    
-    public static void Remove(this Business.UserTower userTower) {
-      var dbObject = Map(userTower);
-      dbObject.Remove();
-    }
   }
 }

@@ -10,7 +10,7 @@ namespace VELTEVEX.Models
   {
 
     /// <summary>
-    /// Holds the rows known to this class by id, so that Save and Remove act on the loaded row
+    /// Holds the rows known to this class by id, so that Save acts on the loaded row
     /// object. It is empty until GetAll or Create runs.
     /// </summary>
     private static Dictionary<int, DB.UserTowerSlot> _dbObjectDictionary = new Dictionary<int, DB.UserTowerSlot>();
@@ -57,11 +57,6 @@ namespace VELTEVEX.Models
     public static void Save(this Business.UserTowerSlot userTowerSlot) {
       var dbObject = Map(userTowerSlot);
       dbObject.Save();
-    }
-    
-    public static void Remove(this Business.UserTowerSlot userTowerSlot) {
-      var dbObject = Map(userTowerSlot);
-      dbObject.Remove();
     }
   }
 }

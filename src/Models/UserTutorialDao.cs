@@ -10,7 +10,7 @@ namespace VELTEVEX.Models
   {
 
     /// <summary>
-    /// Holds the rows known to this class by id, so that Save and Remove act on the loaded row
+    /// Holds the rows known to this class by id, so that Save acts on the loaded row
     /// object. It is empty until GetAll or Create runs.
     /// </summary>
     private static Dictionary<int, DB.UserTutorial> _dbObjectDictionary = new Dictionary<int, DB.UserTutorial>();
@@ -59,11 +59,6 @@ namespace VELTEVEX.Models
     public static void Save(this Business.UserTutorial userTutorial) {
       var dbObject = Map(userTutorial);
       dbObject.Save();
-    }
-    
-    public static void Remove(this Business.UserTutorial userTutorial) {
-      var dbObject = Map(userTutorial);
-      dbObject.Remove();
     }
   }
 }

@@ -10,7 +10,7 @@ namespace VELTEVEX.Models
   {
 
     /// <summary>
-    /// Holds the rows known to this class by id, so that Save and Remove act on the loaded row
+    /// Holds the rows known to this class by id, so that Save acts on the loaded row
     /// object. It is empty until GetAll or Create runs.
     /// </summary>
     private static Dictionary<int, DB.UserWave> _dbObjectDictionary = new Dictionary<int, DB.UserWave>();
@@ -61,11 +61,6 @@ namespace VELTEVEX.Models
     public static void Save(this Business.UserWave userWave) {
       var dbObject = Map(userWave);
       dbObject.Save();
-    }
-    
-    public static void Remove(this Business.UserWave userWave) {
-      var dbObject = Map(userWave);
-      dbObject.Remove();
     }
   }
 }

@@ -7,10 +7,10 @@
 -- * Obstacles "Obstacle_2", "Obstacle_3", "Obstacle_7": the suffix is the Waypoint_<n> the obstacle
 --   blocks (MapView.IsBlocked). Blocking 2 and 3 keeps Middle/Hero enemies off Waypoint_1 and _4.
 -- * Enemies 1 Small, 2 Middle (summons 5), 3 Hero (map boss, FreezeTower), 4 Special, 5 Static.
---   Prefabs Enemy1Attack, Enemy2Attack, Enemy3Attack, Enemy3Skill; sprites enemy_1..enemy_5.
--- * Towers 1 Common Normal, 2 Rare Buff, 3 Epic Normal, 4 Legendary Special (bundle tower).
---   Prefabs Tower1Attack, Tower3Attack, Tower1Skill, Tower3Skill, Tower4Skill; Textures/Tower/tower_<id>.
--- * Player skills 2 and 3 have prefabs PlayerSkill2, PlayerSkill3. Map images Textures/map_1, map_2.
+-- * Towers 1 Common Normal, 2 Rare Buff, 3 Epic Normal, 4 Legendary Special (bundle tower),
+--   5 and 6 Rare Special (Stun, DefenceBreak).
+-- * The scene has the effect prefabs Tower<id>Attack, Tower<id>Skill, Enemy<id>Attack, Enemy<id>Skill
+--   and PlayerSkill<id> for ids up to 20. Map images Textures/map_1, map_2.
 -- * Ranges are map-local units (TowerView: slot localPosition to enemy localPosition; EnemyView:
 --   enemy to obstacle localPosition). Enemy-skill target range is measured from the enemy to the
 --   TowerView's own localPosition (0 under its slot), hence the hero skill range of 20.
@@ -212,7 +212,7 @@ INSERT INTO "store_product_bundle" ("store_product_id", "coin_amount", "gem_amou
 INSERT INTO "salesman_offer" ("salesman_offer_id", "offer_type", "coin_converesion_rate", "min_coin_cost", "max_coin_cost", "weight") VALUES
 (1, 'Gem', 100, 50, 1000, 1), (2, 'Orb', 50, 50, 1000, 1);
 
--- The bonusman leaves out the last offer, so at least two rows. Buff amounts are whole multiples (x2).
+-- The bonusman leaves out its previous offer, so at least two rows. Buff amounts are whole multiples (x2).
 INSERT INTO "bonus" ("bonus_id", "bonus_type", "base_amount", "factor", "wave_count", "duration", "weight") VALUES
 (1, 'Coin', 100, 0.1, 0, 0, 1), (2, 'Orb', 10, 0, 0, 0, 1), (3, 'Gem', 5, 0, 0, 0, 1),
 (4, 'DamageBuff', 1, 0, 3, 0, 1), (5, 'EarnCoinBuff', 1, 0, 3, 0, 1);

@@ -28,7 +28,6 @@ namespace VELTEVEX.Views
 
         public void Init(VELTEVEX.Business.UserTower userTower)
         {
-            ClearDisposables();
             UserTower = userTower;
 
             TowerAnimator.Init(UserTower.TowerId, "IdleUI");
@@ -78,12 +77,6 @@ namespace VELTEVEX.Views
         {
             SoundManager.PlayButtonGeneral();
             Init(UserService.GetNextTower(UserTower));
-        }
-
-        public override void Close()
-        {
-            ClearDisposables();
-            base.Close();
         }
 
         #endregion

@@ -11,7 +11,6 @@ namespace Melsatra.Data
   {
     private readonly SQLiteConnection _connection;
     private readonly List<IDataAccessObject> _dirtyList = new List<IDataAccessObject>();
-    private readonly HashSet<IDataAccessObject> _dirtySet = new HashSet<IDataAccessObject>(ReferenceEqualityComparer.Instance);
 
     public UnitOfWork(SQLiteConnection connection)
     {
@@ -20,7 +19,7 @@ namespace Melsatra.Data
 
     public void RegisterDirty(IDataAccessObject dbObject)
     {
-      if (_dirtySet.Add(dbObject))
+      if (!_dirtyList.Contains(dbObject))
       {
         _dirtyList.Add(dbObject);
       }
@@ -36,7 +35,6 @@ namespace Melsatra.Data
         _connection.Update(dbObject);
       }
       _dirtyList.Clear();
-      _dirtySet.Clear();
     }
   }
 }

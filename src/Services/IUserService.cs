@@ -10,10 +10,10 @@ namespace VELTEVEX.Services {
 	/// </summary>
 	public interface IUserService {
 		List<UserAchievement> UserAchievementList { get; }
-		void UpdateAchievementAmount(string achievementType, long amount = 1);
+		void UpdateAchievementAmount(string achievementType, long amount);
 		bool CanCollectUserAchievementReward(UserAchievement userAchievement);
 		void CollectUserAchievementReward(UserAchievement userAchievement);
-		float UserBonusDamage { get; set; }
+		float UserBonusDamage { get; }
 		UserBonus GetUserBonus(string bonusType);
 		void AddUserBonus(Bonus bonus);
 		Enemy GetEnemy(int enemyId);
@@ -24,10 +24,10 @@ namespace VELTEVEX.Services {
 		void UnlockUserEnemy(UserEnemy userEnemy);
 		void ReadUserEnemy(UserEnemy userEnemy);
 		bool IsTargetEnemySkill(string enemySkillType);
-		string CurrentLanguage { get; set; }
+		string CurrentLanguage { get; }
 		void SetLanguage(string language);
 		string GetTowerText(string towerTextType, int towerId);
-		string GetEnemyText(string enemyTextType, int enemyId = 0);
+		string GetEnemyText(string enemyTextType, int enemyId);
 		string GetUIText(string uiTextName);
 		string GetOtherText(string otherTextType, int referenceId);
 		List<Map> MapList { get; }
@@ -47,7 +47,7 @@ namespace VELTEVEX.Services {
 		UserPlayerSkill GetUserPlayerSkill(int playerSkillId);
 		UserPlayerSkill GetNextWaveUnlockPlayerSkill();
 		void UpgradeUserPlayerSkill(UserPlayerSkill userPlayerSkill);
-		void ActivatePlayerSkill(UserPlayerSkill userPlayerSkill, int referenceId = 0);
+		void ActivatePlayerSkill(UserPlayerSkill userPlayerSkill, int referenceId);
 		void SelectUserPlayerSkill(UserPlayerSkill userPlayerSkill);
 		void UpdatePlayerSkill(UserPlayerSkill userPlayerSkill);
 		bool CanUpgradeUnlockedPlayerSkill();
@@ -79,7 +79,7 @@ namespace VELTEVEX.Services {
 		float GetUserTowerSkillSpeed(UserTowerSlot userTowerSlot);
 		bool IsCritical(UserTowerSlot userTowerSlot);
 		void AddToBuffTowerList(UserTower buffTower, List<UserTowerSlot> userTowerSlotList);
-		List<GachaInfo> GachaTowerPiece(string currencyType, long currencyAmount, string rarity = "Common", int specificTowerId = 0);
+		List<GachaInfo> GachaTowerPiece(string currencyType, long currencyAmount, string rarity, int specificTowerId = 0);
 		Dictionary<string, UserTutorial> UserTutorialDict { get; }
 		UserTutorial GetUserTutorial(string tutorialName);
 		bool CheckStartTutorial(string tutorialName);
@@ -124,7 +124,7 @@ namespace VELTEVEX.Services {
 		void MarkUsedCheat();
 		void EnableGameSpeed();
 		void UpdateEnemyKillCount(int count);
-		void TapjoyTrackEvent(string tapjoyEvent, int value = 1, string type = "");
+		void TapjoyTrackEvent(string tapjoyEvent, int value, string type);
 		UserData UserData { get; }
 		void UpdateSignOutTime();
 		bool CanSpendCurrency(string currencyType, long amount);
@@ -136,7 +136,7 @@ namespace VELTEVEX.Services {
 		void EarnGem(long amount);
 		void EarnOrb(long amount);
 		void LoseWave();
-		void Retry(int retryWave, bool waveBonus = false);
+		void Retry(int retryWave, bool waveBonus);
 		void RefreshFreeRetryCooldown();
 		void UpdateGameAction(string actionType);
 		float GetGeneralConfig(string key);

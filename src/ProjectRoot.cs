@@ -72,25 +72,7 @@ namespace VELTEVEX
         yield return null;
       }
 
-      bool firstLaunch = InitUser(userService);
-
-      SoundManager.Init();
-
-      ViewManager.ShowSpawnPoolParentViews();
-      ViewManager.Init(PreviousVersion());
-
-      UpdateManager.Init(firstLaunch);
-      userService.CommitUnitOfWork();
-      userService.CommitDatabase();
-      _started = true;
-    }
-
-    /// <summary>
-    /// The steps after preload: the language, the user's rows (InitUserTutorial last, as it may reset
-    /// the others), then CheckFirstLaunch, whose answer is returned.
-    /// </summary>
-    public static bool InitUser(UserService userService)
-    {
+      // InitUserTutorial runs last: on an unfinished tutorial it resets what the others made.
       userService.InitLanguage();
       userService.InitUserTower();
       userService.InitUserTowerSlot();
@@ -104,7 +86,17 @@ namespace VELTEVEX
       userService.InitUserAchievement();
       userService.InitUserData();
       userService.InitUserTutorial();
-      return userService.CheckFirstLaunch();
+      bool firstLaunch = userService.CheckFirstLaunch();
+
+      SoundManager.Init();
+
+      ViewManager.ShowSpawnPoolParentViews();
+      ViewManager.Init(PreviousVersion());
+
+      UpdateManager.Init(firstLaunch);
+      userService.CommitUnitOfWork();
+      userService.CommitDatabase();
+      _started = true;
     }
 
     /// <summary>

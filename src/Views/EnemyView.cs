@@ -285,6 +285,7 @@ namespace VELTEVEX.Views
             RefreshDebuff();
 
             _dead = false;
+            _dieCountdown = 0;
             _cantarget = true;
             _health = _baseHealth = enemyWave.Health;
             var x = UnityEngine.Random.Range(-7, 8);

@@ -257,6 +257,33 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
+    public void AnEnemyOfTheNextWaveDoesNotDieOnItsOwnWhereALostWaveLeftAStaticEnemy()
+    {
+      // Wave 9's Middle enemies summon Static enemies, which die on their own 15 s after they come;
+      // the wave is lost while some are counting down, and their objects go back to the pool.
+      Play(9, false);
+      var staticEnemy = WaitForEnemy(5);
+      _game.Game.Wait(14.5f);
+      Assert.False(staticEnemy.IsDead());
+      _game.Game.Wait(1f);
+      Assert.True(staticEnemy.IsDead());
+      for (int i = 0; i < 120 && UserService.UserData.ActionType != "WaveLose"; i++)
+      {
+        _game.Game.Wait(1f);
+      }
+      _game.Game.Wait(7f);
+      _game.Game.Click("LoseWavePanelView.OnTimeWarpButtonClick");
+      _game.Game.Click("TimeWarpPanelView.OnFirstWaveButtonClick");
+      _game.Game.Click("MainMenuView.OnStartWaveButtonClick");
+      for (int i = 0; i < 120 && UserService.UserData.ActionType == "WaveActive"; i++)
+      {
+        _game.Game.Wait(1f);
+      }
+      Assert.Equal("WaveLose", UserService.UserData.ActionType);
+      Assert.Equal(1, UserService.UserData.CurrentWave);
+    }
+
+    [Fact]
     public void ObstaclesKeepTheirHealthIntoTheNextWaveAndAcrossARestart()
     {
       Play(1, true, 5, 1, 1, 3);

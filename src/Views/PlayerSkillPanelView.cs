@@ -41,8 +41,7 @@ namespace VELTEVEX.Views
       AddDisposable(PropertyWeakSubscription.Subscribe<UserData, long>(UserService.UserData, () => UserService.UserData.UserGem, OnCurrencyChanged));
       OnCurrencyChanged();
       RefreshLanguage();
-      // Delayed so the scroll rect is looked up after the panel is laid out.
-      Invoke("EnableScrollRect", 0.1F);
+      EnableScrollRect();
     }
     
     public void EnableScrollRect()

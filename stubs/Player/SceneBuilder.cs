@@ -96,6 +96,7 @@ namespace Player
         view.gameObject.SetActive(false);
         field.SetValue(viewManager, view);
       }
+      Child(viewManager.PlayerSkillPanelView.gameObject, "ScrollView", Vector2.zero, 0f).AddComponent<ToggleScrollRect>();
       root.PopoverManager = Single<PopoverManager>("PopoverManager", canvas.transform);
       root.CharacterManager = Single<CharacterManager>("CharacterManager", viewManager.MapView.transform);
       BuildMap(viewManager.MapView);
@@ -345,10 +346,6 @@ namespace Player
       if (component is SkeletonGraphic)
       {
         ((SkeletonGraphic)component).skeletonDataAsset = Clips(go.GetComponent<SkeletonAnimator>());
-      }
-      if (type == typeof(PlayerSkillPanelView))
-      {
-        Child(go, "ScrollView", Vector2.zero, 0f).AddComponent<ToggleScrollRect>();
       }
       if (type.Assembly == GameAssembly)
       {

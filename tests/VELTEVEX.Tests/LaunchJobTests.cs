@@ -176,6 +176,8 @@ namespace VELTEVEX.Tests
         Assert.Equal(3, game.UserService.UserTowerDict[1].Level);
         PlayUntil(game, "UpgradeSkillOpenMenu");
         game.Game.Click("MainMenuView.OnOpenMenuButtonClick");
+        // The skill list does not scroll from UpgradeSkillCoinBubble finished to UpgradeSkillCloseMenu finished.
+        Assert.False(Views.PlayerSkillPanelView.GetComponentInChildren<ToggleScrollRect>().enabled);
         PlayUntil(game, "UpgradeSkillButton");
         game.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
         PlayUntil(game, "UpgradeSkillCloseMenu");
@@ -184,6 +186,7 @@ namespace VELTEVEX.Tests
         Assert.Equal(2, game.UserService.GetUserPlayerSkill(2).Level);
         Assert.True(game.UserService.UserTutorialDict.Values.All(x => x.ActionType == "Finished"));
         Assert.Equal("WaveActive", game.UserService.UserData.ActionType);
+        Assert.Empty(PlayerLoop.Exceptions);
       }
     }
     [Fact]

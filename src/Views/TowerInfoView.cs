@@ -48,7 +48,6 @@ namespace VELTEVEX.Views
             RarityBackground.color = ViewManager.GetRarityColor(UserTower.Tower.Rarity);
             TowerNameText.text = UserService.GetTowerText("Name", UserTower.TowerId);
             SkillNameText.text = ViewManager.GetTowerSkillName(UserTower);
-            SkillDescriptionText.text = ViewManager.GetTowerSkillDescription(UserTower);
             ViewManager.UpdateGachaLevelStarList(UserTower.GachaLevel, SkillLevelStarList);
 
             // Upgrades from the tower popover change the level while the card is open.
@@ -64,6 +63,7 @@ namespace VELTEVEX.Views
         {
             TowerLevelText.text = UserService.GetUIText("LevelText") + " " + UserTower.Level;
             AttackDescriptionText.text = ViewManager.GetTowerAttackDescription(UserTower);
+            SkillDescriptionText.text = ViewManager.GetTowerSkillDescription(UserTower);
         }
 
         public override void Close()

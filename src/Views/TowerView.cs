@@ -412,6 +412,7 @@ namespace VELTEVEX.Views
             }
             UserService.RemoveTower(UserTowerSlot);
             ViewManager.MapView.HideTowerRange();
+            ViewManager.MainMenuView.UpdateEditModeText();
         }
 
         public void UpdateBuffTower()

@@ -102,13 +102,15 @@ namespace VELTEVEX.Tests
       _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 2, "OnRemoveButtonClick");
       Assert.Equal(0, Slot(2).TowerId);
       Assert.Null(US.GetUserTowerSlot(US.GetUserTower(1)));
+      Assert.Equal("0/6", VM.MainMenuView.EditModeText.text);
     }
 
     [Fact]
     public void J12_UpgradeButtonSpendsItsCostUpToMax()
     {
-      Start(1, 1);
+      Start(1, 1, 2);
       US.AssignTower(US.GetUserTower(1), Slot(5));
+      US.AssignTower(US.GetUserTower(2), Slot(1));
       US.UserData.UserCoin = 60;
       Game.Click("MainMenuView.OnOpenEditButtonClick");
       var popover = Popover(VM.TowerListView.TowerViewList[4]);
@@ -124,6 +126,13 @@ namespace VELTEVEX.Tests
       Assert.Equal("Lv. 3", popover.TowerLevelText.text);
       Assert.True(popover.MaxContainer.activeSelf);
       Assert.False(popover.UpgradeButton.gameObject.activeSelf);
+
+      // The open info card of the Buff tower 2 follows its upgrade: +10% at attack 1, +20% at attack 2.
+      Game.Tap("TowerSlot_1");
+      Assert.Contains("+<color=#1ED1D8>10%", VM.TowerInfoView.SkillDescriptionText.text);
+      US.EarnCoin(30);
+      _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 1, "OnUpgradeButtonClick");
+      Assert.Contains("+<color=#1ED1D8>20%", VM.TowerInfoView.SkillDescriptionText.text);
     }
 
     [Fact]

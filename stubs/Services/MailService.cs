@@ -1,7 +1,10 @@
-// Stand-in for the mail server (Melsatra.MailService): the mails are held in memory, none until a
-// test adds one.
+// Stand-in for the mail server (Melsatra.MailService): the mailbox is the file mail.json in the save
+// folder (Application.persistentDataPath), a JSON list of mails; no file means no mail.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
 
 namespace Melsatra.MailService
 {
@@ -27,26 +30,22 @@ namespace Melsatra.MailService
   {
     public static MailService Instance { get; } = new MailService();
 
-    private readonly List<MailInfo> _mails = new List<MailInfo>();
-
-    /// <summary>For tests: puts a mail into the mailbox.</summary>
-    public void AddMail(MailInfo mailInfo)
-    {
-      _mails.Add(mailInfo);
-    }
+    private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "mail.json"); } }
 
     internal List<MailInfo> GetMails()
     {
-      return new List<MailInfo>(_mails);
+      return File.Exists(FilePath) ? JsonSerializer.Deserialize<List<MailInfo>>(File.ReadAllText(FilePath)) : new List<MailInfo>();
     }
 
-    /// <summary>Removes the mail and answers it, or null when no mail has that id.</summary>
+    /// <summary>Takes the mail out of the file and answers it, or null when no mail has that id.</summary>
     public void RemoveMail(string mailId, Action<MailInfo> onRemoved)
     {
-      MailInfo mailInfo = _mails.Find(x => x.MailId == mailId);
+      List<MailInfo> mails = GetMails();
+      MailInfo mailInfo = mails.Find(x => x.MailId == mailId);
       if (mailInfo != null)
       {
-        _mails.Remove(mailInfo);
+        mails.Remove(mailInfo);
+        File.WriteAllText(FilePath, JsonSerializer.Serialize(mails));
       }
       onRemoved(mailInfo);
     }

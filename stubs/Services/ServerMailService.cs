@@ -1,5 +1,5 @@
-// Stand-in for the mail server's list service (ServerMailService): it answers the mails held in
-// memory by Melsatra.MailService.MailService.
+// Stand-in for the mail server's list service (ServerMailService): it answers the mails in the
+// mailbox file kept by Melsatra.MailService.MailService.
 using System;
 using System.Collections.Generic;
 using Melsatra.MailService;
@@ -8,7 +8,7 @@ namespace VELTEVEX.Services
 {
   public class ServerMailService
   {
-    /// <summary>Answers the mails now in the mailbox; there is no server to refresh from.</summary>
+    /// <summary>Answers the mails now in the mailbox file; there is no server to refresh from.</summary>
     public void GetMailList(Action<List<MailInfo>> onLoaded, bool refresh)
     {
       onLoaded(MailService.Instance.GetMails());

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Melsatra;
 using Melsatra.MailService;
 using UnityEngine;
@@ -21,14 +22,9 @@ namespace VELTEVEX.Tests
   public class SettingsJobTests : IDisposable
   {
     private readonly TestGame _game = new TestGame();
-    private readonly List<string> _mailIds = new List<string>();
 
     public void Dispose()
     {
-      foreach (string mailId in _mailIds)
-      {
-        MailService.Instance.RemoveMail(mailId, mailInfo => { });
-      }
       _game.Dispose();
     }
 
@@ -58,11 +54,15 @@ namespace VELTEVEX.Tests
       return log.ToString();
     }
 
-    private void AddMail(string title, params MailRewardInfo[] rewards)
+    /// <summary>Writes the mailbox file of the save folder.</summary>
+    private void WriteMails(params MailInfo[] mails)
     {
-      var mail = new MailInfo { MailId = Guid.NewGuid().ToString("N"), Title = title, Message = title + " message", RewardList = rewards.ToList() };
-      _mailIds.Add(mail.MailId);
-      MailService.Instance.AddMail(mail);
+      File.WriteAllText(Path.Combine(_game.Folder, "mail.json"), JsonSerializer.Serialize(mails));
+    }
+
+    private static MailInfo Mail(string title, params MailRewardInfo[] rewards)
+    {
+      return new MailInfo { MailId = title, Title = title, Message = title + " message", RewardList = rewards.ToList() };
     }
 
     private static MailRewardInfo Reward(string type, long value)
@@ -227,9 +227,8 @@ namespace VELTEVEX.Tests
     [Fact]
     public void J25_ServerMailListsCollectsTheFirstRewardAndKeepsAMailWhoseRemovalFails()
     {
-      AddMail("Gift", Reward("gem", 5), Reward("coin", 100));
-      AddMail("Sorry", Reward("coin", 50));
       OpenSettings();
+      WriteMails(Mail("Gift", Reward("gem", 5), Reward("coin", 100)), Mail("Sorry", Reward("coin", 50)));
       Game.Click("SettingPanelView.OnServerMailButtonClick");
       string screen = Game.Screen();
       Assert.Contains("MailCountText=\"2 / 30\"", screen);
@@ -245,7 +244,7 @@ namespace VELTEVEX.Tests
       Assert.DoesNotContain("\"Gift\"", screen);
 
       // The server lost the other mail meanwhile: the removal answers null and the row stays.
-      MailService.Instance.RemoveMail(_mailIds[1], mailInfo => { });
+      File.Delete(Path.Combine(_game.Folder, "mail.json"));
       Game.Click("ServerMailElementView#1.OnRewardButtonClick");
       Assert.Equal(coins, UserService.UserData.UserCoin);
       Assert.Contains("MailCountText=\"1 / 30\"", Game.Screen());
@@ -306,12 +305,8 @@ namespace VELTEVEX.Tests
     [Fact]
     public void MailRewardTypesPayTheirCurrencyAndUnknownTypesPayNothing()
     {
-      AddMail("a", Reward("coin", 7));
-      AddMail("b", Reward("learning", 3));
-      AddMail("c", Reward("gem_no_ads", 4));
-      AddMail("d", Reward("ticket", 9));
-      AddMail("e");
       OpenSettings();
+      WriteMails(Mail("a", Reward("coin", 7)), Mail("b", Reward("learning", 3)), Mail("c", Reward("gem_no_ads", 4)), Mail("d", Reward("ticket", 9)), Mail("e"));
       Game.Click("SettingPanelView.OnServerMailButtonClick");
       UserData user = UserService.UserData;
       long coins = user.UserCoin, orbs = user.UserOrb, gems = user.UserGem;

@@ -55,6 +55,20 @@ namespace Player
       { "PlayerSkillElementView.UpgradeButton", typeof(HoldPressButton) },
     };
 
+    /// <summary>Fixed labels, in their view's UITextList: RefreshLanguage words them from ui_text by their name.</summary>
+    static readonly HashSet<string> FixedLabels = new HashSet<string>
+    {
+      "LoseWavePanelView.NewRecordText", "SelectMapElementView.NormalMapClearText", "SelectMapElementView.HardMapClearText",
+      "PlayerSkillElementView.UpgradeText", "SettingPanelView.ENText", "SettingPanelView.ZHTWText", "SettingPanelView.ZHCNText",
+    };
+
+    /// <summary>Labels whose holder the name does not give: they show while it does.</summary>
+    static readonly Dictionary<string, string> LabelHolders = new Dictionary<string, string>
+    {
+      { "TryAgainPanelView.TryAgainFreeRemainTimeText", "TryAgainFreeBlock" },
+      { "TransitionOverlayView.HeroEnemyNameText", "HeroAttackContainer" },
+    };
+
     readonly Dictionary<Type, Component> _scene = new Dictionary<Type, Component>();
     readonly Dictionary<string, Camera> _cameras = new Dictionary<string, Camera>();
     readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
@@ -247,6 +261,10 @@ namespace Player
           {
             field.SetValue(component, value);
           }
+          if (FixedLabels.Contains(component.GetType().Name + "." + field.Name))
+          {
+            ((BaseUIView)component).UITextList.Add((Text)value);
+          }
         }
       }
     }
@@ -290,25 +308,23 @@ namespace Player
     }
 
     /// <summary>
-    /// A label ("FooText" or "FooBarText" beside "FooButton" or "FooContainer") sits on that object,
-    /// so it hides with it.
+    /// A label ("FooText" or "FooBarText" beside "FooButton" or "FooContainer", or as LabelHolders
+    /// says) sits on that object, so it hides with it.
     /// </summary>
     static GameObject LabelParent(Component owner, string name)
     {
       string stem = name.EndsWith("Text") ? name.Substring(0, name.Length - 4) : "";
-      while (stem.Length > 0)
+      string holderName;
+      object holder = LabelHolders.TryGetValue(owner.GetType().Name + "." + name, out holderName) ? owner.GetType().GetField(holderName).GetValue(owner) : null;
+      while (holder == null && stem.Length > 0)
       {
         var button = owner.GetType().GetField(stem + "Button");
         var container = owner.GetType().GetField(stem + "Container");
-        object holder = (button == null ? null : button.GetValue(owner)) ?? (container == null ? null : container.GetValue(owner));
-        if (holder != null)
-        {
-          return holder is Component ? ((Component)holder).gameObject : (GameObject)holder;
-        }
+        holder = (button == null ? null : button.GetValue(owner)) ?? (container == null ? null : container.GetValue(owner));
         // "BundleRemainTime" is tried as "BundleRemain", then "Bundle".
         stem = stem.Substring(0, Math.Max(0, Array.FindLastIndex(stem.ToCharArray(), char.IsUpper)));
       }
-      return owner.gameObject;
+      return holder == null ? owner.gameObject : holder is Component ? ((Component)holder).gameObject : (GameObject)holder;
     }
 
     /// <summary>Adds the component (a concrete one for a base type), what the code expects beside it, and fills it.</summary>

@@ -176,6 +176,7 @@ namespace VELTEVEX.Tests
       Assert.Equal("zhCN", PlayerPrefs.GetString("language"));
       Assert.Contains("DamageBuffText=\"伤害 +50%\"", screen);
       Assert.Contains("MusicText=\"音乐:开\" SoundText=\"音效:开\"", screen);
+      Assert.Contains("ENText=\"英文\" ZHTWText=\"繁体中文\" ZHCNText=\"简体中文\"", screen);
       Assert.Equal("button_blue", ViewManager.SettingPanelView.ZHCNBackground.sprite.name);
       Assert.Equal("button_green", ViewManager.SettingPanelView.ENBackground.sprite.name);
 

@@ -89,6 +89,7 @@ namespace VELTEVEX.Tests
         PlayWave(game);
         game.Game.Click("LoseWavePanelView.OnTryAgainButtonClick");
         Assert.Equal(new[] { false, true, false, true }, new[] { panel.TryAgainFreeButton.gameObject.activeSelf, panel.TryAgainFreeBlock.activeSelf, panel.TryAgainVideoButton.gameObject.activeSelf, panel.TryAgainGemButton.gameObject.activeSelf });
+        Assert.Contains("TryAgainFreeRemainTimeText=\"", game.Game.Screen());
         game.Game.Click("TryAgainPanelView.OnTryAgainVideoButtonClick");
         Assert.True(Views.NoAdsPanelView.IsShowing());
         Assert.Equal("WaveLose", userService.UserData.ActionType);
@@ -169,7 +170,9 @@ namespace VELTEVEX.Tests
         PlayWave(game);
         Assert.Equal(new object[] { "FinishMap", 1, 11 }, new object[] { userService.UserData.ActionType, userService.GetUserMap(1).CompleteCount, userService.UserData.CurrentWave });
         Assert.Contains("Frost King", Views.FinishMapPanelView.DescriptionText.text);
+        Assert.DoesNotContain("HeroEnemyNameText", game.Game.Screen());
         game.Game.Click("FinishMapPanelView.OnContinueButtonClick");
+        Assert.Contains("NormalMapClearText=\"Cleared\"", game.Game.Screen());
         var row = Views.SelectMapPanelView.List.Single();
         Assert.True(row.HardMapButton.gameObject.activeSelf);
 

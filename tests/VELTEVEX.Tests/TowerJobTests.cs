@@ -180,11 +180,13 @@ namespace VELTEVEX.Tests
       Assert.Equal(new[] { 1, 1, 1 }, new[] { US.UserStats.OrbGachaCount, US.UserStats.OrbGachaRareCount, US.UserStats.GemGachaEpicCount });
       // The first orb draw is sequence 1; the epic pool is tower 3 alone while the bundle of tower 4 is live.
       Assert.True(US.GetUserTower(1).GachaLevel > 0 && US.GetUserTower(3).GachaLevel > 0);
+      Assert.Equal("Ice Mage", VM.EarnTowerOverlayView.TowerNameText.text);
 
-      Game.Click("TowerGachaPanelView.OnGemGachaEpicButtonClick");
+      Game.Click("TowerGachaPanelView.OnOrbGachaButtonClick");
       Assert.False(VM.EarnTowerOverlayView.IsShowing());
       Assert.True(VM.CurrencyStorePanelView.IsShowing());
-      Assert.Equal(1, US.UserStats.GemGachaEpicCount);
+      Assert.Equal("Not enough Orbs", VM.CurrencyStorePanelView.TitleText.text);
+      Assert.Equal(1, US.UserStats.OrbGachaCount);
     }
 
     [Fact]

@@ -249,7 +249,7 @@ namespace VELTEVEX.Tests
       Assert.Equal("WaveLose", UserService.UserData.ActionType);
       _game.Game.Wait(7f);
 
-      Assert.Contains("LoseWavePanelView TitleText=\"Wave 1\" TryAgainBonusText=\"Retry with +50% damage\"", _game.Game.Screen());
+      Assert.Contains("LoseWavePanelView TitleText=\"Wave 1\" NewRecordText=\"New record!\" TryAgainBonusText=\"Retry with +50% damage\"", _game.Game.Screen());
       Assert.Empty(Map.EnemyViewList);
       _game.Restart();
       Assert.Contains("LoseWavePanelView TitleText=\"Wave 1\"", _game.Game.Screen());

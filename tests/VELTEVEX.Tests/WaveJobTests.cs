@@ -260,8 +260,10 @@ namespace VELTEVEX.Tests
     public void AnEnemyOfTheNextWaveDoesNotDieOnItsOwnWhereALostWaveLeftAStaticEnemy()
     {
       // Wave 9's Middle enemies summon Static enemies, which die on their own 15 s after they come;
-      // the wave is lost while some are counting down, and their objects go back to the pool.
+      // the wave is lost while some are counting down, and their objects go back to the pool. The
+      // seed fixes the enemies' paths, so the first Static enemy counts down before the loss.
       Play(9, false);
+      UnityEngine.Random.InitState(1);
       var staticEnemy = WaitForEnemy(5);
       _game.Game.Wait(14.5f);
       Assert.False(staticEnemy.IsDead());

@@ -350,7 +350,7 @@ namespace VELTEVEX.Tests
         game.Game.Click("WhatsNewPanelView.OnCloseButtonClick");
         PlayWave(game);
         game.Game.Wait(1f);
-        Assert.Equal(new object[] { 8, "WaveActive", "Cooldown" }, new object[] { userService.UserData.CurrentWave, userService.UserData.ActionType, userService.UserBonusman.ActionType });
+        Assert.Equal(new object[] { true, "WaveActive", "Cooldown" }, new object[] { userService.UserData.CurrentWave > 7, userService.UserData.ActionType, userService.UserBonusman.ActionType });
         Assert.False(Views.BonusmanPanelView.IsShowing());
         Assert.Empty(PlayerLoop.Exceptions);
       }

@@ -21,9 +21,13 @@ namespace VELTEVEX.Tests
 
     public IUserService UserService { get { return SC.Resolve<IUserService>(); } }
 
-    /// <summary>Boots the game and runs it past the loading screen (LoadOthers runs 1 s in).</summary>
+    /// <summary>
+    /// Boots the game and runs it past the loading screen (LoadOthers runs 1 s in); the random
+    /// picks (enemy paths, chances) start from one seed, so a test plays the same every run.
+    /// </summary>
     public TestGame Boot()
     {
+      UnityEngine.Random.InitState(0);
       Game.Boot(Folder);
       Game.Wait(3f);
       return this;

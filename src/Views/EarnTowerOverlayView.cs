@@ -127,6 +127,8 @@ namespace VELTEVEX.Views
             {
                 _currentGachaInfo = gachaInfo;
                 _currentUserTower = gachaInfo.UserTower;
+                TargetPieceTowerIcon.sprite = TowerIcon.sprite = ViewManager.GetTowerSprite(_currentUserTower);
+                TowerNameText.text = UserService.GetTowerText("Name", _currentUserTower.TowerId);
                 Swirl.gameObject.SetActive(true);
                 yield return new WaitForSecondsRealtime(0.2f);
 
@@ -167,8 +169,6 @@ namespace VELTEVEX.Views
         IEnumerator UnlockNewTowerAnimation()
         {
             RarityBackground.color = ViewManager.GetRarityColor(_currentUserTower.Tower.Rarity);
-            TowerIcon.sprite = ViewManager.GetTowerSprite(_currentUserTower);
-            TowerNameText.text = UserService.GetTowerText("Name", _currentUserTower.TowerId);
             TowerRarityBanner.sprite = ViewManager.UIAtlas.GetSprite($"banner_tower_{_currentUserTower.Tower.Rarity.ToLower()}_large");
             // Moving these to the end of the sibling list draws the rotating background and then
             // the icon above the other children.
@@ -229,8 +229,6 @@ namespace VELTEVEX.Views
             GachaLevelBanner.gameObject.SetActive(false);
             RarityBackground.color = ViewManager.GetRarityColor(_currentUserTower.Tower.Rarity);
             TargetPieceRarityBackground.color = ViewManager.GetRarityColor(_currentUserTower.Tower.Rarity);
-            TargetPieceTowerIcon.sprite = TowerIcon.sprite = ViewManager.GetTowerSprite(_currentUserTower);
-            TowerNameText.text = UserService.GetTowerText("Name", _currentUserTower.TowerId);
             TargetPieceGlow.color = new Color(1f, 1f, 1f, 0f);
             TowerRarityBanner.sprite = ViewManager.UIAtlas.GetSprite($"banner_tower_{_currentUserTower.Tower.Rarity.ToLower()}_large");
 

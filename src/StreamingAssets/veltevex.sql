@@ -272,6 +272,7 @@ INSERT INTO "ui_text" ("ui_text_name", "text_en", "text_zhtw", "text_zhcn") VALU
 ('StoreProductBundlePanelText2', '{0}% OFF', '{0}% 折扣', '{0}% 折扣'),
 ('USDText', '${0}', '${0}', '${0}'),
 ('UnlockAtWaveText', 'Unlocks at wave {0}', '第 {0} 波解鎖', '第 {0} 波解锁'),
+('UnlockText', 'Unlock', '解鎖', '解锁'),
 ('UnlockedText', 'Unlocked {0}/{1}', '已解鎖 {0}/{1}', '已解锁 {0}/{1}'),
 ('UpgradeText', 'Upgrade', '升級', '升级'),
 ('WaveText', 'Wave {0}', '第 {0} 波', '第 {0} 波'),

@@ -59,7 +59,7 @@ namespace Player
     static readonly HashSet<string> FixedLabels = new HashSet<string>
     {
       "LoseWavePanelView.NewRecordText", "SelectMapElementView.NormalMapClearText", "SelectMapElementView.HardMapClearText",
-      "PlayerSkillElementView.UpgradeText", "SettingPanelView.ENText", "SettingPanelView.ZHTWText", "SettingPanelView.ZHCNText",
+      "PlayerSkillElementView.UpgradeText", "PlayerSkillElementView.UnlockText", "SettingPanelView.ENText", "SettingPanelView.ZHTWText", "SettingPanelView.ZHCNText",
     };
 
     /// <summary>Labels whose holder the name does not give: they show while it does.</summary>

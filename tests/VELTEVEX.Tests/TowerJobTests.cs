@@ -213,6 +213,7 @@ namespace VELTEVEX.Tests
       US.UserData.UserCoin = 250;
       US.UserData.UserGem = 5;
       Game.Click("MainMenuView.OnOpenMenuButtonClick");
+      Assert.Equal("Unlock", Shown<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 3).UnlockText.text);
       _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 3, "OnUpgradeButtonClick");
       _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 2, "OnUpgradeButtonClick");
       _test.Click<PlayerSkillElementView>(x => x.UserPlayerSkill.PlayerSkillId == 4, "OnUpgradeButtonClick");

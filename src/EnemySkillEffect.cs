@@ -55,7 +55,7 @@ public class EnemySkillEffect : MonoBehaviour
         {
             _targetPosition = _target.position;
             // Track target
-            float duration = (_targetPosition - transform.position).magnitude * travelSpeed / 500;
+            float duration = (_targetPosition - transform.position).magnitude / travelSpeed;
             // Opposite easing on X and Y bends the path into an arc; which axis eases first
             // depends on whether the target is below.
             transform.DOMoveX(_targetPosition.x, duration).SetEase(_targetPosition.y < transform.position.y ? Ease.OutQuad : Ease.InQuad);

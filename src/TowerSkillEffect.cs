@@ -94,11 +94,11 @@ public class TowerSkillEffect : MonoBehaviour
             _targetPosition = targetPosition;
             if (_target != null)
             {
-                _fromRight = _target.transform.position.x > transform.position.x;
+                _fromRight = transform.position.x > _target.transform.position.x;
             }
             else
             {
-                _fromRight = _targetPosition.x > transform.position.x;
+                _fromRight = transform.position.x > _targetPosition.x;
             }
             // Same countdown rule as tower shots: 0.2 s at travelSpeed 400, 0.8 s at 100.
             _updateSortingOrderCountdown = 0.2f * (400f / travelSpeed);
@@ -166,7 +166,8 @@ public class TowerSkillEffect : MonoBehaviour
             if (_target != null && _target.CanTarget())
             {
                 TriggerSkillEffect(_target);
-                _target.AttachImpactEffect(impactEffect, _target.transform);
+                // With ImpactEffectOnEnemies, TriggerSkillEffect has attached the effect already.
+                if (!ImpactEffectOnEnemies) _target.AttachImpactEffect(impactEffect, _target.transform);
             }
             else if (impactEffect != null)
             {
@@ -215,10 +216,12 @@ public class TowerSkillEffect : MonoBehaviour
                 }
                 break;
             case AOEType.ForwardSquare:
-                // Box centre lies one impact radius ahead along the aim, so it reaches from the
-                // tower to twice the radius; 49.875 is three quarters of the 66.5 unit scale.
+                // Box centre lies one impact radius ahead along the aim, and the box is turned so
+                // its long side runs along the aim, so it reaches from the tower to twice the
+                // radius; 49.875 is three quarters of the 66.5 unit scale.
                 hitColliders = Physics.OverlapBox(transform.position + _targetDir.normalized * UserTower.TowerSkill.ImpactRadius * 66.5f, 
-                    new Vector3(49.875f, UserTower.TowerSkill.ImpactRadius * 66.5f));
+                    new Vector3(49.875f, UserTower.TowerSkill.ImpactRadius * 66.5f),
+                    Quaternion.AngleAxis(Mathf.Atan2(_targetDir.y, _targetDir.x) * Mathf.Rad2Deg - 90f, Vector3.forward));
 
                 foreach (var hitCollider in hitColliders)
                 {

@@ -185,10 +185,11 @@ namespace VELTEVEX.Managers
         {
             lock (_updateJobLock)
             {
-                // Jobs run while the lock is held, so a job that adds or clears jobs changes the
-                // dictionary mid-enumeration and throws.
-                foreach (Job job in _updateJobDict.Values)
+                // Jobs run over a copy of the keys, so a job may add or clear jobs; a job cleared
+                // during the pass does not run, one added runs from the next pass.
+                foreach (int key in new List<int>(_updateJobDict.Keys))
                 {
+                    Job job = _updateJobDict[key];
                     if (job != null)
                     {
                         job();

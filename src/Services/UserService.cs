@@ -1336,6 +1336,7 @@ namespace VELTEVEX.Services {
 				UserTowerSlot originalTowerSlot = GetUserTowerSlot(userTower);
 				if (originalTowerSlot != null) { // exchange tower
 					RemoveFromBuffTowerList(originalTowerSlot.UserTower);
+					RemoveFromBuffTowerList(userTowerSlot.UserTower);
 					originalTowerSlot.UserTower = userTowerSlot.UserTower;
 					originalTowerSlot.TowerId = userTowerSlot.TowerId;
 					
@@ -2001,14 +2002,14 @@ namespace VELTEVEX.Services {
 		}
 		
 		/// <summary>
-		/// A free, ad-based retry is skipped when ads are available or the ad service is missing,
+		/// A free, ad-based retry is skipped when no ad is available or the ad service is missing,
 		/// and jumps to the first retry that costs gems. Counts past the table use the last entry.
 		/// </summary>
 		public RetryConfig GetCurrentRetryConfig() {
 			RetryConfig retryConfig = RetryConfigList.FirstOrDefault(x => x.RetryCount == UserData.RetryCount);
 			if (retryConfig != null) {
 				if (retryConfig.GemCost == 0) {
-					if (AdsService == null || AdsService.HasAds(VELTEVEXApplicationDetails.CurrentDetails.DefaultAdZoneKey)) {
+					if (AdsService == null || !AdsService.HasAds(VELTEVEXApplicationDetails.CurrentDetails.DefaultAdZoneKey)) {
 						retryConfig = RetryConfigList.First(x => x.GemCost > 0);
 						UserData.RetryCount = retryConfig.RetryCount;
 						UserDataDao.Save(UserData);

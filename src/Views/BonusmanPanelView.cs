@@ -148,7 +148,6 @@ namespace VELTEVEX.Views
 				AdsService.PlayAd(VELTEVEXApplicationDetails.CurrentDetails.DefaultAdZoneKey, (bool played) => {
 					SoundManager.Resume();
 					HandleAdsWatched();
-					UserService.UpdateAchievementAmount("WatchVideo", 1);
 				});
 				// Fallback: after 2 real seconds the reward is granted even if the ad callback has
 				// not arrived; WatchingAds makes the second call a no-op.
@@ -169,7 +168,6 @@ namespace VELTEVEX.Views
 				// Setting the Leave action triggers OnActionTypeChanged, which starts the close
 				// before the earn panel opens.
 				UserService.UpdateBonusmanAction("Leave", false);
-				UserService.UpdateAchievementAmount("WatchVideo", 1);
 				HandleClose();
 				switch(UserBonusman.Bonus.BonusType)
 				{

@@ -60,6 +60,7 @@ namespace VELTEVEX.Views
 			glitterObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
 			glitterObject.transform.localScale = Vector3.one;
 
+			ProductFlagText.gameObject.SetActive(true);
 			switch(storeProduct.FlagType)
 			{
 				case "BestValue":
@@ -74,8 +75,6 @@ namespace VELTEVEX.Views
 					break;
 				default:
 					ProductFlag.gameObject.SetActive(false);
-					// Only the default case hides the flag text, so a view reused from a flagged
-					// product keeps its text hidden.
 					ProductFlagText.gameObject.SetActive(false);
 					break;
 			}

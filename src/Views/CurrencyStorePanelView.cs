@@ -50,12 +50,12 @@ namespace VELTEVEX.Views
 			var bestValueProductList = UserService.StoreProductList.Where(x => x.ProductType == currencyType).OrderByDescending(x => x.Amount).FirstOrDefault();
 			if(ableProductList != null)
 			{
-				List.Add(CreateElementView(ableProductList, true));
+				List.Add(CreateElementView(ableProductList, false));
 			}
 			if(bestValueProductList != null)
 			{
 				// When both queries find the same product it appears twice.
-				List.Add(CreateElementView(bestValueProductList, false));
+				List.Add(CreateElementView(bestValueProductList, true));
 			}
 			RefreshLanguage();
 		}

@@ -125,6 +125,7 @@ namespace VELTEVEX.Views
             // button.
             foreach (var gachaInfo in _gachaInfoList)
             {
+                ResetAnimationObject();
                 _currentGachaInfo = gachaInfo;
                 _currentUserTower = gachaInfo.UserTower;
                 TargetPieceTowerIcon.sprite = TowerIcon.sprite = ViewManager.GetTowerSprite(_currentUserTower);

@@ -962,8 +962,8 @@ namespace VELTEVEX.Views
                                 else if (EnemySkill.EnemySkillType == "SummonForward")
                                 {
                                     Vector3 distance = _targetWaypoint.position - transform.position;
-                                    // The summoned enemy is placed 0.8 of a step toward the next
-                                    // waypoint, but never past that waypoint.
+                                    // The summoned enemy is placed 0.8 of a map unit (66.5 world
+                                    // units) toward the next waypoint, but never past that waypoint.
                                     Vector3 targetPosition = transform.position + distance.normalized * 66.5f * 0.8f;
                                     if ((targetPosition - transform.position).magnitude > (_targetWaypoint.transform.position - transform.position).magnitude)
                                     {

@@ -866,9 +866,8 @@ namespace VELTEVEX.Views
             SoundManager.PlayShootFireball();
           }
 
-          // The effect is chosen from the selected skill while the trigger uses the skill saved at
-          // tap time.
-          var playerSkillEffect = EffectManager.SpawnPlayerSkill("PlayerSkill" + UserData.SelectedPlayerSkill.PlayerSkillId, position);
+          // The effect and the trigger both use the skill saved at tap time.
+          var playerSkillEffect = EffectManager.SpawnPlayerSkill("PlayerSkill" + _currentUserPlayerSkill.PlayerSkillId, position);
           // The skill is charged only when the effect reports that it triggered.
           if (playerSkillEffect.TriggerEffect(this, _currentUserPlayerSkill, position))
           {

@@ -51,12 +51,12 @@ namespace VELTEVEX.Views
             _playerPopover.SmirkBubble.DOFade(1.0f, 0.4f).SetUpdate(true).SetEase(Ease.OutBack);
 
             SoundManager.Play("sfx_emoji");
-            yield return new WaitForSeconds(2.0f);
+            yield return new WaitForSecondsRealtime(2.0f);
 
             _playerPopover.SmirkBubble.transform.DOScale(0.5f, 0.4f).SetUpdate(true).SetEase(Ease.OutBack);
             _playerPopover.SmirkBubble.DOFade(0.0f, 0.4f).SetUpdate(true).SetEase(Ease.OutBack);
 
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSecondsRealtime(0.5f);
             UserService.CompleteWave();
         }
 

@@ -23,8 +23,7 @@ namespace VELTEVEX.Views {
             MailTitleText.text = MailInfo.Title;
             MailMessageText.text = MailInfo.Message;
 
-            // With an empty reward list the icon's active state is left as it was, which matters
-            // when a pooled element is reused.
+            // With an empty reward list the icon is hidden, also when a pooled element is reused.
             if (MailInfo.RewardList.Count > 0)
             {
                 MailRewardInfo mailRewardInfo = MailInfo.RewardList[0];
@@ -50,6 +49,10 @@ namespace VELTEVEX.Views {
                         MailCurrencyIcon.gameObject.SetActive(false);
                         break;
                 }
+            }
+            else
+            {
+                MailCurrencyIcon.gameObject.SetActive(false);
             }
 
             UpdateScrollRect();

@@ -111,7 +111,7 @@ namespace VELTEVEX.Views
                         TowerAnimator.StopAnimation();
                         // A buff tower returns straight to its looping buff clip instead of Idle,
                         // because that clip shows the buff as active.
-                        if (UserTower.Tower.TowerType == "Buff") {
+                        if (UserTower != null && UserTower.Tower.TowerType == "Buff") {
                             StartTowerBuff();
                         } else {
                             TowerAnimator.PlayAnimation("Idle", true);
@@ -393,9 +393,9 @@ namespace VELTEVEX.Views
                 UserService.UpgradeTower(UserTower);
                 
                 // During this tutorial step, once the player cannot afford another upgrade, the
-                // tutorial moves on to closing edit mode. The check reads the upgrade after
-                // UpgradeTower has run.
-                if(UserService.IsTutorialStarted("Wave2UpgradeButton") && !UserService.CanSpendCurrency(UserTower.NextTowerUpgrade.UpgradeCurrencyType, UserTower.NextTowerUpgrade.UpgradeCurrencyAmount)){
+                // tutorial moves on to closing edit mode; so it does at the top level, where no
+                // upgrade is left. The check reads the upgrade after UpgradeTower has run.
+                if(UserService.IsTutorialStarted("Wave2UpgradeButton") && (UserTower.NextTowerUpgrade == null || !UserService.CanSpendCurrency(UserTower.NextTowerUpgrade.UpgradeCurrencyType, UserTower.NextTowerUpgrade.UpgradeCurrencyAmount))){
                     UserService.CheckFinishTutorial("Wave2UpgradeButton");
                     UserService.CheckStartTutorial("Wave2CloseEdit");
                 }

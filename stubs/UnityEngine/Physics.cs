@@ -64,16 +64,39 @@ namespace UnityEngine
 
     public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents)
     {
+      return OverlapBox(center, halfExtents, Quaternion.identity);
+    }
+
+    /// <summary>
+    /// Every box that overlaps the query box turned by orientation: no axis of either box
+    /// separates them (exact for the turns about z that the game makes).
+    /// </summary>
+    public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation)
+    {
+      Vector3 right = new Vector3(1f, 0f, 0f), up = new Vector3(0f, 1f, 0f);
+      Vector3[] own = { orientation * right, orientation * up, orientation * Vector3.forward };
+      Vector3[] axes = { own[0], own[1], own[2], right, up, Vector3.forward };
+      float[] extents = { halfExtents.x, halfExtents.y, halfExtents.z };
       var hits = new List<Collider>();
       foreach (var box in Active())
       {
         box.Bounds(out var min, out var max);
-        if (min.x <= center.x + halfExtents.x && max.x >= center.x - halfExtents.x
-            && min.y <= center.y + halfExtents.y && max.y >= center.y - halfExtents.y
-            && min.z <= center.z + halfExtents.z && max.z >= center.z - halfExtents.z)
-          hits.Add(box);
+        Vector3 half = (max - min) * 0.5f, offset = (min + max) * 0.5f - center;
+        bool apart = false;
+        foreach (var axis in axes)
+        {
+          float reach = Math.Abs(half.x * axis.x) + Math.Abs(half.y * axis.y) + Math.Abs(half.z * axis.z);
+          for (int i = 0; i < 3; i++) reach += Math.Abs(extents[i] * Dot(own[i], axis));
+          apart |= Math.Abs(Dot(offset, axis)) > reach;
+        }
+        if (!apart) hits.Add(box);
       }
       return hits.ToArray();
+    }
+
+    static float Dot(Vector3 a, Vector3 b)
+    {
+      return a.x * b.x + a.y * b.y + a.z * b.z;
     }
 
     /// <summary>Every box the ray enters within maxDistance (boxes around the origin are not hit).</summary>

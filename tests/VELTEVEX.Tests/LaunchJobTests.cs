@@ -190,6 +190,50 @@ namespace VELTEVEX.Tests
       }
     }
     [Fact]
+    public void TheUpgradeStepMovesOnWhenTheTowerReachesItsTopLevel()
+    {
+      using (var game = new TestGame().Boot())
+      {
+        var us = game.UserService;
+        us.GachaTowerPiece("Orb", 0, "Common", 1);
+        us.AssignTower(us.UserTowerDict[1], us.UserTowerSlotList.Single(x => x.Slot == 5));
+        var names = typeof(Tutorial).GetFields().Select(f => (string)f.GetValue(null)).ToList();
+        foreach (string name in names.TakeWhile(x => x != "Wave2UpgradeButton"))
+        {
+          us.GetUserTutorial(name).ActionType = "Finished";
+        }
+        Assert.True(us.CheckStartTutorial("Wave2UpgradeButton"));
+        us.EarnCoin(1000);
+
+        game.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+        Assert.Equal("Wave2UpgradeButton", StartedStep(game));
+        game.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnUpgradeButtonClick");
+        Assert.Equal(3, us.UserTowerDict[1].Level);
+        Assert.Equal("Wave2CloseEdit", StartedStep(game));
+      }
+    }
+
+    [Fact]
+    public void UpdateJobsMayAddAndClearJobsWhileTheyRun()
+    {
+      using (var game = new TestGame().Boot())
+      {
+        var updateManager = SC.Resolve<UpdateManager>();
+        GameObject first = new GameObject("First"), second = new GameObject("Second");
+        int secondRuns = 0;
+        updateManager.AddUpdateJob(first, () =>
+        {
+          updateManager.ClearUpdateJob(first);
+          updateManager.AddUpdateJob(second, () => secondRuns++);
+        });
+        game.Game.Wait(0.1f);
+
+        Assert.Empty(PlayerLoop.Exceptions);
+        Assert.Equal(2, secondRuns);
+      }
+    }
+
+    [Fact]
     public void WhatsNewShowsAfterTheTutorialAndClosingItStartsTheWave()
     {
       using (var game = new TestGame().BootAfterTutorial())

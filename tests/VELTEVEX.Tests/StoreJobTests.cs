@@ -378,13 +378,15 @@ namespace VELTEVEX.Tests
         game.Game.Wait(8f);
         Assert.Equal(new object[] { 8, "WaveActive", "Cooldown" }, new object[] { userService.UserData.CurrentWave, userService.UserData.ActionType, userService.UserBonusman.ActionType });
         Assert.Equal(gem + 5, userService.UserData.UserGem);
+        // The ad callback and the fallback timer count the one ad once.
+        Assert.Equal(1, userService.UserAchievementList.First(x => x.Achievement.AchievementType == "WatchVideo").Amount);
         Assert.False(Views.BonusmanPanelView.IsShowing());
         Assert.Empty(PlayerLoop.Exceptions);
       }
     }
 
     [Fact]
-    public void RetryCostFollowsTheRetryCountAndAFreeRowIsKeptOnlyWithoutAds()
+    public void RetryCostFollowsTheRetryCountAndAFreeRowIsKeptOnlyWithAds()
     {
       using (var game = new TestGame().Boot())
       {
@@ -397,10 +399,12 @@ namespace VELTEVEX.Tests
 
         userService.RetryConfigList[0].GemCost = 0;
         userService.UserData.RetryCount = 0;
-        Assert.Equal(0, userService.GetCurrentRetryConfig().GemCost);
-        game.AddAd();
         Assert.Equal(10, userService.GetCurrentRetryConfig().GemCost);
         Assert.Equal(1, userService.UserData.RetryCount);
+        userService.UserData.RetryCount = 0;
+        game.AddAd();
+        Assert.Equal(0, userService.GetCurrentRetryConfig().GemCost);
+        Assert.Equal(0, userService.UserData.RetryCount);
       }
     }
 

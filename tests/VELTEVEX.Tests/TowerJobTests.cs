@@ -106,6 +106,40 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
+    public void ATowerSwappedIntoTheBuffTowersSlotMovesTheBuffToTheNewNeighbours()
+    {
+      Start(1, 1, 2);
+      US.AssignTower(US.GetUserTower(2), Slot(1));
+      US.AssignTower(US.GetUserTower(1), Slot(5));
+      Assert.Contains(US.GetUserTower(2), Slot(2).BuffTowerList);
+
+      US.AssignTower(US.GetUserTower(1), Slot(1));
+      Assert.Equal(new[] { 1, 2 }, new[] { Slot(1).TowerId, Slot(5).TowerId });
+      Assert.DoesNotContain(US.GetUserTower(2), Slot(2).BuffTowerList);
+      Assert.Contains(US.GetUserTower(2), Slot(7).BuffTowerList);
+    }
+
+    [Fact]
+    public void ATowerStunnedByACurvedEnemyShotCanBeRemoved()
+    {
+      Start(1, 1);
+      US.AssignTower(US.GetUserTower(1), Slot(5));
+      var tower = VM.TowerListView.TowerViewList[4];
+      // From slot 1, about 430 world units away: at 1000 units a second the arc lands in under half a second.
+      var shot = SC.Resolve<EffectManager>().SpawnEnemySkill("Enemy3Skill", VM.TowerListView.TowerViewList[0].transform, true);
+      shot.Curved = true;
+      shot.travelSpeed = 1000f;
+      shot.Seek(tower.transform, new EnemySkill { EnemySkillType = "StunTower", Duration = 5 });
+      Game.Wait(1f);
+      Assert.True(tower.Stunned);
+
+      Game.Click("MainMenuView.OnOpenEditButtonClick");
+      _test.Click<TowerView>(x => x.UserTowerSlot.Slot == 5, "OnRemoveButtonClick");
+      Assert.Equal(0, Slot(5).TowerId);
+      Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
     public void J12_UpgradeButtonSpendsItsCostUpToMax()
     {
       Start(1, 1, 2);
@@ -196,6 +230,24 @@ namespace VELTEVEX.Tests
       Assert.True(VM.CurrencyStorePanelView.IsShowing());
       Assert.Equal("Not enough Orbs", VM.CurrencyStorePanelView.TitleText.text);
       Assert.Equal(1, US.UserStats.OrbGachaCount);
+    }
+
+    [Fact]
+    public void EachRevealOfSeveralDrawnTowersStartsFromABlankOverlay()
+    {
+      Start(1, 1);
+      var overlay = VM.EarnTowerOverlayView;
+      overlay.Show();
+      overlay.Init(US.GachaTowerPiece("Orb", 0, "Common", 3).Concat(US.GachaTowerPiece("Orb", 0, "Common", 1)).ToList());
+      // The new tower 3 ends its reveal with the tower and its banner shown; then the piece card
+      // of tower 1 comes up.
+      Game.Wait(2f);
+      for (int i = 0; i < 60 && overlay.NewPieceContainer.alpha < 1f; i++)
+      {
+        Game.Wait(1f / 30f);
+      }
+      Assert.Equal(1f, overlay.NewPieceContainer.alpha);
+      Assert.Equal(new[] { 0f, 0f }, new[] { overlay.TowerContainer.alpha, overlay.BannerContainer.alpha });
     }
 
     [Fact]

@@ -106,6 +106,41 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
+    public void ASquareSkillCoversTheWayItIsAimedAndASkillShotPushesTheEnemyAwayFromTheTower()
+    {
+      // Wave 2: four enemies 1; tower 1 (Normal, skill Slow) in slot 5.
+      Play(2, false, 5, 1);
+      WaitForEnemy(1);
+      _game.Game.Wait(1.5f);
+      var tower = SC.Resolve<ViewManager>().TowerListView.TowerViewList.First(x => x.UserTowerSlot.Slot == 5);
+      EnemyView ahead = Map.EnemyViewList[0], beside = Map.EnemyViewList[1];
+      var effects = SC.Resolve<EffectManager>();
+
+      // Aimed to the right with impact radius 1, the box runs two map units along the aim and
+      // three quarters of one to each side.
+      var skill = tower.UserTower.TowerSkill;
+      skill.AOEType = AOEType.ForwardSquare;
+      skill.ImpactRadius = 1f;
+      ahead.transform.position = tower.transform.position + new Vector3(2.3f, 0f) * 66.5f;
+      beside.transform.position = tower.transform.position + new Vector3(1f, 1.3f) * 66.5f;
+      effects.SpawnTowerSkill("Tower1Skill", tower.transform, true, false).Seek(ahead, ahead.GetPosition(), tower.UserTower, 0);
+      Assert.True(ahead.SpeedDebuff > 0);
+      Assert.Equal(0f, beside.SpeedDebuff);
+
+      // A single-target skill shot at the enemy right of the tower pushes it to the right.
+      skill.AOEType = AOEType.None;
+      var shot = effects.SpawnTowerSkill("Tower1Skill", tower.transform, true, false);
+      shot.travelSpeed = 2000f;
+      shot.Seek(beside, beside.GetPosition(), tower.UserTower, 0);
+      for (int i = 0; i < 30 && beside.EnemyAnimator.transform.localPosition.x == 0f; i++)
+      {
+        _game.Game.Wait(1f / 30f);
+      }
+      Assert.True(beside.EnemyAnimator.transform.localPosition.x > 0f);
+      Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
     public void DefenceCutsDamageDownToItsBoundACriticalShotHitsDoubleAProtectedEnemyTakesNoneAndTheMiddleEnemySummons()
     {
       // Wave 4: the Middle enemy 2 has health 80 and defence 0.2 and summons Static enemies 5;
@@ -235,6 +270,27 @@ namespace VELTEVEX.Tests
       Assert.Equal(1, UserService.GetUserWave(1, 1).CompleteCount);
       Assert.Equal(orb + 10, UserService.UserData.UserOrb);
       Assert.NotEmpty(Map.EnemyViewList);
+      Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheWaveCompletesAfterThePlayersSmirkWhileAPanelPausesTheGame()
+    {
+      // Wave 2: four enemies 1, no skill unlocks at its clear.
+      Play(2, false);
+      for (int i = 0; i < 120 && Map.GetPlayerAnimationName() != "Smirk"; i++)
+      {
+        _game.Game.Wait(0.25f);
+        foreach (var enemy in Map.EnemyViewList.Where(x => !x.IsDead()).ToList())
+        {
+          enemy.TakeDamage(1000);
+        }
+      }
+      _game.Game.Click("HUDView.OnSettingButtonClick");
+      Assert.Equal(0f, Time.timeScale);
+      _game.Game.Wait(3f);
+
+      Assert.Equal(1, UserService.GetUserWave(1, 2).CompleteCount);
       Assert.Empty(PlayerLoop.Exceptions);
     }
 

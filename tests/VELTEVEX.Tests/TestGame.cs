@@ -11,8 +11,8 @@ using VELTEVEX.Services;
 namespace VELTEVEX.Tests
 {
   /// <summary>
-  /// The game booted by the player program on a new save folder, for tests that play a job from
-  /// the start as a player would.
+  /// The game booted by the player program on a new save folder, for tests that play the game
+  /// from the start as a player would.
   /// </summary>
   public sealed class TestGame : IDisposable
   {

@@ -13,9 +13,9 @@ namespace VELTEVEX.Tests
 {
   /// <summary>
   /// The start, the tutorial, what's new, the game clock and the Back key, played through the
-  /// player's scene (issue 9), with the rules they rest on.
+  /// player's scene, with the rules they rest on.
   /// </summary>
-  public class LaunchJobTests
+  public class LaunchTests
   {
     private static ViewManager Views { get { return SC.Resolve<ViewManager>(); } }
 

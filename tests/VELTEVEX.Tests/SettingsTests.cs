@@ -19,7 +19,7 @@ namespace VELTEVEX.Tests
   /// Achievements, settings (sound, music, language, leaderboard, links, cloud, restore) and
   /// server mail, played through the player's scene.
   /// </summary>
-  public class SettingsJobTests : IDisposable
+  public class SettingsTests : IDisposable
   {
     private readonly TestGame _game = new TestGame();
 

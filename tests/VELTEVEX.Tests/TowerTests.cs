@@ -13,10 +13,10 @@ using Object = UnityEngine.Object;
 namespace VELTEVEX.Tests
 {
   /// <summary>
-  /// Jobs J11-J17 (tower setup, upgrade, collection, gacha, player skills, enemy collection)
+  /// Tower setup, upgrade, collection, gacha, player skills and the enemy collection,
   /// played through the player's scene, and the rules they rest on.
   /// </summary>
-  public class TowerJobTests : IDisposable
+  public class TowerTests : IDisposable
   {
     readonly TestGame _test = new TestGame();
 

@@ -13,10 +13,10 @@ namespace VELTEVEX.Tests
 {
   /// <summary>
   /// Retry, time warp and map select, the stores, the starter bundle, game speed and the two NPC
-  /// traders (issue 11), played in the player's scene; billing is unpaid and there is no ad unless
+  /// traders, played in the player's scene; billing is unpaid and there is no ad unless
   /// a test's own call says otherwise.
   /// </summary>
-  public class StoreJobTests
+  public class StoreTests
   {
     private static ViewManager Views { get { return SC.Resolve<ViewManager>(); } }
 

@@ -11,9 +11,9 @@ using Object = UnityEngine.Object;
 namespace VELTEVEX.Tests
 {
   /// <summary>
-  /// Playing waves (jobs J2-J7, J18) in the player's scene, on a save past the tutorial.
+  /// Playing waves in the player's scene, on a save past the tutorial.
   /// </summary>
-  public class WaveJobTests : IDisposable
+  public class WaveTests : IDisposable
   {
     private TestGame _game;
 

@@ -22,7 +22,7 @@ Level = towerUpgrade.Level,
         Speed = towerUpgrade.Speed,
         Range = towerUpgrade.Range,
         ImpactRadius = towerUpgrade.ImpactRadius,
-        CriticalChance = towerUpgrade.CriticialChance,
+        CriticalChance = towerUpgrade.CriticalChance,
         UpgradeCurrencyType = towerUpgrade.UpgradeCurrencyType,
         UpgradeCurrencyAmount = towerUpgrade.UpgradeCurrencyAmount
       };

@@ -64,19 +64,19 @@ namespace VELTEVEX.Views
 
 			// Counts come from the cells, so they match what the grids show. Example: 3 of 10
 			// common, 1 of 2 hero and 0 of 4 special give "1/2" for heroes and 4 of 16 overall.
-			int number1 = CommonEnemyList.Count(x => x.UserEnemy.IsUnlocked);
-			int number2 = HeroEnemyList.Count(x => x.UserEnemy.IsUnlocked);
-			int number3 = SpecialEnemyList.Count(x => x.UserEnemy.IsUnlocked);
-			int total1 = CommonEnemyList.Count;
-			int total2 = HeroEnemyList.Count;
-			int total3 = SpecialEnemyList.Count;
+			int commonUnlocked = CommonEnemyList.Count(x => x.UserEnemy.IsUnlocked);
+			int heroUnlocked = HeroEnemyList.Count(x => x.UserEnemy.IsUnlocked);
+			int specialUnlocked = SpecialEnemyList.Count(x => x.UserEnemy.IsUnlocked);
+			int commonTotal = CommonEnemyList.Count;
+			int heroTotal = HeroEnemyList.Count;
+			int specialTotal = SpecialEnemyList.Count;
 
 			// The "UnlockedText" template takes the unlocked total as {0} and the overall total as
 			// {1}.
-			UnlockText.text = string.Format(UserService.GetUIText("UnlockedText"), number1 + number2 + number3, total1 + total2 + total3);
-			CommonUnlockText.text = string.Format("{0}/{1}", number1, total1);
-			HeroUnlockText.text = string.Format("{0}/{1}", number2, total2);
-			SpecialUnlockText.text = string.Format("{0}/{1}", number3, total3);
+			UnlockText.text = string.Format(UserService.GetUIText("UnlockedText"), commonUnlocked + heroUnlocked + specialUnlocked, commonTotal + heroTotal + specialTotal);
+			CommonUnlockText.text = string.Format("{0}/{1}", commonUnlocked, commonTotal);
+			HeroUnlockText.text = string.Format("{0}/{1}", heroUnlocked, heroTotal);
+			SpecialUnlockText.text = string.Format("{0}/{1}", specialUnlocked, specialTotal);
 
 			// Scrolls the content back to the top each time the panel opens; this uses the first
 			// VerticalLayoutGroup found among the children.

@@ -34,12 +34,8 @@ namespace VELTEVEX.Models.DB
 		[Column("impact_radius")]
 		public float ImpactRadius { get; set; }
 		
-		/// <summary>
-		/// The property name is spelled CriticialChance; renaming it changes every caller but not
-		/// the column.
-		/// </summary>
 		[Column("critical_chance")]
-		public float CriticialChance { get; set; }
+		public float CriticalChance { get; set; }
 		
 		[Column("upgrade_currency_type")]
 		public string UpgradeCurrencyType { get; set; }

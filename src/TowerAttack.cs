@@ -142,7 +142,7 @@ public class TowerAttack : MonoBehaviour
     public void Damage(EnemyView enemy)
     {
         // Critical hits deal double damage, truncated to int.
-        enemy.TakeDamage(_critical ? (int)(_attack * 2) : _attack, _critical, false, _fromRight);
+        enemy.TakeDamage(_critical ? _attack * 2 : _attack, _critical, false, _fromRight);
     }
     
     

@@ -67,7 +67,7 @@ namespace VELTEVEX.Views
         {
             AmountText.text = Converters.ShortenNumberText(UserAchievement.Amount) + "/" +  Converters.ShortenNumberText(UserAchievement.Achievement.Amount);
             // Achievement.Amount of zero gives an infinite or NaN fill.
-            AmountProgress.fillAmount = (float) UserAchievement.Amount / (float) UserAchievement.Achievement.Amount;
+            AmountProgress.fillAmount = (float) UserAchievement.Amount / UserAchievement.Achievement.Amount;
             bool show = UserService.CanCollectUserAchievementReward(UserAchievement);
             RewardButton.gameObject.SetActive(show);
         }

@@ -55,7 +55,7 @@ namespace VELTEVEX.Views
 			}
 			// A new glitter object is added on every Init, so calling Init twice on one element
 			// stacks them.
-			var glitterObject = (GameObject)Instantiate(glitterPrefab);
+			var glitterObject = Instantiate(glitterPrefab);
 			glitterObject.GetComponent<RectTransform>().SetParent(ProductIcon.transform);
 			glitterObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
 			glitterObject.transform.localScale = Vector3.one;
@@ -87,7 +87,7 @@ namespace VELTEVEX.Views
 					StoreProductNameText.text = UserService.GetOtherText("StoreProductName", StoreProduct.StoreProductId);
 					CurrencyIcon.sprite = ViewManager.UIAtlas.GetSprite("icon_" + StoreProduct.ProductType.ToLower());
 					// Amount is truncated to long before shortening.
-					CurrencyText.text = Converters.ShortenNumberText((long)StoreProduct.Amount);
+					CurrencyText.text = Converters.ShortenNumberText(StoreProduct.Amount);
 					CurrencyText.color = ViewManager.GetCurrencyColor(StoreProduct.ProductType);
 					break;
 			}
@@ -119,7 +119,7 @@ namespace VELTEVEX.Views
 				{
 					ViewManager.CurrencyStorePanelView.Close();
 					ViewManager.EarnPanelView.Show();
-					ViewManager.EarnPanelView.Init(StoreProduct.ProductType, (long)StoreProduct.Amount, false);
+					ViewManager.EarnPanelView.Init(StoreProduct.ProductType, StoreProduct.Amount, false);
 				}
 				else if(!ViewManager.StorePanelView.IsPurchasing)
 				{
@@ -131,7 +131,7 @@ namespace VELTEVEX.Views
 			{
 				UserService.SpendCurrency(StoreProduct.PurchaseType, (int)StoreProduct.PurchaseCost);
 				ViewManager.EarnPanelView.Show();
-				ViewManager.EarnPanelView.Init(StoreProduct.ProductType, (long)StoreProduct.Amount, false);
+				ViewManager.EarnPanelView.Init(StoreProduct.ProductType, StoreProduct.Amount, false);
 			}
 		}
 		#endregion

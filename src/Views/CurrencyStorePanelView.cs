@@ -62,7 +62,7 @@ namespace VELTEVEX.Views
 
 		public CurrencyStoreElementView CreateElementView(StoreProduct storeProduct, bool showBestValue)
 		{
-			var newElementObject = (GameObject)Instantiate(StoreElementPrefab);
+			var newElementObject = Instantiate(StoreElementPrefab);
 			newElementObject.transform.SetParent(StoreElementGrid.transform);
 			newElementObject.transform.localScale = Vector3.one;
 			var newElementView = newElementObject.GetComponent<CurrencyStoreElementView>();

@@ -316,7 +316,7 @@ namespace VELTEVEX.Views
                 GachaLevelText.text = $"{_currentUserTower.CurrentTowerGachaLevel.PieceCount - 1}/{_currentUserTower.CurrentTowerGachaLevel.PieceCount}";
                 // On a level-up the bar starts one piece short of full. With a PieceCount of 5
                 // this shows "4/5" and a fill of 0.8 before it animates to full.
-                GachaLevelProgress.fillAmount = (float)(_currentUserTower.CurrentTowerGachaLevel.PieceCount - 1) / (float)(_currentUserTower.CurrentTowerGachaLevel.PieceCount);
+                GachaLevelProgress.fillAmount = (float)(_currentUserTower.CurrentTowerGachaLevel.PieceCount - 1) / _currentUserTower.CurrentTowerGachaLevel.PieceCount;
 
                 // On a level-up the stars first show the level before this draw, GachaLevel - 1.
                 // The star list is updated to the new level later in the sequence.
@@ -337,7 +337,7 @@ namespace VELTEVEX.Views
                     // the count from before it. For example, 3 pieces against a next level of 6
                     // starts at "2/6" and is tweened to "3/6".
                     GachaLevelText.text = $"{_currentUserTower.PieceCount - 1}/{_currentUserTower.NextTowerGachaLevel.PieceCount}";
-                    GachaLevelProgress.fillAmount = (float)(_currentUserTower.PieceCount - 1) / (float)(_currentUserTower.NextTowerGachaLevel.PieceCount);
+                    GachaLevelProgress.fillAmount = (float)(_currentUserTower.PieceCount - 1) / _currentUserTower.NextTowerGachaLevel.PieceCount;
                     GachaLevelProgress.gameObject.SetActive(true);
                 }
                 ViewManager.UpdateGachaLevelStarList(_currentGachaInfo.UserTower.GachaLevel, GachaLevelStarList);
@@ -454,7 +454,7 @@ namespace VELTEVEX.Views
                     // This branch is reached only when there is no level-up, and it reads
                     // NextTowerGachaLevel.PieceCount without a null check. The starting state at
                     // line 277 handles a null next level, but this tween does not.
-                    GachaLevelProgress.DOFillAmount((float)_currentUserTower.PieceCount / (float)_currentUserTower.NextTowerGachaLevel.PieceCount, 0.3f).SetEase(Ease.OutQuad).SetUpdate(true).OnComplete(() =>
+                    GachaLevelProgress.DOFillAmount((float)_currentUserTower.PieceCount / _currentUserTower.NextTowerGachaLevel.PieceCount, 0.3f).SetEase(Ease.OutQuad).SetUpdate(true).OnComplete(() =>
                     {
                         GachaLevelText.text = $"{_currentUserTower.PieceCount}/{_currentUserTower.NextTowerGachaLevel.PieceCount}";
                         GachaLevelText.transform.localScale = Vector3.one * 1.8f;

@@ -92,7 +92,7 @@ namespace VELTEVEX.Views
             {
                 HealthContainer.SetActive(healthBarVisible);
             }
-            HealthBar.fillAmount = (float)health / (float)baseHealth;
+            HealthBar.fillAmount = (float)health / baseHealth;
         }
     }
 }

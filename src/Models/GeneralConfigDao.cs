@@ -13,7 +13,7 @@ namespace VELTEVEX.Models
     {
         private static GeneralConfig Map(DB.GeneralConfig generalConfig)
         {
-            // Value is copied unparsed; converting it to a type is left to the caller.
+            // Value is a float; callers cast it for integer settings.
             return new GeneralConfig
             {
                 GeneralConfigId = generalConfig.GeneralConfigId,

@@ -7,7 +7,7 @@ using DB = VELTEVEX.Models.DB;
 namespace VELTEVEX.Models
 {
     /// <summary>
-    /// Loads localized texts for everything other than enemies.
+    /// Loads localized texts not covered by the enemy, tower and UI text tables.
     /// </summary>
     public static class OtherTextDao
     {

@@ -13,7 +13,6 @@ namespace VELTEVEX.Models
     {
         private static StoreProductBundle Map(DB.StoreProductBundle storeProductBundle)
         {
-            // A product can have several bundle rows, and their amounts add up across rows.
             return new StoreProductBundle
             {
                 StoreProductBundleId = storeProductBundle.StoreProductBundleId,

@@ -11,11 +11,11 @@ namespace VELTEVEX.Models
     /// <summary>
     /// Copies one sequence row into a new business object.
     /// </summary>
-    private static Business.TowerGachaSequence Map(DB.TowerGachaSequence towerPiece) {
+    private static Business.TowerGachaSequence Map(DB.TowerGachaSequence towerGachaSequence) {
       var obj = new Business.TowerGachaSequence() {
-        TowerGachaSequenceId = towerPiece.TowerGachaSequenceId,
-        Sequence = towerPiece.Sequence,
-        TowerId = towerPiece.TowerId
+        TowerGachaSequenceId = towerGachaSequence.TowerGachaSequenceId,
+        Sequence = towerGachaSequence.Sequence,
+        TowerId = towerGachaSequence.TowerId
       };
 
       return obj;

@@ -55,13 +55,13 @@ namespace VELTEVEX.Services {
 		public void InitUserAchievement() {
 			foreach (Achievement achievement in AchievementList) {
 				if (!UserAchievementList.Any(x => x.AchievementId == achievement.AchievementId)) { // 此物件不存在需要新增
-					UserAchievement _UserAchievement = new UserAchievement();
-					_UserAchievement.AchievementId = achievement.AchievementId;
-					_UserAchievement.Amount = 0;
-					UserAchievementDao.Create(_UserAchievement);
-					UserAchievementList.Add(_UserAchievement);
+					UserAchievement userAchievement = new UserAchievement();
+					userAchievement.AchievementId = achievement.AchievementId;
+					userAchievement.Amount = 0;
+					UserAchievementDao.Create(userAchievement);
+					UserAchievementList.Add(userAchievement);
 					
-					_UserAchievement.Achievement = GetAchievement(_UserAchievement.AchievementId);
+					userAchievement.Achievement = GetAchievement(userAchievement.AchievementId);
 				}
 			}
 		}
@@ -686,8 +686,7 @@ namespace VELTEVEX.Services {
 				// This is the same weighted walk as the tower summon, over the bonuses other than
 				// _lastBonusId.
 				float totalWeight = BonusList.Where(x => x.BonusId != _lastBonusId).Sum(x => x.Weight);
-				float randomWeight = UnityEngine.Random.value;
-				float random = randomWeight * totalWeight;
+				float random = UnityEngine.Random.value * totalWeight;
 				foreach (Bonus bonus in BonusList.Where(x => x.BonusId != _lastBonusId)) {
 					if (random <= bonus.Weight) {
 						UserBonusman.Bonus = bonus;
@@ -1166,8 +1165,8 @@ namespace VELTEVEX.Services {
 			}
 		}
 		
-		public TowerUpgrade GetTowerUpgrade(string growType, int level) {
-			return TowerUpgradeList.FirstOrDefault(x => x.GrowthType == growType && x.Level == level);
+		public TowerUpgrade GetTowerUpgrade(string growthType, int level) {
+			return TowerUpgradeList.FirstOrDefault(x => x.GrowthType == growthType && x.Level == level);
 		}
 		
 		// TowerSkill
@@ -2238,14 +2237,14 @@ namespace VELTEVEX.Services {
 				}
 				
 				WaveConfig waveConfig = GetWaveConfig(UserData.CurrentWave, UserData.CurrentMapId);
-				bool jumpNextWave = false;
+				bool npcVisitStarted = false;
 				if ((waveConfig.SalesmanAppear || CheatForceSalesman) && !CheatForceBonusman) {
 					UpdateGameAction("WaitForNpc");
-					jumpNextWave = UpdateSalesmanAction("Come");
+					npcVisitStarted = UpdateSalesmanAction("Come");
 				} else if ((UserData.NextBonusmanWave == UserData.CurrentWave && AdsService.HasAds(VELTEVEXApplicationDetails.CurrentDetails.DefaultAdZoneKey))
 				           || CheatForceBonusman) {
 					UpdateGameAction("WaitForNpc");
-					jumpNextWave = UpdateBonusmanAction("Come");
+					npcVisitStarted = UpdateBonusmanAction("Come");
 				}
 				
 				// With CheatWaveIncrement greater than 1, the map finishes as soon as the jump
@@ -2263,7 +2262,7 @@ namespace VELTEVEX.Services {
 				UserDataDao.Save(UserData);
 				
 				// When an NPC visit starts, the NPC's leave action restarts the wave instead.
-				if (!jumpNextWave && UserData.ActionType != "FinishMap") {
+				if (!npcVisitStarted && UserData.ActionType != "FinishMap") {
 					bool isTutorialStarted = false;
 					if (CheckStartTutorial("Wave2Bubble") || CheckStartTutorial("Wave3Bubble")) {
 						isTutorialStarted = true;

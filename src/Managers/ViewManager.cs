@@ -173,13 +173,13 @@ namespace VELTEVEX.Managers
 
         // Both refunds start at zero and are filled by AppUpdateHandle; the alert shows only if
         // either ends up above zero.
-        long skillPointRefundAmount = 0;
-        long gachaPointRefundAmount = 0;
-        UserService.AppUpdateHandle(_previousVersion, ref skillPointRefundAmount, ref gachaPointRefundAmount);
+        long refundCoin = 0;
+        long refundGem = 0;
+        UserService.AppUpdateHandle(_previousVersion, ref refundCoin, ref refundGem);
 
-        if (skillPointRefundAmount > 0 || gachaPointRefundAmount > 0)
+        if (refundCoin > 0 || refundGem > 0)
         {
-          AlertPanelView.Init(string.Format(UserService.GetUIText("PlayerSkillRefundCurrencyText"), skillPointRefundAmount, gachaPointRefundAmount));
+          AlertPanelView.Init(string.Format(UserService.GetUIText("PlayerSkillRefundCurrencyText"), refundCoin, refundGem));
           AlertPanelView.Show();
         }
       }
@@ -644,9 +644,9 @@ namespace VELTEVEX.Managers
     /// <summary>
     /// Turning the canvas raycaster off blocks all UI clicks.
     /// </summary>
-    public void EnableGraphicRaycaster(bool flag)
+    public void EnableGraphicRaycaster(bool enable)
     {
-      CanvasUI.GetComponent<GraphicRaycaster>().enabled = flag;
+      CanvasUI.GetComponent<GraphicRaycaster>().enabled = enable;
     }
 
     public void RefreshLanguage()
@@ -710,26 +710,26 @@ namespace VELTEVEX.Managers
 
       if (StackDisplayPanel.Count > 0)
       {
-        int lastOne = StackDisplayPanel.Count - 1;
+        int lastIndex = StackDisplayPanel.Count - 1;
 
-        if (StackDisplayPanel[lastOne] == LoseWavePanelView)
+        if (StackDisplayPanel[lastIndex] == LoseWavePanelView)
         {
           // On the lose panel, back acts like the time-warp button, not like close.
           LoseWavePanelView.OnTimeWarpButtonClick();
         }
-        else if (StackDisplayPanel[lastOne] == TowerInfoView)
+        else if (StackDisplayPanel[lastIndex] == TowerInfoView)
         {
           TowerInfoView.OnCloseButtonClick();
         }
-        else if (StackDisplayPanel[lastOne] == SalesmanPanelView)
+        else if (StackDisplayPanel[lastIndex] == SalesmanPanelView)
         {
           SalesmanPanelView.OnRejectButtonClick();
         }
-        else if (StackDisplayPanel[lastOne] == BonusmanPanelView)
+        else if (StackDisplayPanel[lastIndex] == BonusmanPanelView)
         {
           BonusmanPanelView.OnRejectButtonClick();
         }
-        else if (StackDisplayPanel[lastOne] == TowerGachaPanelView)
+        else if (StackDisplayPanel[lastIndex] == TowerGachaPanelView)
         {
           TowerGachaPanelView.OnCloseButtonClick();
         }
@@ -737,23 +737,23 @@ namespace VELTEVEX.Managers
         {
           // In menu mode the four main menu tabs close the whole menu; any other panel closes only
           // itself.
-          if (StackDisplayPanel[lastOne] != EnemyCollectionPanelView && StackDisplayPanel[lastOne] != PlayerSkillPanelView &&
-            StackDisplayPanel[lastOne] != StorePanelView && StackDisplayPanel[lastOne] != TowerCollectionPanelView)
+          if (StackDisplayPanel[lastIndex] != EnemyCollectionPanelView && StackDisplayPanel[lastIndex] != PlayerSkillPanelView &&
+            StackDisplayPanel[lastIndex] != StorePanelView && StackDisplayPanel[lastIndex] != TowerCollectionPanelView)
           {
-            StackDisplayPanel[lastOne].OnCloseButtonClick();
+            StackDisplayPanel[lastIndex].OnCloseButtonClick();
           }
           else
           {
             MainMenuView.OnCloseMenuButtonClick();
           }
         }
-        else if (StackDisplayPanel[lastOne] == EarnTowerOverlayView)
+        else if (StackDisplayPanel[lastIndex] == EarnTowerOverlayView)
         {
           EarnTowerOverlayView.OnConfirmButtonClick();
         }
         else
         {
-          StackDisplayPanel[lastOne].OnCloseButtonClick();
+          StackDisplayPanel[lastIndex].OnCloseButtonClick();
         }
       }
       else if (IsEditMode)

@@ -213,7 +213,7 @@ namespace VELTEVEX.Views
         private int _health;
 
         private int _baseHealth;
-        private bool _cantarget;
+        private bool _canTarget;
         private bool _dead;
 
         private float _dieCountdown;
@@ -235,8 +235,8 @@ namespace VELTEVEX.Views
             if (EnemyRenderer != null)
             {
                 // The sort order falls as the enemy moves up the screen, so lower enemies draw in
-                // front. Only the offset's y is divided by 66.5, turning it back into offset steps
-                // before it is added to the local y.
+                // front. Only the offset's y is divided by 66.5, turning it back from world units
+                // into map units before it is added to the local y.
                 EnemyRenderer.sortingOrder = yBase - (int)((transform.localPosition.y + _randomWaypointOffset.y / 66.5f + yOffset) * sortingMultiplier);
 
                 if (EnemyBuffRenderer != null)
@@ -286,7 +286,7 @@ namespace VELTEVEX.Views
 
             _dead = false;
             _dieCountdown = 0;
-            _cantarget = true;
+            _canTarget = true;
             _health = _baseHealth = enemyWave.Health;
             var x = UnityEngine.Random.Range(-7, 8);
             var y = UnityEngine.Random.Range(-13, 11);
@@ -337,7 +337,7 @@ namespace VELTEVEX.Views
 
         public bool CanTarget()
         {
-            return _cantarget && !IsDead();
+            return _canTarget && !IsDead();
         }
 
         public void TakeHealing(EnemySkill enemySkill)
@@ -544,17 +544,17 @@ namespace VELTEVEX.Views
             }
         }
 
-        public void AttachImpactEffect(GameObject impactEffect, Transform transform)
+        public void AttachImpactEffect(GameObject impactEffect, Transform parent)
         {
             if (!IsDead())
             {
                 // Effects on a living enemy are tracked so Die can despawn them. On a dead enemy
                 // the effect is spawned at its position without being attached.
-                _impactEffectList.Add(EffectManager.SpawnEffect(impactEffect, transform, Vector3.zero, true));
+                _impactEffectList.Add(EffectManager.SpawnEffect(impactEffect, parent, Vector3.zero, true));
             }
             else
             {
-                EffectManager.SpawnEffect(impactEffect, transform.position, -1);
+                EffectManager.SpawnEffect(impactEffect, parent.position, -1);
             }
         }
 
@@ -645,8 +645,7 @@ namespace VELTEVEX.Views
                     // gem is credited when its own animation finishes.
                     for (var i = 1; i <= earnedGem; i++)
                     {
-                        int ii = i;
-                        PopoverManager.EarnGemEffect(transform.position, 0.5f * (ii - 1),
+                        PopoverManager.EarnGemEffect(transform.position, 0.5f * (i - 1),
                             () => { UserService.EarnGem(1); });
                     }
                 }
@@ -684,10 +683,10 @@ namespace VELTEVEX.Views
                             continue;
                         }
 
-                        var distanceToEnemy = Vector3.Distance(transform.localPosition, obstacleView.transform.localPosition);
-                        if (distanceToEnemy < shortestDistance)
+                        var distanceToObstacle = Vector3.Distance(transform.localPosition, obstacleView.transform.localPosition);
+                        if (distanceToObstacle < shortestDistance)
                         {
-                            shortestDistance = distanceToEnemy;
+                            shortestDistance = distanceToObstacle;
                             nearestObstacleView = obstacleView;
                         }
                     }
@@ -882,7 +881,7 @@ namespace VELTEVEX.Views
                 }
                 else if (_currentWaypoint.name == "NpcSpot")
                 {
-                    _cantarget = false;
+                    _canTarget = false;
                 }
                 _targetWaypoint = ViewManager.MapView.GetNextWaypoint(EnemyWave, _currentWaypoint, ref _goDown);
                 UpdateCharacterOrientation();
@@ -893,7 +892,7 @@ namespace VELTEVEX.Views
                 if (_currentWaypoint.name == "Exit")
                 {
                     EndPath();
-                    _cantarget = false;
+                    _canTarget = false;
                     return;
                 }
                 _targetWaypoint = ViewManager.MapView.GetNextWaypoint(EnemyWave, _currentWaypoint, ref _goDown);
@@ -916,9 +915,8 @@ namespace VELTEVEX.Views
                             {
                                 _targetObstacleView.TakeDamage((int)EnemySkill.Amount);
 
-                                // The radius is scaled by 66.5, the same unit used for waypoint
-                                // offsets. Every collider tagged Tower inside it receives the
-                                // skill.
+                                // The radius is in map units, 66.5 world units each. Every
+                                // collider tagged Tower inside it receives the skill.
                                 foreach (var collider in Physics.OverlapSphere(transform.position, EnemySkill.ImpactRadius * 66.5f))
                                 {
                                     if (collider.tag == "Tower")
@@ -934,10 +932,9 @@ namespace VELTEVEX.Views
                             // This is a weighted random pick: a point in [0, total weight] is
                             // walked down the list. For example, weights 1 and 3 with a value of
                             // 0.5 give 2.0, which lands on the second wave. If the list is empty
-                            // or all weights are zero, the value is null.
+                            // the value is null.
                             var totalWeight = SummonEnemyWaveList.Sum(x => x.SummonWeight);
-                            var randomValue = UnityEngine.Random.value;
-                            var randomWeight = randomValue * totalWeight;
+                            var randomWeight = UnityEngine.Random.value * totalWeight;
                             EnemyWave targetEnemyWave = null;
 
                             foreach (var item in SummonEnemyWaveList)
@@ -961,10 +958,10 @@ namespace VELTEVEX.Views
                                 }
                                 else if (EnemySkill.EnemySkillType == "SummonForward")
                                 {
-                                    Vector3 distance = _targetWaypoint.position - transform.position;
+                                    Vector3 direction = _targetWaypoint.position - transform.position;
                                     // The summoned enemy is placed 0.8 of a map unit (66.5 world
                                     // units) toward the next waypoint, but never past that waypoint.
-                                    Vector3 targetPosition = transform.position + distance.normalized * 66.5f * 0.8f;
+                                    Vector3 targetPosition = transform.position + direction.normalized * 66.5f * 0.8f;
                                     if ((targetPosition - transform.position).magnitude > (_targetWaypoint.transform.position - transform.position).magnitude)
                                     {
                                         targetPosition = _targetWaypoint.transform.position;

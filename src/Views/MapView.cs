@@ -557,18 +557,18 @@ namespace VELTEVEX.Views
       {
         var waveNode = new WaveNode();
 
-        string[] enemy = item.Split('-');
-        if (enemy.Last() == "t")
+        string[] entryParts = item.Split('-');
+        if (entryParts.Last() == "t")
         {
-          waveNode.Delay = float.Parse(enemy.First());
+          waveNode.Delay = float.Parse(entryParts.First());
         }
         else
         {
-          waveNode.EnemyCount = int.Parse(enemy.First());
+          waveNode.EnemyCount = int.Parse(entryParts.First());
 
           if (waveNode.EnemyCount > 0)
           {
-            Enemy enemyData = UserService.GetEnemy(int.Parse(enemy.Last()));
+            Enemy enemyData = UserService.GetEnemy(int.Parse(entryParts.Last()));
             waveNode.EnemyWave = UserService.GetEnemyWave(enemyData.EnemyType, UserData.CurrentMapId, UserData.CurrentWave, enemyData.EnemyId);
 
             // fix hero enemy count > 1 in StandbyAttack
@@ -624,7 +624,7 @@ namespace VELTEVEX.Views
       return _remainEnemyCount > 0;
     }
 
-    public EnemyView SummonEnemy(EnemyWave enemyWave, Vector3 summonPosition, Transform initialWaypoint, Transform nextWayPoint = null, bool goDown = false)
+    public EnemyView SummonEnemy(EnemyWave enemyWave, Vector3 summonPosition, Transform initialWaypoint, Transform nextWaypoint = null, bool goDown = false)
     {
       // Summoning stops once the wave has no enemies left, so a dying summoner cannot revive a
       // cleared wave.
@@ -636,7 +636,7 @@ namespace VELTEVEX.Views
       var enemyView = CharacterManager.SpawnEnemyView();
       enemyView.transform.position = summonPosition;
       enemyView.transform.localScale = Vector3.one;
-      enemyView.Init(enemyWave, initialWaypoint, nextWayPoint, goDown);
+      enemyView.Init(enemyWave, initialWaypoint, nextWaypoint, goDown);
 
       EnemyViewList.Add(enemyView);
 
@@ -1042,17 +1042,17 @@ namespace VELTEVEX.Views
       return ObstacleViewList.Where(x => x.IsDead()).OrderBy(x => UnityEngine.Random.value).FirstOrDefault();
     }
 
-    public void RestoreAllObstacleView(bool bySkill = false, bool anime = false)
+    public void RestoreAllObstacleView(bool bySkill = false, bool animate = false)
     {
       foreach (ObstacleView obstacleView in ObstacleViewList)
       {
         if (bySkill)
         {
-          obstacleView.TriggerRestoreObstacleBySkill(anime);
+          obstacleView.TriggerRestoreObstacleBySkill(animate);
         }
         else
         {
-          obstacleView.TriggerRestoreObstacle(anime);
+          obstacleView.TriggerRestoreObstacle(animate);
         }
       }
     }
@@ -1160,14 +1160,14 @@ namespace VELTEVEX.Views
         string[] sequence = config.EnemySequence.Split(',');
         foreach (string item in sequence)
         {
-          string[] enemy = item.Split('-');
-          if (enemy.Last() != "t")
+          string[] entryParts = item.Split('-');
+          if (entryParts.Last() != "t")
           {
-            int enemyCount = int.Parse(enemy.First());
+            int enemyCount = int.Parse(entryParts.First());
 
             if (enemyCount > 0)
             {
-              Enemy enemyData = UserService.GetEnemy(int.Parse(enemy.Last()));
+              Enemy enemyData = UserService.GetEnemy(int.Parse(entryParts.Last()));
               EnemyWave enemyWave = UserService.GetEnemyWave(enemyData.EnemyType, mapId, config.Wave, enemyData.EnemyId);
 
               if (enemyWave == null)

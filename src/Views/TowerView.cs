@@ -424,18 +424,18 @@ namespace VELTEVEX.Views
                 // For example, range 2 becomes a radius of 133.
                 Collider[] hitColliders = Physics.OverlapSphere(transform.position, UserTower.TowerSkill.Range * 66.5f);
 
-                List<UserTowerSlot> buffUserTowerList = new List<UserTowerSlot>();
+                List<UserTowerSlot> buffUserTowerSlotList = new List<UserTowerSlot>();
                 for (int i = 0; i < hitColliders.Length; i++) {
                     if (hitColliders[i].tag == "Tower") {
                         TowerView hitTower = hitColliders[i].GetComponent<TowerView>();
                         // Towers with the same TowerId are not buffed, which also excludes this
                         // tower itself. Empty slots are still collected.
                         if (hitTower.UserTower == null || hitTower.UserTower.TowerId != UserTower.TowerId) {
-                            buffUserTowerList.Add(hitTower.UserTowerSlot);
+                            buffUserTowerSlotList.Add(hitTower.UserTowerSlot);
                         }
                     }
                 }
-                UserService.AddToBuffTowerList(UserTower, buffUserTowerList);
+                UserService.AddToBuffTowerList(UserTower, buffUserTowerSlotList);
             }
         }
         public void RefreshTowerBuff()
@@ -766,8 +766,8 @@ namespace VELTEVEX.Views
             if (target != null && UserTower.Tower.TowerType != "Buff") {
                 
                 if (TowerAnimator.CurrentAnimation.Contains("Idle")) {
-                    Vector3 targetRotation = target.position - transform.position;
-                    Quaternion model2DRotation = Quaternion.LookRotation (targetRotation);
+                    Vector3 targetDirection = target.position - transform.position;
+                    Quaternion model2DRotation = Quaternion.LookRotation (targetDirection);
 
                     // When LookRotation's x angle is in [180, 360), the direction points upward,
                     // so the tower faces the back. The facing swap only happens while idling, so
@@ -841,13 +841,13 @@ namespace VELTEVEX.Views
                 || UserTower.TowerSkill.ImpactRadius > 0
             ) {
                 SoundManager.PlayTowerSkillSound(UserTower);
-                TowerSkillEffect towerSkill = EffectManager.SpawnTowerSkill("Tower" + UserTower.TowerId + "Skill" + suffix, FirePoint, _facingRight, _facingBack);
-                towerSkill.Seek(_skillTarget, _skillTargetPosition, UserTower, _facingBack ? _towerRenderer.sortingOrder - 1 : _towerRenderer.sortingOrder + 1);
+                TowerSkillEffect towerSkillEffect = EffectManager.SpawnTowerSkill("Tower" + UserTower.TowerId + "Skill" + suffix, FirePoint, _facingRight, _facingBack);
+                towerSkillEffect.Seek(_skillTarget, _skillTargetPosition, UserTower, _facingBack ? _towerRenderer.sortingOrder - 1 : _towerRenderer.sortingOrder + 1);
             }
             else if (_towerRenderer != null && _skillTarget != null && _skillTarget.CanTarget()) {
                 SoundManager.PlayTowerSkillSound(UserTower);
-                TowerSkillEffect towerSkill = EffectManager.SpawnTowerSkill("Tower" + UserTower.TowerId + "Skill" + suffix, FirePoint, _facingRight, _facingBack);
-                towerSkill.Seek(_skillTarget, _skillTargetPosition, UserTower, _facingBack ? _towerRenderer.sortingOrder - 1 : _towerRenderer.sortingOrder + 1);
+                TowerSkillEffect towerSkillEffect = EffectManager.SpawnTowerSkill("Tower" + UserTower.TowerId + "Skill" + suffix, FirePoint, _facingRight, _facingBack);
+                towerSkillEffect.Seek(_skillTarget, _skillTargetPosition, UserTower, _facingBack ? _towerRenderer.sortingOrder - 1 : _towerRenderer.sortingOrder + 1);
             }
         }
         #endregion

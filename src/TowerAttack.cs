@@ -141,7 +141,7 @@ public class TowerAttack : MonoBehaviour
 
     public void Damage(EnemyView enemy)
     {
-        // Critical hits deal double damage, truncated to int.
+        // Critical hits deal double damage.
         enemy.TakeDamage(_critical ? _attack * 2 : _attack, _critical, false, _fromRight);
     }
     

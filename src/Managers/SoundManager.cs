@@ -23,11 +23,8 @@ namespace VELTEVEX.Managers
         public void Init()
         {
             // Defaults of 1 apply when no volume has been stored yet.
-            var musicVolume = PlayerPrefs.GetFloat("music_volume", 1);
-            var soundVolume = PlayerPrefs.GetFloat("sound_volume", 1);
-            
-            MusicVolume = musicVolume;
-            SoundVolume = soundVolume;
+            MusicVolume = PlayerPrefs.GetFloat("music_volume", 1);
+            SoundVolume = PlayerPrefs.GetFloat("sound_volume", 1);
         }
 
         // Music

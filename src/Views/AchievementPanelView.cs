@@ -37,19 +37,19 @@ namespace VELTEVEX.Views
                 }
             }
             
-            bool needScroll = false;
+            bool scrolledToElement = false;
             // Scrolls to the first row with a collectable reward, otherwise to the top.
             foreach (var element in List)
             {
                 if (element.RewardButton.gameObject.activeSelf)
                 {
                     element.ScrollToPosition();
-                    needScroll = true;
+                    scrolledToElement = true;
                     break;
                 }
             }
 
-            if (!needScroll)
+            if (!scrolledToElement)
             {
                 var content = GetComponentInChildren<VerticalLayoutGroup>().GetComponent<RectTransform>();
                 content.anchoredPosition = new Vector2(content.anchoredPosition.x, 0);
@@ -60,11 +60,11 @@ namespace VELTEVEX.Views
 		
     	public AchievementElementView CreateElementView(UserAchievement userAchievement)
     	{			
-			GameObject gameObject = Instantiate(AchievementElementPrefab);
+			GameObject elementObject = Instantiate(AchievementElementPrefab);
 			// Resets scale because reparenting under a scaled canvas can change it.
-			gameObject.transform.SetParent(AchievementElementGrid.transform);
-            gameObject.transform.localScale = Vector3.one;
-			var elementView = gameObject.GetComponent<AchievementElementView>();
+			elementObject.transform.SetParent(AchievementElementGrid.transform);
+            elementObject.transform.localScale = Vector3.one;
+			var elementView = elementObject.GetComponent<AchievementElementView>();
 			elementView.Init(userAchievement);
 			return elementView;
     	}

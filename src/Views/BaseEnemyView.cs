@@ -49,7 +49,7 @@ namespace VELTEVEX.Views
             if (Enemy.EnemyType == "Static")
             {
                 EnemyAnimator.StopAnimation();
-                ((SkeletonAnimator)EnemyAnimator).PlayAnimation("Spawn");
+                EnemyAnimator.PlayAnimation("Spawn");
                 EnemyAnimator.AppendAnimation("Walk", true);
             }
             

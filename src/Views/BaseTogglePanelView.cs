@@ -13,7 +13,7 @@ namespace VELTEVEX.Views
 		public override void OnCloseButtonClick()
 		{
 			SoundManager.PlayButtonClose();
-			ViewManager.MainMenuView.ToggleMenuContainer("HUD");
+			ViewManager.MainMenuView.ToggleMenuContainer(MenuType.HUD);
 			ViewManager.ToggleClose(this);
 		}
 	}

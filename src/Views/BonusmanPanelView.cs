@@ -122,7 +122,7 @@ namespace VELTEVEX.Views
 				SoundManager.PlayButtonClose();
 				ClearDisposables();
 				DialogAnimator.StopAnimation();
-				((SkeletonAnimator)DialogAnimator).PlayAnimation("ExplainEnd", false, null, null);
+				DialogAnimator.PlayAnimation("ExplainEnd", false, null, null);
 				DialogAnimator.AppendAnimation("None", true);
 				// The scale tween is a 0.15 second unscaled delay that lets the end animation play
 				// before Close.

@@ -86,7 +86,6 @@ namespace VELTEVEX.Views
 				case "Orb":
 					StoreProductNameText.text = UserService.GetOtherText("StoreProductName", StoreProduct.StoreProductId);
 					CurrencyIcon.sprite = ViewManager.UIAtlas.GetSprite("icon_" + StoreProduct.ProductType.ToLower());
-					// Amount is truncated to long before shortening.
 					CurrencyText.text = Converters.ShortenNumberText(StoreProduct.Amount);
 					CurrencyText.color = ViewManager.GetCurrencyColor(StoreProduct.ProductType);
 					break;

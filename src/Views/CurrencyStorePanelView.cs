@@ -46,16 +46,16 @@ namespace VELTEVEX.Views
 			}
 			// Picks the first matching product in list order, not the cheapest, whose amount plus
 			// the balance reaches the cost; null when none does.
-			var ableProductList = UserService.StoreProductList.FirstOrDefault(x => x.ProductType == currencyType && x.Amount + userCurrency >= currencyCost);
-			var bestValueProductList = UserService.StoreProductList.Where(x => x.ProductType == currencyType).OrderByDescending(x => x.Amount).FirstOrDefault();
-			if(ableProductList != null)
+			var coveringProduct = UserService.StoreProductList.FirstOrDefault(x => x.ProductType == currencyType && x.Amount + userCurrency >= currencyCost);
+			var bestValueProduct = UserService.StoreProductList.Where(x => x.ProductType == currencyType).OrderByDescending(x => x.Amount).FirstOrDefault();
+			if(coveringProduct != null)
 			{
-				List.Add(CreateElementView(ableProductList, false));
+				List.Add(CreateElementView(coveringProduct, false));
 			}
-			if(bestValueProductList != null)
+			if(bestValueProduct != null)
 			{
 				// When both queries find the same product it appears twice.
-				List.Add(CreateElementView(bestValueProductList, true));
+				List.Add(CreateElementView(bestValueProduct, true));
 			}
 			RefreshLanguage();
 		}
@@ -76,10 +76,10 @@ namespace VELTEVEX.Views
 			
 			// Element views are destroyed and the list emptied so the next Init starts from an
 			// empty grid.
-			foreach (var list in List)
+			foreach (var element in List)
 			{
-				list.ClearDisposables();
-				Destroy(list.gameObject);
+				element.ClearDisposables();
+				Destroy(element.gameObject);
 			}
 			List.Clear();
 			base.Close();
@@ -88,7 +88,7 @@ namespace VELTEVEX.Views
 		public override void RefreshLanguage()
 		{
 			// Elements are refreshed too, since their texts are not in this panel's UITextList.
-			foreach (var list in List) list.RefreshLanguage();
+			foreach (var element in List) element.RefreshLanguage();
 			base.RefreshLanguage();
 		}
 	}

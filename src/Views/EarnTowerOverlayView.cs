@@ -452,8 +452,8 @@ namespace VELTEVEX.Views
                 else
                 {
                     // This branch is reached only when there is no level-up, and it reads
-                    // NextTowerGachaLevel.PieceCount without a null check. The starting state at
-                    // line 277 handles a null next level, but this tween does not.
+                    // NextTowerGachaLevel.PieceCount without a null check. The starting state
+                    // above handles a null next level, but this tween does not.
                     GachaLevelProgress.DOFillAmount((float)_currentUserTower.PieceCount / _currentUserTower.NextTowerGachaLevel.PieceCount, 0.3f).SetEase(Ease.OutQuad).SetUpdate(true).OnComplete(() =>
                     {
                         GachaLevelText.text = $"{_currentUserTower.PieceCount}/{_currentUserTower.NextTowerGachaLevel.PieceCount}";

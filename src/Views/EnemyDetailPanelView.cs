@@ -58,8 +58,7 @@ namespace VELTEVEX.Views
             {
                 ActiveSkillIcon.sprite = ViewManager.IconAtlas.GetSprite(UserEnemy.Enemy.EnemySkill.Icon);
                 ActiveSkillNameText.text = UserService.GetEnemyText("EnemySkillName", UserEnemy.Enemy.EnemyId);
-                string skillDesc = UserService.GetEnemyText("EnemySkillDescription", UserEnemy.Enemy.EnemyId);
-                ActiveSkillDescriptionText.text = skillDesc;
+                ActiveSkillDescriptionText.text = UserService.GetEnemyText("EnemySkillDescription", UserEnemy.Enemy.EnemyId);
             }
 
             // Browsing is hidden when one or no enemy is unlocked, because there would be nothing

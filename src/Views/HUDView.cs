@@ -61,7 +61,7 @@ namespace VELTEVEX.Views
         public UserBonus DamageBuff { get; set; }
         public UserBonus EarnCoinBuff { get; set; }
         public UserStoreProductBundle UserStoreProductBundle { get; set; }
-        private bool _bundleRotateBg = true;
+        private bool _rotateBundleBg = true;
 
         #endregion
 
@@ -293,7 +293,7 @@ namespace VELTEVEX.Views
             ViewManager.StoreProductBundlePanelView.Init(UserStoreProductBundle);
 
             BundleRotateBg.gameObject.SetActive(false);
-            _bundleRotateBg = false;
+            _rotateBundleBg = false;
         }
 
         public void OnGameSpeedButtonClick()
@@ -315,7 +315,7 @@ namespace VELTEVEX.Views
 
         public void FixedUpdate()
         {
-            if (_bundleRotateBg && BundleButton.gameObject.activeSelf)
+            if (_rotateBundleBg && BundleButton.gameObject.activeSelf)
             {
                 BundleRotateBg.transform.localEulerAngles = new Vector3(0, 0, BundleRotateBg.transform.localEulerAngles.z - 0.5f);
             }

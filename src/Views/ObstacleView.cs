@@ -54,7 +54,7 @@ namespace VELTEVEX.Views
             // Once broken, further hits change nothing until a restore resets health.
             if (!IsDead())
             {
-                var oriHealth = _health;
+                var previousHealth = _health;
                 _health -= damage;
 
                 // Health may go negative here; only the record is removed and the collider
@@ -68,7 +68,7 @@ namespace VELTEVEX.Views
 
                 // Each branch stops the current track first so the hit or break clip starts at
                 // once, then queues the looping stage clip to follow it.
-                if (oriHealth > _baseHealth * 2.0f / 3.0f)
+                if (previousHealth > _baseHealth * 2.0f / 3.0f)
                 {
                     if (_health > _baseHealth * 2.0f / 3.0f)
                     {
@@ -95,7 +95,7 @@ namespace VELTEVEX.Views
                         ObstacleAnimator.AppendAnimation("Stage4", true);
                     }
                 }
-                else if (oriHealth > _baseHealth * 1.0f / 3.0f)
+                else if (previousHealth > _baseHealth * 1.0f / 3.0f)
                 {
                     if (_health > _baseHealth * 1.0f / 3.0f)
                     {
@@ -116,7 +116,7 @@ namespace VELTEVEX.Views
                         ObstacleAnimator.AppendAnimation("Stage4", true);
                     }
                 }
-                else if (oriHealth > 0)
+                else if (previousHealth > 0)
                 {
                     if (_health > 0)
                     {

@@ -118,7 +118,7 @@ namespace VELTEVEX.Views
         }
       } else if (UserPlayerSkill.NextPlayerSkillUpgrade != null && UserPlayerSkill.NextPlayerSkillUpgrade.UpgradeCurrencyType == "Gem") {
         ViewManager.CurrencyStorePanelView.Show();
-        // The store opens with the missing gem amount as context, after Show so Init fills a
+        // The store opens with the upgrade's gem cost as context, after Show so Init fills a
         // visible panel.
         ViewManager.CurrencyStorePanelView.Init("Gem", UserPlayerSkill.NextPlayerSkillUpgrade.UpgradeCurrencyAmount);
         // Releases the hold-press button so holding it does not keep firing while the store is

@@ -104,9 +104,7 @@ namespace VELTEVEX.Views
             {
                 GameObject element = Instantiate(ServerMailElementPrefab);
                 element.transform.localScale = Vector3.one;
-                var view = element.GetComponent<ServerMailElementView>();
-
-                return view;
+                return element.GetComponent<ServerMailElementView>();
             }
         }
 

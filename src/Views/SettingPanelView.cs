@@ -370,17 +370,17 @@ namespace VELTEVEX.Views
             {
                 // Max over an empty sequence throws, so every tower growth type must have at least
                 // one upgrade entry.
-                int newMaxLevel = UserService.TowerUpgradeList.Where(x => x.GrowthType == userTower.Tower.GrowthType).Max(x => x.Level);
+                int maxLevel = UserService.TowerUpgradeList.Where(x => x.GrowthType == userTower.Tower.GrowthType).Max(x => x.Level);
 
                 // Raises the level by 20, capped at the growth type's highest level; for example
                 // level 5 with a cap of 60 becomes 25, and level 50 becomes 60.
-                if (userTower.Level + 20 < newMaxLevel)
+                if (userTower.Level + 20 < maxLevel)
                 {
                     userTower.Level += 20;
                 }
                 else
                 {
-                    userTower.Level = newMaxLevel;
+                    userTower.Level = maxLevel;
                 }
 
                 Models.UserTowerDao.Save(userTower);
@@ -454,17 +454,17 @@ namespace VELTEVEX.Views
             UserService.MarkUsedCheat();
             // All three HUD wave buttons follow the wave-progress button's state, so they stay in
             // step even if they differed before.
-            bool hasShowActive = ViewManager.HUDView.WaveProgressButton.gameObject.activeSelf;
-            ViewManager.HUDView.WaveProgressButton.gameObject.SetActive(!hasShowActive);
-            ViewManager.HUDView.LoseWaveButton.gameObject.SetActive(!hasShowActive);
-            ViewManager.HUDView.CompleteWaveButton.gameObject.SetActive(!hasShowActive);
+            bool cheatButtonsShown = ViewManager.HUDView.WaveProgressButton.gameObject.activeSelf;
+            ViewManager.HUDView.WaveProgressButton.gameObject.SetActive(!cheatButtonsShown);
+            ViewManager.HUDView.LoseWaveButton.gameObject.SetActive(!cheatButtonsShown);
+            ViewManager.HUDView.CompleteWaveButton.gameObject.SetActive(!cheatButtonsShown);
             RefreshToggleHUDCheatText();
         }
 
         public void RefreshToggleHUDCheatText()
         {
-            bool hasShowActive = ViewManager.HUDView.WaveProgressButton.gameObject.activeSelf;
-            ToggleHUDCheatText.text = "HUD Cheat Button: " + (hasShowActive ? "on" : "off");
+            bool cheatButtonsShown = ViewManager.HUDView.WaveProgressButton.gameObject.activeSelf;
+            ToggleHUDCheatText.text = "HUD Cheat Button: " + (cheatButtonsShown ? "on" : "off");
         }
 
         public void OnForceBonusmanButtonClick()

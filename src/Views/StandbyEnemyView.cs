@@ -82,27 +82,24 @@ namespace VELTEVEX.Views
                     {
                         case "Summon":
                         case "SummonForward":
-                            var canSummon = ViewManager.MapView.CanSummonEnemy();
-                            if (canSummon)
+                            if (ViewManager.MapView.CanSummonEnemy())
                             {
                                 // weighted random, higher weight means more likely to be summoned
                                 float summonTotalWeight = SummonEnemyWaveList.Sum(x => x.SummonWeight);
-                                float randomWeight = Random.value;
-                                float normalizedWeight = randomWeight * summonTotalWeight;
+                                float random = Random.value * summonTotalWeight;
                                 EnemyWave summonedEnemyWave = null;
                                 
                                 foreach (var value in SummonEnemyWaveList)
                                 {
-                                    if (normalizedWeight <= value.SummonWeight)
+                                    if (random <= value.SummonWeight)
                                     {
                                         summonedEnemyWave = value;
                                         break;
                                     }
-                                    normalizedWeight -= value.SummonWeight;
+                                    random -= value.SummonWeight;
                                 }
 
-                                // Null only when the list is empty or all weights are zero and the
-                                // roll is above them.
+                                // Null only when the list is empty.
                                 if (summonedEnemyWave != null)
                                 {
                                     if (EnemySkill.EnemySkillType == "Summon")

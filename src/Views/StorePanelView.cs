@@ -36,8 +36,8 @@ namespace VELTEVEX.Views
                 }
             }
             // Resets the scroll content to the top on every open.
-            var scrollRectTransform = GetComponentInChildren<VerticalLayoutGroup>().GetComponent<RectTransform>();
-            scrollRectTransform.anchoredPosition = new Vector2(scrollRectTransform.anchoredPosition.x, 0);
+            var contentRectTransform = GetComponentInChildren<VerticalLayoutGroup>().GetComponent<RectTransform>();
+            contentRectTransform.anchoredPosition = new Vector2(contentRectTransform.anchoredPosition.x, 0);
             RefreshLanguage();
         }
 

@@ -75,14 +75,14 @@ namespace VELTEVEX.Views
 
         public TowerView CreateTowerView(UserTowerSlot userTowerSlot, Transform parent)
         {
-            var towerView = GameObject.Instantiate(TowerViewPrefab);
-            towerView.transform.SetParent(parent);
-            towerView.transform.localPosition = Vector3.zero;
-            towerView.transform.localScale = Vector3.one;
-            var towerViewComponent = towerView.GetComponent<TowerView>();
-            towerViewComponent.Init(userTowerSlot);
-            TowerViewList.Add(towerViewComponent);
-            return towerViewComponent;
+            var towerObject = GameObject.Instantiate(TowerViewPrefab);
+            towerObject.transform.SetParent(parent);
+            towerObject.transform.localPosition = Vector3.zero;
+            towerObject.transform.localScale = Vector3.one;
+            var towerView = towerObject.GetComponent<TowerView>();
+            towerView.Init(userTowerSlot);
+            TowerViewList.Add(towerView);
+            return towerView;
         }
 
         public void ShowTowerPopover(bool show)

@@ -138,8 +138,7 @@ namespace VELTEVEX.Views
             // Projects the player through the map camera into UI camera space so the popover sits
             // over the player.
             Vector3 viewPoint = ViewManager.MapView.MainCamera.WorldToViewportPoint(ViewManager.MapView.PlayerView.transform.position);
-            Vector3 worldPos = UICamera.ViewportToWorldPoint(viewPoint);
-            transform.position = worldPos;
+            transform.position = UICamera.ViewportToWorldPoint(viewPoint);
             StartCoroutine(PlayerPopoverAnimation());
         }
 
@@ -190,8 +189,7 @@ namespace VELTEVEX.Views
             Popover.transform.localScale = Vector3.one * (640f / ViewManager.MapView.MainCamera.aspect) / 1136;
             // towerSlot is 1-based; slot 1 maps to index 0 of the tower list.
             Vector3 viewPoint = ViewManager.MapView.MainCamera.WorldToViewportPoint(ViewManager.TowerListView.TowerViewList[towerSlot - 1].transform.position);
-            Vector3 worldPos = UICamera.ViewportToWorldPoint(viewPoint);
-            Popover.transform.position = worldPos;
+            Popover.transform.position = UICamera.ViewportToWorldPoint(viewPoint);
         }
 
         public void OnContinueButtonClick()

@@ -79,7 +79,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J26_AchievementsCountTheirSourcesAndCollectingPaysAndStartsAgain()
+    public void AchievementsCountTheirSourcesAndCollectingPaysAndStartsAgain()
     {
       // A longer play left two summons counted and a free retry used (its cooldown running).
       _game.BootAfterTutorial();
@@ -129,7 +129,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J27_MusicAndSoundButtonsSwitchPrefsVolumeAndTexts()
+    public void MusicAndSoundButtonsSwitchPrefsVolumeAndTexts()
     {
       OpenSettings();
       Assert.Contains("MusicText=\"Music:On\" SoundText=\"Sound:On\"", Game.Screen());
@@ -156,7 +156,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J28_LanguageButtonsRefreshTheTextsAndLaterPanelsOpenInThatLanguage()
+    public void LanguageButtonsRefreshTheTextsAndLaterPanelsOpenInThatLanguage()
     {
       // A longer play left a damage buff running, which the HUD shows.
       _game.BootAfterTutorial();
@@ -197,7 +197,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J29_LeaderboardSignInRefusedShowsTheLoginFailAlert()
+    public void LeaderboardSignInRefusedShowsTheLoginFailAlert()
     {
       OpenSettings();
       string log = Logged("SettingPanelView.OnLeaderboardButtonClick");
@@ -207,7 +207,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J32_LinksOpenTheirUrlsAndMoreGamesOpensItsPanel()
+    public void LinksOpenTheirUrlsAndMoreGamesOpensItsPanel()
     {
       OpenSettings();
       Assert.Contains("OpenURL: market://details?id=APP_PACKAGE_ID", Logged("SettingPanelView.OnRateUsButtonClick"));
@@ -226,7 +226,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J25_ServerMailListsCollectsTheFirstRewardAndKeepsAMailWhoseRemovalFails()
+    public void ServerMailListsCollectsTheFirstRewardAndKeepsAMailWhoseRemovalFails()
     {
       OpenSettings();
       WriteMails(Mail("Gift", Reward("gem", 5), Reward("coin", 100)), Mail("Sorry", Reward("coin", 50)));
@@ -253,7 +253,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J30_J31_CloudAndRestoreButtonsStayHiddenAndTheirPanelAndServiceStillWork()
+    public void CloudAndRestoreButtonsStayHiddenAndTheirPanelAndServiceStillWork()
     {
       OpenSettings();
       Assert.False(ViewManager.SettingPanelView.CloudSaveButton.gameObject.activeSelf);

@@ -76,7 +76,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J11_SlotTapsPlaceSwapAndRemoveTowers()
+    public void SlotTapsPlaceSwapAndRemoveTowers()
     {
       Start(1, 1, 2);
 
@@ -140,7 +140,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J12_UpgradeButtonSpendsItsCostUpToMax()
+    public void UpgradeButtonSpendsItsCostUpToMax()
     {
       Start(1, 1, 2);
       US.AssignTower(US.GetUserTower(1), Slot(5));
@@ -170,7 +170,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J13_CollectionListsEveryTowerAndDetailBrowsesOwnedOnes()
+    public void CollectionListsEveryTowerAndDetailBrowsesOwnedOnes()
     {
       Start(1, 1, 3);
 
@@ -204,7 +204,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J14_GachaDrawsSpendTheirCostOrOpenTheCurrencyStore()
+    public void GachaDrawsSpendTheirCostOrOpenTheCurrencyStore()
     {
       Start();
       US.UserData.UserOrb = 40;
@@ -251,7 +251,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J15_SkillsUnlockByWaveAndAreBoughtWithCoinsOrGems()
+    public void SkillsUnlockByWaveAndAreBoughtWithCoinsOrGems()
     {
       Start();
       Game.Click("MainMenuView.OnOpenMenuButtonClick");
@@ -294,7 +294,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J16_ASelectedSkillIsCastOnTheMapTapThenCoolsDown()
+    public void ASelectedSkillIsCastOnTheMapTapThenCoolsDown()
     {
       var target = CastFireball();
 
@@ -306,7 +306,7 @@ namespace VELTEVEX.Tests
     }
 
     [Fact]
-    public void J17_EnemyCollectionAndDetailBrowseUnlockedEnemies()
+    public void EnemyCollectionAndDetailBrowseUnlockedEnemies()
     {
       Start();
       foreach (int enemyId in new[] { 1, 3, 4 })

@@ -73,9 +73,8 @@ namespace UnityEngine
     /// </summary>
     public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation)
     {
-      Vector3 right = new Vector3(1f, 0f, 0f), up = new Vector3(0f, 1f, 0f);
-      Vector3[] own = { orientation * right, orientation * up, orientation * Vector3.forward };
-      Vector3[] axes = { own[0], own[1], own[2], right, up, Vector3.forward };
+      Vector3[] own = { orientation * Vector3.right, orientation * Vector3.up, orientation * Vector3.forward };
+      Vector3[] axes = { own[0], own[1], own[2], Vector3.right, Vector3.up, Vector3.forward };
       float[] extents = { halfExtents.x, halfExtents.y, halfExtents.z };
       var hits = new List<Collider>();
       foreach (var box in Active())
